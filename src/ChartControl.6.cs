@@ -1,0 +1,335 @@
+using System;
+using System.Collections.Generic;
+using System.Drawing;
+using System.Threading;
+using System.Windows.Forms;
+
+public partial class ChartControl : Control
+{
+    protected virtual void DrawContent(Graphics g)
+    {
+        int width = GetWidth(this);
+        int height = GetHeight(this);
+        int axisX = leftMargin - 1;
+        // Bottom edge of the footer band, which starts at height - bottomMargin and is ColumnGap
+        // tall.
+        int baseY = height - bottomMargin + ColumnGap;
+
+        //draw background
+        using (SolidBrush backBrush = CreateSolidBrush(GetBackColor(this)))
+        {
+            FillRectangleArea(g, backBrush, new Rectangle(0, topMargin, leftMargin, height - topMargin - bottomMargin));
+        }
+
+        if (isPaginated)
+        {
+            DrawStringAt(g, Module.ep<string>(912449627), CreateFont(Module.er<string>(-1108958602), 13f, GraphicsUnit.Pixel), CreateSolidBrush(labelColor), new Point(5, topMargin - 30));
+            if (isCollapsed)
+                DrawStringAt(g, Module.er<string>(-362349458), CreateFont(Module.ep<string>(-1537799900), 13f, GraphicsUnit.Pixel), CreateSolidBrush(labelColor), new Point(5, baseY - 11));
+        }
+
+        //draw grid lines
+        using (Pen barPen = CreatePenFromColor(barColor))
+        {
+            DrawLineCoords(g, barPen, leftMargin, baseY, width, baseY);
+
+            // Rows split the plot height evenly after taking out 8px gaps between them. Example:
+            // height 400, margins 20 and 40, 3 axes gives (340 - 16) / 3 = 108. At least one axis
+            // is needed.
+            int unitHeight = (height - topMargin - bottomMargin - (Axes.Count - 1) * 8) / Axes.Count;
+            for (int i = 0; i < Axes.Count; i++)
+            {
+                int top = topMargin + i * unitHeight + i * 8;
+                int bottom = top + unitHeight - 1;
+                DrawLineCoords(g, barPen, axisX, top, axisX, bottom);
+            }
+        }
+
+        //draw data and label text
+        using (Pen axisPen = CreatePenFromColor(axisColor))
+        {
+            // Must match the row height used for the axis lines above, or labels drift off their
+            // rows.
+            int rowHeight = (height - topMargin - bottomMargin - (Axes.Count - 1) * 8) / Axes.Count;
+
+            for (int i = 0; i < Axes.Count; i++)
+            {
+                int rowTop = topMargin + i * rowHeight + i * 8;
+
+                if (isPaginated && showGrid)
+                {
+                    AnimationSettings axis = Axes[i];
+
+                    //find the distance from the start value to the first value on the period
+                    uint step = (uint)AbsoluteInt(axis.StartIndex) % axis.Period;
+                    if (step != 0)
+                    {
+                        if (axis.StartIndex > 0 && axis.StartIndex < axis.Period)
+                            step = (uint)axis.StartIndex;
+                        else if (axis.StartIndex > -(long)axis.Period && axis.StartIndex < 0)
+                            step = (uint)(axis.Period + axis.StartIndex);
+                        else if (axis.StartIndex < -(long)axis.Period)
+                            step = axis.Period - (uint)AbsoluteInt(axis.StartIndex) % axis.Period;
+                    }
+                    else
+                    {
+                        step = axis.Period;
+                    }
+
+                    // Walks downward from StartIndex to EndIndex. The first stride lands on a
+                    // multiple of Period, and after that the stride is a whole Period. Step must
+                    // not be zero or the loop never ends.
+                    for (long value = axis.StartIndex; value >= axis.EndIndex; value -= (int)step)
+                    {
+                        if (value % axis.Period != 0) continue;
+
+                        step = axis.Period;
+                        // Maps the value linearly so that UpperLimit sits at rowTop and LowerLimit
+                        // at rowTop + rowHeight - 1. Example: limits 100 and 0, rowHeight 101,
+                        // value 50 gives rowTop + 50.
+                        int y = (int)(rowTop + (long)CeilingValue(((double)axis.UpperLimit - value) / (axis.UpperLimit - axis.LowerLimit) * (rowHeight - 1)));
+                        // Skips labels whose position is off the control or far out of range.
+                        if (y < 0 || y > 100000) continue;
+
+                        if (!isInteractive)
+                            DrawLineCoords(g, axisPen, axisX, y, axisX - 5, y);
+
+                        DrawStringWithFormat(g, PadLeftString(value.ToString(), fontSize, ' '), GetControlFont(this), CreateSolidBrush(labelColor),
+                            new Point(7, y - GetFontHeight(GetControlFont(this)) / 2 + 2), GetTypographicFormat());
+                    }
+                }
+
+                if (i < Axes.Count - 1)
+                {
+                    using (SolidBrush gapBrush = CreateSolidBrush(Color.FromArgb(55, barColor.R, barColor.G, barColor.B)))
+                    {
+                        FillRectangleArea(g, gapBrush, new Rectangle(axisX, rowTop + rowHeight, width, 8));
+                    }
+                }
+            }
+
+            using (SolidBrush footBrush = CreateSolidBrush(Color.FromArgb(55, barColor.R, barColor.G, barColor.B)))
+            {
+                FillRectangleArea(g, footBrush, new Rectangle(axisX, height - bottomMargin, width, ColumnGap));
+            }
+
+            if (showLabels && AxisCount == 1)
+            {
+                // One tick every offsetX pixels across the plot width, so offsetX must be
+                // non-zero.
+                for (int tick = 0; tick < (int)CeilingValue((double)(width - leftMargin) / (double)offsetX); tick++)
+                {
+                    DrawLineCoords(g, axisPen, leftMargin + offsetX * tick, baseY, leftMargin + offsetX * tick, baseY - 3);
+                }
+            }
+
+            //status text
+            int lp = 0;
+            DrawStringAt(g, Module.ep<string>(1742961345), GetControlFont(this), CreateSolidBrush(labelColor), new Point(leftMargin + lp, baseY + 10));
+            lp += MeasureTextWidth(Module.eq<string>(-1205447669), GetControlFont(this));
+
+            Color textColor = labelColor;
+            Font textFont = GetControlFont(this);
+            int textY = baseY + 10;
+            // A level above 1 is drawn larger, bold and red, and raised 5px to make room for the
+            // bigger font.
+            if (currentLevel > 1)
+            {
+                textColor = Color.Red;
+                textFont = CreateFontFromFamily(GetFontFamily(textFont), GetFontSize(textFont) + 5f, FontStyle.Bold, GraphicsUnit.Pixel);
+                textY = baseY + 5;
+            }
+            DrawStringAt(g, currentLevel.ToString(), textFont, CreateSolidBrush(textColor), new Point(leftMargin + lp, textY));
+            lp += MeasureTextWidth(currentLevel.ToString(), textFont);
+
+            DrawStringAt(g, Module.eq<string>(1139897028), GetControlFont(this), CreateSolidBrush(labelColor), new Point(leftMargin + lp, baseY + 10));
+            lp += MeasureTextWidth(Module.eq<string>(-1337355035), GetControlFont(this));
+            DrawStringAt(g, Module.er<string>(-829120510), GetControlFont(this), CreateSolidBrush(labelColor), new Point(leftMargin + lp, baseY + 10));
+
+            textColor = labelColor;
+            textFont = GetControlFont(this);
+            textY = baseY + 10;
+            if (groupSize > 1)
+            {
+                textColor = Color.Red;
+                textFont = CreateFontFromFamily(GetFontFamily(textFont), GetFontSize(textFont) + 5f, FontStyle.Bold, GraphicsUnit.Pixel);
+                textY = baseY + 5;
+            }
+            lp += MeasureTextWidth(Module.eo<string>(-393216280), GetControlFont(this));
+
+            string buff;
+            if (groupSize == 1)
+                buff = Module.ep<string>(1081184597);
+            else
+                buff = ConcatTwo(Module.eq<string>(84638100), (2 * groupSize).ToString());
+
+            DrawStringAt(g, buff, textFont, CreateSolidBrush(textColor), new Point(leftMargin + lp, textY));
+        }
+    }
+
+    protected virtual void DrawScrollThumb(Graphics g)
+    {
+        int overflow = 0;
+        using (SolidBrush drawBrush = CreateSolidBrush(backColor))
+        {
+            HandleBounds = new Rectangle(leftMargin, GetHeight(this) - bottomMargin, 0, ColumnGap);
+
+            // When the view runs past the last tick, the overshoot is added to the total so the
+            // thumb shrinks.
+            if (baseOffset + availableHeight > lastTickX)
+                overflow = (int)(baseOffset + availableHeight - lastTickX);
+
+            if (lastTickX == 0L)
+            {
+                HandleBounds.Width = 0;
+            }
+            else
+            {
+                //define thumb size
+                HandleBounds.Width = (int)((double)availableHeight / (double)(lastTickX + overflow) * availableHeight);
+                // A thumb that would fill the track is hidden, and otherwise it is never narrower
+                // than 40px.
+                if (HandleBounds.Width >= availableHeight)
+                    HandleBounds.Width = 0;
+                else if (HandleBounds.Width <= 40)
+                    HandleBounds.Width = 40;
+            }
+
+            if (lastTickX - contentHeight == 0L)
+            {
+                HandleBounds.X = 0;
+            }
+            else
+            {
+                // Places the thumb in proportion to baseOffset over the scrollable range.
+                HandleBounds.X = (int)CeilingValue((double)baseOffset / (double)(lastTickX - contentHeight) * (availableHeight - HandleBounds.Width)) + leftMargin;
+                if (HandleBounds.X < 0)
+                    HandleBounds.X = 0;
+            }
+
+            SetBrushColor(drawBrush, borderColor);
+            FillRectangleArea(g, drawBrush, HandleBounds);
+        }
+    }
+
+    public virtual void SetScrollPosition(int position)
+    {
+        int x;
+        // A plain click centres the thumb on the pointer. While dragging, the original grab point
+        // is kept.
+        if (!IsContextActive)
+            x = position - leftMargin - HandleBounds.Width / 2;
+        else
+            x = position - leftMargin - dragOffsetX;
+
+        // Example: 100 end ticks at level 2 gives 199.
+        lastTickX = (endTicks - 1L) * currentLevel + 1L;
+
+        // There is nothing to scroll when the thumb fills the track.
+        if (availableHeight == lastTickX || availableHeight <= HandleBounds.Width)
+        {
+            baseOffset = 0L;
+        }
+        else
+        {
+            // Inverse of the thumb placement mapping, clamped to 0 through lastTickX -
+            // contentHeight.
+            baseOffset = (long)((double)x / (double)(availableHeight - HandleBounds.Width) * (lastTickX - contentHeight));
+            if (baseOffset < 0L)
+                baseOffset = 0L;
+            else if (baseOffset > lastTickX - contentHeight)
+                baseOffset = lastTickX - contentHeight;
+        }
+
+        ArrangeRows(false);
+    }
+
+    public event ItemChangedHandler MarkerAdded
+    {
+        add
+        {
+            ItemChangedHandler current = markerAddedHandler;
+            ItemChangedHandler expected;
+            // Lock-free update that retries if another thread changed the handler list between the
+            // read and the swap.
+            do
+            {
+                expected = current;
+                ItemChangedHandler combined = (ItemChangedHandler)CombineDelegates(expected, value);
+                current = Interlocked.CompareExchange(ref markerAddedHandler, combined, expected);
+            }
+            while (!ReferenceEquals(current, expected));
+        }
+        remove
+        {
+            ItemChangedHandler current = markerAddedHandler;
+            ItemChangedHandler expected;
+            do
+            {
+                expected = current;
+                ItemChangedHandler remaining = (ItemChangedHandler)RemoveDelegate(expected, value);
+                current = Interlocked.CompareExchange(ref markerAddedHandler, remaining, expected);
+            }
+            while (!ReferenceEquals(current, expected));
+        }
+    }
+
+    public void AddMarker(string b, Color e, RouteMode style = RouteMode.Line, bool visible = true, int axisIndex = 0)
+    {
+        ChartSeries series = new ChartSeries();
+        series.XPositions = new List<double>();
+        series.YPositions = new List<double>();
+        series.XOffsets = new List<double>();
+        series.YOffsets = new List<double>();
+        series.Title = b;
+
+        // If the title has nothing left once these substrings are removed, a generated title with
+        // the series count is used instead.
+        string stripped = ReplaceText(ReplaceText(ReplaceText(ReplaceText(b, Module.eo<string>(1934208699), ""), Module.er<string>(-1155411168), ""), Module.en<string>(261225053), ""), Module.en<string>(481791391), "");
+        if (AreStringsEqual(stripped, ""))
+            series.Title = ConcatTwo(Module.er<string>(-1972821857), Items.Count.ToString());
+
+        series.Tint = e;
+        series.Style = style;
+        series.IsVisible = visible;
+        // An axis index past the end falls back to the first axis.
+        if (axisIndex >= Axes.Count)
+            axisIndex = 0;
+        series.Index = axisIndex;
+        Items.Add(series);
+
+        int index = Items.Count - 1;
+        // The event carries the caller's original title, not a generated one.
+        ItemChangedEventArgs args = new ItemChangedEventArgs(b, e, index);
+        if (markerAddedHandler != null)
+            markerAddedHandler.Invoke(this, args);
+    }
+
+    public event ItemEventHandler RangeChanged
+    {
+        add
+        {
+            ItemEventHandler current = hitTester;
+            ItemEventHandler expected;
+            do
+            {
+                expected = current;
+                ItemEventHandler combined = (ItemEventHandler)CombineDelegates(expected, value);
+                current = Interlocked.CompareExchange(ref hitTester, combined, expected);
+            }
+            while (!ReferenceEquals(current, expected));
+        }
+        remove
+        {
+            ItemEventHandler current = hitTester;
+            ItemEventHandler expected;
+            do
+            {
+                expected = current;
+                ItemEventHandler remaining = (ItemEventHandler)RemoveDelegate(expected, value);
+                current = Interlocked.CompareExchange(ref hitTester, remaining, expected);
+            }
+            while (!ReferenceEquals(current, expected));
+        }
+    }
+}

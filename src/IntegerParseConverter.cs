@@ -1,0 +1,58 @@
+using System;
+using System.Globalization;
+using System.Runtime.CompilerServices;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Data;
+using System.Windows.Forms;
+using System.Windows.Interop;
+
+public class IntegerParseConverter : IValueConverter
+{
+	[MethodImpl(MethodImplOptions.NoInlining)]
+	public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
+	{
+		int num = 0;
+		bool flag = value != null;
+		object result;
+		if (flag)
+		{
+			// A failed parse leaves num at 0. That falls through to an empty label like any code
+			// other than 1 or 4.
+			int.TryParse(value.ToString(), out num);
+			// Only codes 1 and 4 have labels: 1 shows "Rx" and 4 shows "1000".
+			bool flag2 = num == 1;
+			if (flag2)
+			{
+				result = "Rx";
+			}
+			else
+			{
+				bool flag3 = num == 4;
+				if (flag3)
+				{
+					result = "1000";
+				}
+				else
+				{
+					result = "";
+				}
+			}
+		}
+		else
+		{
+			result = "";
+		}
+		return result;
+	}
+
+	public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
+	{
+		return DependencyProperty.UnsetValue;
+	}
+
+	internal static string ObjectToText(object value)
+	{
+		return value.ToString();
+	}
+}

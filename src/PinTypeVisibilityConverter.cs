@@ -1,0 +1,137 @@
+using System;
+using System.Globalization;
+using System.Runtime.CompilerServices;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Data;
+using System.Windows.Forms;
+using System.Windows.Interop;
+using publicType;
+
+/// <summary>
+/// Shows a field only when the bound mode belongs to the group picked by the converter parameter.
+/// Every other case collapses the field, which removes it from layout.
+/// </summary>
+public class PinTypeVisibilityConverter : IValueConverter
+{
+	public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
+	{
+		int num = 0;
+		PinTypeDef pinTypeDef;
+		ADCShowTypeDef adcshowTypeDef;
+		bool flag = value != null;
+		if (flag)
+		{
+			bool flag2 = parameter != null;
+			if (flag2)
+			{
+				num = 0;
+				// The parameter must be an integer. Text that fails to parse leaves 0, which
+				// matches no group.
+				int.TryParse(ParameterToText(parameter), out num);
+				if (num == 1)
+				{
+					// Groups 1 to 5, 7, 8 and 11 cast the value to PinTypeDef, and groups 9 and 10
+					// cast it to ADCShowTypeDef. Nothing here catches a failed cast.
+					pinTypeDef = (PinTypeDef)value;
+					bool flag3 = pinTypeDef == PinTypeDef.OUTPP || pinTypeDef == PinTypeDef.OUTOD;
+					if (flag3)
+					{
+						return Visibility.Visible;
+					}
+				}
+				else if (num == 2)
+				{
+					pinTypeDef = (PinTypeDef)value;
+					bool flag4 = pinTypeDef == PinTypeDef.INUP || pinTypeDef == PinTypeDef.INDOWN || pinTypeDef == PinTypeDef.INFL;
+					if (flag4)
+					{
+						return Visibility.Visible;
+					}
+				}
+				else if (num == 3)
+				{
+					bool flag5 = (PinTypeDef)value == PinTypeDef.PWMOUT;
+					if (flag5)
+					{
+						return Visibility.Visible;
+					}
+				}
+				else if (num == 4)
+				{
+					bool flag6 = (PinTypeDef)value == PinTypeDef.DUTYCAPTURE;
+					if (flag6)
+					{
+						return Visibility.Visible;
+					}
+				}
+				else if (num == 5)
+				{
+					bool flag7 = (PinTypeDef)value == PinTypeDef.PULSEOUTCNT;
+					if (flag7)
+					{
+						return Visibility.Visible;
+					}
+				}
+				else if (num == 7)
+				{
+					pinTypeDef = (PinTypeDef)value;
+					// Group 7 covers both ADC modes, while group 8 is only for differential.
+					bool flag8 = pinTypeDef == PinTypeDef.ADCSINGLE || pinTypeDef == PinTypeDef.ADCDIFF;
+					if (flag8)
+					{
+						return Visibility.Visible;
+					}
+				}
+				else if (num == 8)
+				{
+					bool flag9 = (PinTypeDef)value == PinTypeDef.ADCDIFF;
+					if (flag9)
+					{
+						return Visibility.Visible;
+					}
+				}
+				else if (num == 9)
+				{
+					// Groups 9 and 10 are driven by the ADC display setting, not the pin mode.
+					adcshowTypeDef = (ADCShowTypeDef)value;
+					bool flag10 = adcshowTypeDef == ADCShowTypeDef.ShowVoltage || adcshowTypeDef == ADCShowTypeDef.ShowADExp;
+					if (flag10)
+					{
+						return Visibility.Visible;
+					}
+				}
+				else if (num == 10)
+				{
+					bool flag11 = (ADCShowTypeDef)value == ADCShowTypeDef.ShowADExp;
+					if (flag11)
+					{
+						return Visibility.Visible;
+					}
+				}
+				else if (num == 11)
+				{
+					pinTypeDef = (PinTypeDef)value;
+					// Group 11 matches the three input modes, duty capture and both ADC modes.
+					bool flag12 = pinTypeDef == PinTypeDef.INUP || pinTypeDef == PinTypeDef.INFL || pinTypeDef == PinTypeDef.INDOWN || pinTypeDef == PinTypeDef.DUTYCAPTURE || pinTypeDef == PinTypeDef.ADCSINGLE || pinTypeDef == PinTypeDef.ADCDIFF;
+					if (flag12)
+					{
+						return Visibility.Visible;
+					}
+				}
+			}
+		}
+		// A null value or parameter, parameter 6, and any unmatched mode all end here.
+		return Visibility.Collapsed;
+	}
+
+	public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
+	{
+		return DependencyProperty.UnsetValue;
+	}
+
+	internal static string ParameterToText(object parameter)
+	{
+		return parameter.ToString();
+	}
+}

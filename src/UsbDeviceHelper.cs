@@ -1,0 +1,807 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Runtime.CompilerServices;
+using System.Runtime.InteropServices;
+using System.Text;
+using System.Threading;
+using MadWizard.WinUSBNet;
+
+internal static class UsbDeviceHelper
+{
+	public const string DeviceInterfaceGuid = "{20A94BEE-2401-0243-3500-123456789A2D}";
+
+	public const int MaxReadLength = 65535;
+
+	public const int MaxRetryCount = 2;
+
+	public static USBDevice Device;
+
+	public static USBNotifier Notifier;
+
+	public static bool isConnected = false;
+
+	private static bool connectedFlag;
+
+	private const int ReceiveBufferSize = 1024;
+
+	/// <summary>
+	/// The 6-byte frame header plus 512 payload bytes.
+	/// </summary>
+	private const int Ep2BufferSize = 518;
+
+	/// <summary>
+	/// The 6-byte frame header plus 4096 payload bytes.
+	/// </summary>
+	private const int Ep3BufferSize = 4102;
+
+	public static byte[] receiveBuffer = new byte[ReceiveBufferSize];
+
+	public static byte[] ep2Buffer = new byte[Ep2BufferSize];
+
+	public static byte[] ep3Buffer = new byte[Ep3BufferSize];
+
+	public static bool isCommandPending = false;
+
+	public static DeviceKind currentChannel = DeviceKind.DEVICE_COMMON;
+
+	public static byte currentCommandId = 0;
+
+	public static bool ep2ReadDone = true;
+
+	public static bool ep3ReadDone = true;
+
+	public static bool isInitialized = true;
+
+	public static double timeoutSeconds = 3.3;
+
+	private const byte PacketHeader = 74;
+
+	/// <summary>
+	/// Index 0 is set when a matching reply is parsed; index 1 when the command write on pipe 2
+	/// completes.
+	/// </summary>
+	public static EventWaitHandle[] syncEvents = new EventWaitHandle[]
+	{
+		new EventWaitHandle(false, EventResetMode.ManualReset),
+		new EventWaitHandle(false, EventResetMode.ManualReset)
+	};
+
+	public static byte[] responseData = null;
+
+	private static object lockObject = new object();
+
+	public delegate void DataReceivedHandler(byte[] data);
+
+	public static event DataReceivedHandler DataReceived;
+
+	public static bool IsPolling
+	{
+		get
+		{
+			return UsbDeviceHelper.isConnected;
+		}
+		// Setting true also arms the stream read on pipe 131; setting false aborts no read.
+		set
+		{
+			UsbDeviceHelper.isConnected = value;
+			if (value)
+			{
+				UsbDeviceHelper.StartReading(UsbEndpoint.UsbEp3);
+			}
+		}
+	}
+
+	public static bool IsConnectedFlag
+	{
+		get
+		{
+			return UsbDeviceHelper.connectedFlag;
+		}
+		set
+		{
+			UsbDeviceHelper.connectedFlag = value;
+		}
+	}
+
+	public static void StartReading(UsbEndpoint endpoint)
+	{
+		if (endpoint == UsbEndpoint.UsbEp2)
+		{
+			try
+			{
+				// WinUSBNet indexes Pipes by endpoint address. 130 (0x82) and 131 (0x83) are IN
+				// endpoints 2 and 3; 1 and 2 are OUT endpoints.
+				UsbDeviceHelper.Device.Interfaces[0].Pipes[130].BeginRead(UsbDeviceHelper.ep2Buffer, 0, UsbDeviceHelper.ep2Buffer.Length, new AsyncCallback(UsbDeviceHelper.OnEp2ReadCallback), null);
+			}
+			catch
+			{
+			}
+		}
+		else if (endpoint == UsbEndpoint.UsbEp3)
+		{
+			try
+			{
+				UsbDeviceHelper.Device.Interfaces[0].Pipes[131].BeginRead(UsbDeviceHelper.ep3Buffer, 0, UsbDeviceHelper.ep3Buffer.Length, new AsyncCallback(UsbDeviceHelper.OnEp3ReadCompleted), null);
+			}
+			catch
+			{
+			}
+		}
+	}
+
+	public static void StopReading(UsbEndpoint endpoint)
+	{
+		if (endpoint == UsbEndpoint.UsbEp2)
+		{
+			try
+			{
+				UsbDeviceHelper.Device.Interfaces[0].Pipes[130].Abort();
+			}
+			catch
+			{
+			}
+		}
+		else if (endpoint == UsbEndpoint.UsbEp3)
+		{
+			try
+			{
+				UsbDeviceHelper.Device.Interfaces[0].Pipes[131].Abort();
+			}
+			catch
+			{
+			}
+		}
+	}
+
+	public static void OnIdle()
+	{
+	}
+
+	[MethodImpl(MethodImplOptions.NoInlining)]
+	public static void OnEp2WriteCompleted(IAsyncResult b)
+	{
+		USBAsyncResult usbasyncResult = b as USBAsyncResult;
+		if (usbasyncResult.Error != null)
+		{
+			UsbDeviceHelper.OnIdle();
+			return;
+		}
+		if (!usbasyncResult.IsCompleted)
+		{
+			return;
+		}
+		// A transfer that ends on a full packet needs a zero-length packet to mark its end.
+		// Example: with a 64-byte maximum packet size, a 128-byte write is followed by an empty
+		// write. A zero-byte transfer needs none.
+		bool flag = usbasyncResult.BytesTransfered % UsbDeviceHelper.Device.Interfaces[0].Pipes[1].MaximumPacketSize == 0 && usbasyncResult.BytesTransfered != 0;
+		if (flag)
+		{
+			try
+			{
+				UsbDeviceHelper.Device.Interfaces[0].Pipes[1].Write(new byte[0]);
+			}
+			catch
+			{
+				Utilities.ConfirmAction(MainApplication.GetThemeValue(Module.eq<string>(-1218479758)), Module.ep<string>(-915512548), null);
+			}
+		}
+		UsbDeviceHelper.ep2ReadDone = true;
+	}
+
+	[MethodImpl(MethodImplOptions.NoInlining)]
+	public static void OnEp1ReadCompleted(IAsyncResult b)
+	{
+		USBAsyncResult usbasyncResult = b as USBAsyncResult;
+		if (usbasyncResult.Error != null)
+		{
+			UsbDeviceHelper.OnIdle();
+			return;
+		}
+		if (!usbasyncResult.IsCompleted)
+		{
+			return;
+		}
+		if (Utilities.IsActive)
+		{
+			Console.Write(Encoding.GetEncoding(Module.en<string>(-1913146993)).GetString(UsbDeviceHelper.receiveBuffer.Take(usbasyncResult.BytesTransfered).ToArray<byte>()));
+		}
+		try
+		{
+			UsbDeviceHelper.StartReading(UsbEndpoint.UsbEp1);
+		}
+		catch
+		{
+		}
+	}
+
+	public static bool TrySend(byte[] b)
+	{
+		bool result;
+		// Only one write on pipe 1 may be outstanding. The caller gets false while a write is in
+		// flight, and OnEp2WriteCompleted sets the flag again.
+		if (UsbDeviceHelper.ep2ReadDone)
+		{
+			UsbDeviceHelper.ep2ReadDone = false;
+			UsbDeviceHelper.Device.Interfaces[0].Pipes[1].BeginWrite(b, 0, b.Length, new AsyncCallback(UsbDeviceHelper.OnEp2WriteCompleted), null);
+			result = true;
+		}
+		else
+		{
+			result = false;
+		}
+		return result;
+	}
+
+	[MethodImpl(MethodImplOptions.NoInlining)]
+	public static void OnEp2ReadCompleted(IAsyncResult b)
+	{
+		USBAsyncResult usbasyncResult = b as USBAsyncResult;
+		if (usbasyncResult.Error != null)
+		{
+			UsbDeviceHelper.OnIdle();
+			return;
+		}
+		if (!usbasyncResult.IsCompleted)
+		{
+			return;
+		}
+		bool flag = usbasyncResult.BytesTransfered % UsbDeviceHelper.Device.Interfaces[0].Pipes[2].MaximumPacketSize == 0 && usbasyncResult.BytesTransfered != 0;
+		if (flag)
+		{
+			try
+			{
+				UsbDeviceHelper.Device.Interfaces[0].Pipes[2].Write(new byte[0]);
+			}
+			catch
+			{
+				Utilities.ConfirmAction(MainApplication.GetThemeValue(Module.eo<string>(428817660)), Module.ep<string>(-915512548), null);
+			}
+		}
+		// Pipe 2 is free again only here. Event 1 makes ExecuteCommand wait for the write to
+		// finish as well as for the reply.
+		UsbDeviceHelper.ep3ReadDone = true;
+		UsbDeviceHelper.syncEvents[1].Set();
+	}
+
+	public static void OnEp2ReadCallback(IAsyncResult b)
+	{
+		USBAsyncResult usbasyncResult = b as USBAsyncResult;
+		if (usbasyncResult.Error != null)
+		{
+			UsbDeviceHelper.OnIdle();
+			return;
+		}
+		if (usbasyncResult.IsCompleted)
+		{
+			UsbDeviceHelper.ParseResponse(usbasyncResult.BytesTransfered);
+		}
+	}
+
+	public static void ParseResponse(int b)
+	{
+		DeviceInfo header = default(DeviceInfo);
+		byte[] buffer = UsbDeviceHelper.ep2Buffer;
+		if (b < 6)
+		{
+			return;
+		}
+		header = (DeviceInfo)StructMarshal.BytesToStruct(buffer, typeof(DeviceInfo));
+		// A reply counts only if it carries header byte 74, Patch 1, a length that matches the
+		// bytes read, and the channel and command id of the command now pending. Example: 10 bytes
+		// read need Revision 4, and the payload is bytes 6 to 9. Anything else is dropped, so
+		// ExecuteCommand's wait times out.
+		bool flag = header.Major != PacketHeader || header.Patch != 1 || header.Revision + 6 != b || !UsbDeviceHelper.isCommandPending || (int)UsbDeviceHelper.currentChannel != header.Minor || UsbDeviceHelper.currentCommandId != header.Build;
+		if (flag)
+		{
+			return;
+		}
+		UsbDeviceHelper.responseData = buffer.Skip(6).Take((int)header.Revision).ToArray<byte>();
+		UsbDeviceHelper.syncEvents[0].Set();
+	}
+
+	[MethodImpl(MethodImplOptions.NoInlining)]
+	public static ResultFlags ExecuteCommand(object b, DeviceKind e, byte sc, byte[] d)
+	{
+		bool completed = true;
+		ResultFlags result = ResultFlags.RetNone;
+		object obj = UsbDeviceHelper.lockObject;
+		bool lockTaken = false;
+		try
+		{
+			// The lock is held through the whole send-and-wait, so only one command is in flight.
+			// ParseResponse accepts a reply only while isCommandPending is set.
+			Monitor.Enter(obj, ref lockTaken);
+			if (UsbDeviceHelper.isCommandPending)
+			{
+				result = ResultFlags.RetWaiting;
+				UsbDeviceHelper.isCommandPending = false;
+				return result;
+			}
+			// Both manual-reset events are cleared before sending, so signals left from an earlier
+			// command cannot satisfy this wait.
+			UsbDeviceHelper.syncEvents[0].Reset();
+			UsbDeviceHelper.syncEvents[1].Reset();
+			UsbDeviceHelper.isCommandPending = true;
+			UsbDeviceHelper.currentChannel = e;
+			UsbDeviceHelper.currentCommandId = sc;
+			ResultFlags sendResult = UsbDeviceHelper.BuildCommand(e, sc, d);
+			if (sendResult != ResultFlags.RetOK)
+			{
+				result = sendResult;
+				UsbDeviceHelper.isCommandPending = false;
+				return result;
+			}
+			EventWaitHandle[] events = UsbDeviceHelper.syncEvents;
+			// Each event is waited on for up to 1500 ms in turn, so the worst case is about 3 s.
+			// The command fails as a timeout if either event stays unset.
+			for (int i = 0; i < events.Length; i++)
+			{
+				EventWaitHandle eventWaitHandle = events[i];
+				completed &= eventWaitHandle.WaitOne(1500, false);
+			}
+			UsbDeviceHelper.isCommandPending = false;
+		}
+		finally
+		{
+			if (lockTaken)
+			{
+				Monitor.Exit(obj);
+			}
+		}
+		if (!completed)
+		{
+			return ResultFlags.RetTimeout;
+		}
+		if (e == DeviceKind.DEVICE_IO)
+		{
+			// For IO commands up to id 17, the first reply bytes are the device's status, and b
+			// must be a ByteValueItem.
+			if (sc <= 17)
+			{
+				StatusByte status = (StatusByte)StructMarshal.BytesToStruct(UsbDeviceHelper.responseData, typeof(StatusByte));
+				((ByteValueItem)b).Value = status.Code;
+			}
+			return ResultFlags.RetOK;
+		}
+		// Kinds other than DEVICE_IO and the default kind return OK without parsing the reply.
+		if (e != default(DeviceKind))
+		{
+			return ResultFlags.RetOK;
+		}
+		switch ((CommonMessage)sc)
+		{
+		case CommonMessage.MSG_COMMON_OUT_GET_PNAMES:
+		{
+			List<string> list = new List<string>();
+			int start = 0;
+			// Names are NUL-terminated. Trailing bytes with no closing zero are not taken as a
+			// name.
+			for (int i = 0; i < UsbDeviceHelper.responseData.Length; i++)
+			{
+				if (UsbDeviceHelper.responseData[i] == 0)
+				{
+					list.Add(Encoding.UTF8.GetString(UsbDeviceHelper.responseData.Skip(start).Take(i - start).ToArray<byte>()));
+					start = i + 1;
+				}
+			}
+			break;
+		}
+		case CommonMessage.MSG_COMMON_OUT_GET_PARAM:
+		{
+			if (b == null)
+			{
+				break;
+			}
+			ParameterDescriptor parameter = (ParameterDescriptor)b;
+			List<byte> data = UsbDeviceHelper.responseData.ToList<byte>();
+			int state = 0;
+			int length = 0;
+			// This walks the GET_PARAM reply as a state machine. It runs a status byte, the fixed
+			// descriptor, Limit content bytes, a Mask-byte name, an optional range, then an
+			// optional enum block. The loop ends when the data runs out or an ErrorType is set, so
+			// ErrorType must start at its default.
+			while (data.Count != 0)
+			{
+				switch (state)
+				{
+				case 0:
+					if (data[0] != 0)
+					{
+						state = 1;
+						data.RemoveAt(0);
+					}
+					else
+					{
+						parameter.ErrorType = ParamError.ParamReadFail;
+					}
+					break;
+				case 1:
+					length = Marshal.SizeOf(typeof(ParamDescriptor));
+					// The size check is strict: the descriptor must be followed by at least one
+					// more byte, because content always comes next.
+					if (data.Count > length)
+					{
+						parameter.ParamDesc = (ParamDescriptor)StructMarshal.BytesToStruct(data.Take(length).ToArray<byte>(), typeof(ParamDescriptor));
+						data.RemoveRange(0, length);
+						state = 2;
+					}
+					else
+					{
+						parameter.ErrorType = ParamError.FixDescLenErr;
+					}
+					break;
+				case 2:
+					length = parameter.ParamDesc.Limit;
+					if (data.Count > length && length != 0)
+					{
+						parameter.ParamContent = data.Take(length).ToArray<byte>();
+						data.RemoveRange(0, length);
+						state = 3;
+					}
+					else
+					{
+						parameter.ErrorType = ParamError.ParamContentLenErr;
+					}
+					break;
+				case 3:
+					length = parameter.ParamDesc.Mask;
+					if (data.Count < length)
+					{
+						parameter.ErrorType = ParamError.ParamNameLenErr;
+					}
+					else
+					{
+						parameter.ParamName = Encoding.UTF8.GetString(data.Take(length).ToArray<byte>()).Replace(Module.eq<string>(152722258), "");
+						data.RemoveRange(0, length);
+						state = 4;
+					}
+					break;
+				case 4:
+					// A zero MinValue means no range block follows; a nonzero one means a Point2D
+					// does.
+					if (parameter.ParamDesc.MinValue == 0u)
+					{
+						state = 5;
+					}
+					else
+					{
+						parameter.IsRange = true;
+						length = Marshal.SizeOf(typeof(Point2D));
+						if (data.Count < length)
+						{
+							parameter.ErrorType = ParamError.ParamRangeLenErr;
+						}
+						else
+						{
+							parameter.Range = (Point2D)StructMarshal.BytesToStruct(data.Take(length).ToArray<byte>(), typeof(Point2D));
+							data.RemoveRange(0, length);
+							state = 5;
+						}
+					}
+					break;
+				case 5:
+					if (parameter.ParamDesc.MaxValue == 0u)
+					{
+						state = 6;
+					}
+					else
+					{
+						parameter.IsEnum = true;
+						length = Marshal.SizeOf(typeof(ShortPair));
+						if (data.Count > length)
+						{
+							parameter.EnumDesc = (ShortPair)StructMarshal.BytesToStruct(data.Take(length).ToArray<byte>(), typeof(ShortPair));
+							data.RemoveRange(0, length);
+							// The enum header's High must equal the bytes left. Low entries
+							// follow, each a 4-byte little-endian value and a NUL-terminated text.
+							if (parameter.EnumDesc.High == data.Count)
+							{
+								parameter.EnumValues.Clear();
+								for (int index = 0; index < parameter.EnumDesc.Low; index++)
+								{
+									length = 4;
+									uint enumValue = BitConverter.ToUInt32(data.Take(length).ToArray<byte>(), 0);
+									data.RemoveRange(0, length);
+									length = data.IndexOf(0) + 1;
+									string enumText = Encoding.UTF8.GetString(data.ToArray(), 0, length).Replace(Module.eq<string>(152722258), "");
+									data.RemoveRange(0, length);
+									parameter.EnumValues.Add(new EnumValueItem
+									{
+										EnumVal = enumValue,
+										EnumStr = enumText
+									});
+								}
+								state = 6;
+							}
+							else
+							{
+								parameter.ErrorType = ParamError.ParamEnumLenErr;
+							}
+						}
+						else
+						{
+							parameter.ErrorType = ParamError.ParamEnumLenErr;
+						}
+					}
+					break;
+				// Reaching state 6 with bytes still left means the reply is longer than its
+				// descriptor allows.
+				case 6:
+					parameter.ErrorType = ParamError.ParamEndLenErr;
+					break;
+				}
+				if (parameter.ErrorType != default(ParamError))
+				{
+					break;
+				}
+			}
+			break;
+		}
+		case CommonMessage.MSG_COMMON_OUT_SET_PARAM:
+			if (UsbDeviceHelper.responseData[0] == 0)
+			{
+				Utilities.ConfirmAction(MainApplication.GetThemeValue(Module.ep<string>(2108553780)), MainApplication.GetThemeValue(Module.ep<string>(901082726)), null);
+			}
+			break;
+		case CommonMessage.MSG_COMMON_OUT_REBOOT:
+			if (UsbDeviceHelper.responseData[0] == 0)
+			{
+				Utilities.ConfirmAction(MainApplication.GetThemeValue(Module.er<string>(197326726)), MainApplication.GetThemeValue(Module.eo<string>(-223144767)), null);
+			}
+			break;
+		}
+		return ResultFlags.RetOK;
+	}
+
+	public static ResultFlags BuildCommand(DeviceKind b, byte e, byte[] bs)
+	{
+		ResultFlags result = ResultFlags.RetOK;
+		List<byte> list = new List<byte>();
+		list.Add(PacketHeader);
+		list.Add((byte)b);
+		list.Add(0);
+		list.Add(e);
+		if (bs != null)
+		{
+			// The payload length goes out as 16 bits, low byte first. Example: 300 bytes are sent
+			// as 0x2C, 0x01. Only the low 16 bits of a longer length survive the casts.
+			list.Add((byte)bs.Length);
+			list.Add((byte)(bs.Length >> 8));
+			list.AddRange(bs);
+		}
+		else
+		{
+			list.Add(0);
+			list.Add(0);
+		}
+		// The frame is built first, but nothing is sent while polling is off.
+		if (!UsbDeviceHelper.IsPolling)
+		{
+			return ResultFlags.RetDisconnect;
+		}
+		// Pipe 2 carries one command write at a time; RetBusy means the previous write has not
+		// completed.
+		if (UsbDeviceHelper.ep3ReadDone)
+		{
+			UsbDeviceHelper.ep3ReadDone = false;
+			try
+			{
+				// The reply read on pipe 130 is posted before the request is written, so a read is
+				// already queued when the device answers.
+				UsbDeviceHelper.StartReading(UsbEndpoint.UsbEp2);
+				UsbDeviceHelper.Device.Interfaces[0].Pipes[2].BeginWrite(list.ToArray(), 0, list.Count, new AsyncCallback(UsbDeviceHelper.OnEp2ReadCompleted), null);
+			}
+			catch
+			{
+				result = ResultFlags.RetDisconnect;
+			}
+		}
+		else
+		{
+			result = ResultFlags.RetBusy;
+		}
+		return result;
+	}
+
+	public static void OnEp3ReadCompleted(IAsyncResult b)
+	{
+		USBAsyncResult usbasyncResult = b as USBAsyncResult;
+		// After an error the read is not re-armed, and streaming stays stopped until IsPolling is
+		// set true again.
+		if (usbasyncResult.Error != null)
+		{
+			UsbDeviceHelper.OnIdle();
+			return;
+		}
+		if (!usbasyncResult.IsCompleted)
+		{
+			return;
+		}
+		// The read is re-armed only after dispatch, so ep3Buffer is not overwritten while
+		// subscribers run. Subscribers get their own copy of the payload.
+		UsbDeviceHelper.DispatchPacket(usbasyncResult.BytesTransfered);
+		try
+		{
+			UsbDeviceHelper.StartReading(UsbEndpoint.UsbEp3);
+		}
+		catch
+		{
+		}
+	}
+
+	public static void DispatchPacket(int b)
+	{
+		DeviceInfo header = default(DeviceInfo);
+		byte[] buffer = UsbDeviceHelper.ep3Buffer;
+		if (b < 6)
+		{
+			return;
+		}
+		header = (DeviceInfo)StructMarshal.BytesToStruct(buffer, typeof(DeviceInfo));
+		// Stream frames are told apart from command replies by Minor 4 and Build 255, on a
+		// separate endpoint.
+		bool flag = header.Major != PacketHeader || header.Minor != 4 || header.Patch != 1 || header.Build != 255 || header.Revision + 6 != b;
+		if (flag)
+		{
+			return;
+		}
+		byte[] data = buffer.Skip(6).Take((int)header.Revision).ToArray<byte>();
+		if (UsbDeviceHelper.DataReceived != null)
+		{
+			UsbDeviceHelper.DataReceived(data);
+		}
+	}
+
+	private static ResultFlags CheckReply(ResultFlags result, ByteValueItem reply)
+	{
+		if (result != ResultFlags.RetOK)
+		{
+			return result;
+		}
+		// A zero status from the device means the command was refused.
+		if (reply.Value == 0)
+		{
+			return ResultFlags.RetFailACK;
+		}
+		return ResultFlags.RetOK;
+	}
+
+	/// <summary>
+	/// Each IO request marshals its struct as the payload and sends it under its own command id.
+	/// The reply status byte decides the result.
+	/// </summary>
+	public static ResultFlags SendIoRequest(uint b, uint b2, uint e)
+	{
+		ByteValueItem reply = new ByteValueItem();
+		TimeSpan2 request = default(TimeSpan2);
+		request.Hours = b;
+		request.Minutes = b2;
+		request.Seconds = e;
+		byte[] array = StructMarshal.StructToBytes(request);
+		return UsbDeviceHelper.CheckReply(UsbDeviceHelper.ExecuteCommand(reply, DeviceKind.DEVICE_IO, 0, array), reply);
+	}
+
+	public static ResultFlags SendStatusRequest(uint b, uint e)
+	{
+		ByteValueItem reply = new ByteValueItem();
+		Window2 request = default(Window2);
+		request.Begin = b;
+		request.Finish = e;
+		byte[] array = StructMarshal.StructToBytes(request);
+		return UsbDeviceHelper.CheckReply(UsbDeviceHelper.ExecuteCommand(reply, DeviceKind.DEVICE_IO, 1, array), reply);
+	}
+
+	public static ResultFlags SendControlRequest(uint b, uint e, uint third)
+	{
+		ByteValueItem reply = new ByteValueItem();
+		Triple request = default(Triple);
+		request.First = b;
+		request.Second = e;
+		request.Third = third;
+		byte[] array = StructMarshal.StructToBytes(request);
+		return UsbDeviceHelper.CheckReply(UsbDeviceHelper.ExecuteCommand(reply, DeviceKind.DEVICE_IO, 2, array), reply);
+	}
+
+	public static ResultFlags SendConfigRequest(uint b, uint e)
+	{
+		ByteValueItem reply = new ByteValueItem();
+		Interval request = default(Interval);
+		request.First = b;
+		request.Last = e;
+		byte[] array = StructMarshal.StructToBytes(request);
+		return UsbDeviceHelper.CheckReply(UsbDeviceHelper.ExecuteCommand(reply, DeviceKind.DEVICE_IO, 3, array), reply);
+	}
+
+	public static ResultFlags SendResetRequest(uint b)
+	{
+		ByteValueItem reply = new ByteValueItem();
+		StatusReply request = default(StatusReply);
+		request.Status = b;
+		byte[] array = StructMarshal.StructToBytes(request);
+		return UsbDeviceHelper.CheckReply(UsbDeviceHelper.ExecuteCommand(reply, DeviceKind.DEVICE_IO, 6, array), reply);
+	}
+
+	public static ResultFlags SendQueryRequest(uint b)
+	{
+		ByteValueItem reply = new ByteValueItem();
+		TimeStamp request = default(TimeStamp);
+		request.Ticks = b;
+		byte[] array = StructMarshal.StructToBytes(request);
+		return UsbDeviceHelper.CheckReply(UsbDeviceHelper.ExecuteCommand(reply, DeviceKind.DEVICE_IO, 9, array), reply);
+	}
+
+	public static ResultFlags SendRangeRequest(uint b, uint e)
+	{
+		ByteValueItem reply = new ByteValueItem();
+		RangeInfo request = default(RangeInfo);
+		request.Start = b;
+		request.End = e;
+		byte[] array = StructMarshal.StructToBytes(request);
+		return UsbDeviceHelper.CheckReply(UsbDeviceHelper.ExecuteCommand(reply, DeviceKind.DEVICE_IO, 8, array), reply);
+	}
+
+	public static ResultFlags SendEnumRequest(uint b)
+	{
+		ByteValueItem reply = new ByteValueItem();
+		Counter request = default(Counter);
+		request.Total = b;
+		byte[] array = StructMarshal.StructToBytes(request);
+		return UsbDeviceHelper.CheckReply(UsbDeviceHelper.ExecuteCommand(reply, DeviceKind.DEVICE_IO, 11, array), reply);
+	}
+
+	public static ResultFlags SendDescRequest(uint b)
+	{
+		ByteValueItem reply = new ByteValueItem();
+		Counter request = default(Counter);
+		request.Total = b;
+		byte[] array = StructMarshal.StructToBytes(request);
+		return UsbDeviceHelper.CheckReply(UsbDeviceHelper.ExecuteCommand(reply, DeviceKind.DEVICE_IO, 12, array), reply);
+	}
+
+	public static ResultFlags SendFixRequest(uint b)
+	{
+		ByteValueItem reply = new ByteValueItem();
+		ConfigBlock request = default(ConfigBlock);
+		request.Setting = b;
+		byte[] array = StructMarshal.StructToBytes(request);
+		return UsbDeviceHelper.CheckReply(UsbDeviceHelper.ExecuteCommand(reply, DeviceKind.DEVICE_IO, 14, array), reply);
+	}
+
+	public static ResultFlags SendDeleteRequest(uint b)
+	{
+		ByteValueItem reply = new ByteValueItem();
+		MiscRecord request = default(MiscRecord);
+		request.Value = b;
+		byte[] array = StructMarshal.StructToBytes(request);
+		return UsbDeviceHelper.CheckReply(UsbDeviceHelper.ExecuteCommand(reply, DeviceKind.DEVICE_IO, 13, array), reply);
+	}
+
+	public static ResultFlags SendParamRequest(uint b, uint e)
+	{
+		ByteValueItem reply = new ByteValueItem();
+		PairRecord request = default(PairRecord);
+		request.First = b;
+		request.Second = e;
+		byte[] array = StructMarshal.StructToBytes(request);
+		return UsbDeviceHelper.CheckReply(UsbDeviceHelper.ExecuteCommand(reply, DeviceKind.DEVICE_IO, 15, array), reply);
+	}
+
+	public static ResultFlags SendSaveRequest(uint b)
+	{
+		ByteValueItem reply = new ByteValueItem();
+		Token request = default(Token);
+		request.Value = b;
+		byte[] array = StructMarshal.StructToBytes(request);
+		return UsbDeviceHelper.CheckReply(UsbDeviceHelper.ExecuteCommand(reply, DeviceKind.DEVICE_IO, 16, array), reply);
+	}
+
+	public static ResultFlags SendLoadRequest(uint b)
+	{
+		ByteValueItem reply = new ByteValueItem();
+		ConfigBlock request = default(ConfigBlock);
+		request.Setting = b;
+		byte[] array = StructMarshal.StructToBytes(request);
+		return UsbDeviceHelper.CheckReply(UsbDeviceHelper.ExecuteCommand(reply, DeviceKind.DEVICE_IO, 17, array), reply);
+	}
+}
