@@ -297,7 +297,7 @@ public partial class ChartControl : System.Windows.Forms.Control
         return e.Location;
     }
 
-    internal static int GetHeight(Control control)
+    internal int GetHeight(Control control)
     {
         return control.Height;
     }
@@ -329,7 +329,7 @@ public partial class ChartControl : System.Windows.Forms.Control
     /// <summary>
     /// Math.Round rounds halves to even, so 2.5 gives 2 and 3.5 gives 4.
     /// </summary>
-    internal static double RoundValue(double value)
+    internal double RoundValue(double value)
     {
         return Math.Round(value);
     }
@@ -362,29 +362,29 @@ public partial class ChartControl : System.Windows.Forms.Control
         thread.Start();
     }
 
-    internal static System.Text.Encoding GetDefaultEncoding()
+    internal System.Text.Encoding GetDefaultEncoding()
     {
         // On .NET Framework this is the machine's ANSI code page, so the bytes vary between
         // systems.
         return System.Text.Encoding.Default;
     }
 
-    internal static byte[] EncodeString(System.Text.Encoding encoding, string text)
+    internal byte[] EncodeString(System.Text.Encoding encoding, string text)
     {
         return encoding.GetBytes(text);
     }
 
-    internal static Font GetControlFont(Control control)
+    internal Font GetControlFont(Control control)
     {
         return control.Font;
     }
 
-    internal static int GetFontHeight(Font font)
+    internal int GetFontHeight(Font font)
     {
         return font.Height;
     }
 
-    internal static double CeilingValue(double value)
+    internal double CeilingValue(double value)
     {
         return Math.Ceiling(value);
     }
@@ -393,32 +393,32 @@ public partial class ChartControl : System.Windows.Forms.Control
     /// Math.Abs throws OverflowException for long.MinValue, and the int overload does the same for
     /// int.MinValue.
     /// </summary>
-    internal static long AbsoluteLong(long value)
+    internal long AbsoluteLong(long value)
     {
         return Math.Abs(value);
     }
 
-    internal static string ConcatFour(string first, string second, string third, string fourth)
+    internal string ConcatFour(string first, string second, string third, string fourth)
     {
         return first + second + third + fourth;
     }
 
-    internal static string ConcatTwo(string first, string second)
+    internal string ConcatTwo(string first, string second)
     {
         return first + second;
     }
 
-    internal static string ConcatArray(string[] values)
+    internal string ConcatArray(string[] values)
     {
         return string.Concat(values);
     }
 
-    internal static float GetFontSize(Font font)
+    internal float GetFontSize(Font font)
     {
         return font.Size;
     }
 
-    internal static Pen CreatePen(Color color, float width)
+    internal Pen CreatePen(Color color, float width)
     {
         return new Pen(color, width);
     }
@@ -428,7 +428,7 @@ public partial class ChartControl : System.Windows.Forms.Control
         pen.DashPattern = pattern;
     }
 
-    internal static void DrawLineSegment(Graphics graphics, Pen pen, Point start, Point end)
+    internal void DrawLineSegment(Graphics graphics, Pen pen, Point start, Point end)
     {
         graphics.DrawLine(pen, start, end);
     }
@@ -442,22 +442,22 @@ public partial class ChartControl : System.Windows.Forms.Control
         disposable.Dispose();
     }
 
-    internal static SolidBrush CreateSolidBrush(Color color)
+    internal SolidBrush CreateSolidBrush(Color color)
     {
         return new SolidBrush(color);
     }
 
-    internal static void FillRectangleArea(Graphics graphics, Brush brush, Rectangle rectangle)
+    internal void FillRectangleArea(Graphics graphics, Brush brush, Rectangle rectangle)
     {
         graphics.FillRectangle(brush, rectangle);
     }
 
-    internal static void DrawStringAt(Graphics graphics, string text, Font font, Brush brush, PointF location)
+    internal void DrawStringAt(Graphics graphics, string text, Font font, Brush brush, PointF location)
     {
         graphics.DrawString(text, font, brush, location);
     }
 
-    internal static void FillPolygonShape(Graphics graphics, Brush brush, PointF[] points)
+    internal void FillPolygonShape(Graphics graphics, Brush brush, PointF[] points)
     {
         graphics.FillPolygon(brush, points);
     }

@@ -167,6 +167,90 @@ public partial class ChartControl : Control
         }
     }
 
+    /// <summary>
+    /// Draws each axis row's plot area and grid, the visible points of every visible series in its
+    /// row, the right-drag selection box, and last the hover ruler that BuildItems prepared.
+    /// </summary>
+    protected virtual void DrawBackground(Graphics g)
+    {
+        int width = GetWidth(this);
+        int rowHeight = (GetHeight(this) - topMargin - bottomMargin - (Axes.Count - 1) * 8) / Axes.Count;
+        SplitIntoPages();
+
+        for (int i = 0; i < Axes.Count; i++)
+        {
+            AnimationSettings axis = Axes[i];
+            int rowTop = topMargin + i * rowHeight + i * 8;
+            using (SolidBrush plotBrush = CreateSolidBrush(plotBackColor))
+            {
+                FillRectangleArea(g, plotBrush, new Rectangle(leftMargin, rowTop, width - leftMargin, rowHeight));
+            }
+
+            if (isInteractive && axis.Period != 0)
+            {
+                using (Pen gridPen = CreatePenFromColor(gridColor))
+                {
+                    // The values DrawContent labels: every multiple of Period from StartIndex down
+                    // to EndIndex.
+                    for (long value = axis.StartIndex - (axis.StartIndex % axis.Period + axis.Period) % axis.Period; value >= axis.EndIndex; value -= axis.Period)
+                    {
+                        int y = ValueToY(axis, rowTop, rowHeight, value);
+                        DrawLineCoords(g, gridPen, leftMargin, y, width, y);
+                    }
+                }
+            }
+        }
+
+        foreach (ChartSeries series in Items)
+        {
+            if (!series.IsVisible)
+                continue;
+
+            AnimationSettings axis = Axes[series.Index];
+            int rowTop = topMargin + series.Index * rowHeight + series.Index * 8;
+            List<Point> points = new List<Point>();
+            for (int i = anchorIndex; i <= headerBottom && i < series.YPositions.Count; i++)
+            {
+                Point point = new Point(leftMargin + (i - anchorIndex) * currentLevel + dragStart, ValueToY(axis, rowTop, rowHeight, series.YPositions[i]));
+                // Stairs hold the previous value up to the next point, then step.
+                if (series.Style == RouteMode.Stairs && points.Count > 0)
+                    points.Add(new Point(point.X, points[points.Count - 1].Y));
+                points.Add(point);
+            }
+
+            if (points.Count < 2)
+                continue;
+
+            g.SetClip(new Rectangle(leftMargin, rowTop, width - leftMargin, rowHeight));
+            using (Pen seriesPen = CreatePenFromColor(series.Tint))
+            {
+                DrawPolyline(g, seriesPen, points.ToArray());
+            }
+            g.ResetClip();
+        }
+
+        if (IsSelecting)
+        {
+            int left = leftMargin + (Math.Min(dragStartX, dragStartY) - anchorIndex) * currentLevel + dragStart;
+            int right = leftMargin + (Math.Max(dragStartX, dragStartY) - anchorIndex) * currentLevel + dragStart;
+            using (SolidBrush boxBrush = CreateSolidBrush(selectionBoxColor))
+            {
+                FillRectangleArea(g, boxBrush, new Rectangle(left, topMargin, right - left + 1, GetHeight(this) - topMargin - bottomMargin));
+            }
+        }
+
+        PaintChart(g);
+    }
+
+    /// <summary>
+    /// Maps a value into its axis row as BuildItems does: UpperLimit at the row top, LowerLimit
+    /// at its last pixel.
+    /// </summary>
+    private int ValueToY(AnimationSettings axis, int rowTop, int rowHeight, double value)
+    {
+        return rowTop + (int)CeilingValue((axis.UpperLimit - value) / (axis.UpperLimit - axis.LowerLimit) * (rowHeight - 1));
+    }
+
     protected virtual void DrawScrollThumb(Graphics g)
     {
         int overflow = 0;

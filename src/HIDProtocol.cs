@@ -2,7 +2,7 @@ using System;
 
 using System.Runtime.InteropServices;
 using Microsoft.Win32;
-using WinUSBNet;
+using MadWizard.WinUSBNet;
 using taltalix;
 
 /// <summary>

@@ -177,11 +177,11 @@ public partial class MainWindow
                         // must match the device.
                         param.PinList[i].PinType = (PinTypeDef)frame.Version;
                         param.PinList[i].SetHigh = frame.Mode != 0;
-                        param.PinList[i].PWMOpen = frame.Detail.PwmEnable != 0;
+                        param.PinList[i].PWMOpen = frame.Detail.Kind != 0;
                         // The device sends duty in tenths: 505 becomes 50.5.
-                        param.PinList[i].Duty = frame.Detail.Duty / 10d;
-                        param.PinList[i].PulseOpen = frame.Extra.PulseEnable != 0;
-                        param.PinList[i].PulseFreq = frame.Extra.PulseFreq;
+                        param.PinList[i].Duty = frame.Detail.Offset / 10d;
+                        param.PinList[i].PulseOpen = frame.Extra.Alpha != 0;
+                        param.PinList[i].PulseFreq = frame.Extra.Gamma;
                     }
                 }
             }
@@ -244,9 +244,9 @@ public partial class MainWindow
 
         if (name == "ComboBoxOptionA")
         {
-            // The value is copied little-endian into DataSize bytes, zero-filled beyond 4 and cut
-            // short below: DataSize 2 and value 300 send {0x2C, 0x01}.
-            byte[] data = new byte[(int)firstOption.ParamDesc.DataSize];
+            // The value is copied little-endian into Limit bytes, zero-filled beyond 4 and cut
+            // short below: Limit 2 and value 300 send {0x2C, 0x01}.
+            byte[] data = new byte[(int)firstOption.ParamDesc.Limit];
             byte[] value = BitConverter.GetBytes((uint)ComboBoxOptionA.SelectedValue);
 
             for (int i = 0; i < data.Length; i++)
@@ -264,7 +264,7 @@ public partial class MainWindow
         }
         else if (name == "ComboBoxOptionB")
         {
-            byte[] data = new byte[(int)secondOption.ParamDesc.DataSize];
+            byte[] data = new byte[(int)secondOption.ParamDesc.Limit];
             byte[] value = BitConverter.GetBytes((uint)ComboBoxOptionB.SelectedValue);
 
             for (int i = 0; i < data.Length; i++)

@@ -16,6 +16,7 @@ using System.Windows.Input;
 using Microsoft.Win32;
 using Newtonsoft.Json;
 using publicType;
+using TALTALIX;
 
 
 /// <summary>
@@ -217,6 +218,114 @@ public partial class MainWindow : Window
         rtLogTime.Change(-1, 0);
 
         MainApplication.ThemeChanged += new MainApplication.ThemeChangedHandler(RefreshThemeLists);
+    }
+
+    // 设备数据上报
+    private void OnDeviceDataReceived(byte[] data)
+    {
+        this.Dispatcher.Invoke(() =>
+        {
+            // Each row holds one Triple per pin in PinList order; a trailing part row is dropped.
+            int size = Marshal.SizeOf(typeof(Triple));
+            int rows = data.Length / (size * param.PinList.Count);
+            if (rows == 0)
+                return;
+
+            string time = DateTime.Now.ToString("HH:mm:ss.fff");
+            IOPIN dutyPin = param.PinList.FirstOrDefault(p => p.ShowCurve && p.PinType == PinTypeDef.DUTYCAPTURE);
+            List<IOPIN> inputPins = param.PinList.Where(p => p.ShowCurve && (p.PinType == PinTypeDef.INFL || p.PinType == PinTypeDef.INUP || p.PinType == PinTypeDef.INDOWN)).ToList();
+            List<IOPIN> adcPins = param.PinList.Where(p => p.ShowCurve && (p.PinType == PinTypeDef.ADCSINGLE || p.PinType == PinTypeDef.ADCDIFF)).ToList();
+            List<List<double>> dutyValues = new List<List<double>>() { new List<double>(), new List<double>() };
+            List<List<double>> inputValues = inputPins.Select(p => new List<double>()).ToList();
+            List<List<double>> adcValues = adcPins.Select(p => new List<double>()).ToList();
+            List<string> labels = new List<string>();
+            string log = "";
+
+            for (int row = 0; row < rows; row++)
+            {
+                string line = time;
+
+                for (int i = 0; i < param.PinList.Count; i++)
+                {
+                    IOPIN pin = param.PinList[i];
+                    Triple reading = (Triple)StructMarshal.BytesToStruct(data.Skip((row * param.PinList.Count + i) * size).Take(size).ToArray(), typeof(Triple));
+                    string value = reading.First.ToString();
+
+                    // Inputs report their level (0 or 1) in First, which only the chart and the log
+                    // keep.
+                    if (pin.PinType == PinTypeDef.PULSEOUTCNT)
+                    {
+                        pin.PulseCntRemain = reading.First;
+                    }
+                    else if (pin.PinType == PinTypeDef.DUTYCAPTURE)
+                    {
+                        // Duty comes in tenths, as devinitLoadPrarm reads it.
+                        pin.FreqCap = reading.First;
+                        pin.DutyCap = reading.Second / 10d;
+                        pin.PulseCnt = reading.Third;
+                        value = pin.FreqCap + "/" + pin.DutyCap;
+                    }
+                    else if (pin.PinType == PinTypeDef.ADCSINGLE || pin.PinType == PinTypeDef.ADCDIFF)
+                    {
+                        pin.ADCValue = reading.First;
+                    }
+
+                    if (pin == dutyPin)
+                    {
+                        dutyValues[0].Add(pin.FreqCap);
+                        dutyValues[1].Add(pin.DutyCap);
+                    }
+                    if (inputPins.Contains(pin))
+                        inputValues[inputPins.IndexOf(pin)].Add(reading.First);
+                    if (adcPins.Contains(pin))
+                        adcValues[adcPins.IndexOf(pin)].Add(pin.ADCValue);
+
+                    line = line + " " + pin.Name + ":" + value;
+                }
+
+                labels.Add(time);
+                log = log + line + "\r\n";
+            }
+
+            if (dutyPin != null)
+                charts[DutyChartKey].BuildLabelText(dutyValues, labels);
+
+            // The input and ADC charts carry one series per shown pin; when those pins change, the
+            // series are built again, each ADC series on its own axis as SingleAxis_Unchecked does.
+            string[] keys = { InputChartKey, AdcChartKey };
+            List<IOPIN>[] curvePins = { inputPins, adcPins };
+            List<List<double>>[] curveValues = { inputValues, adcValues };
+            for (int k = 0; k < keys.Length; k++)
+            {
+                ChartControl chart = charts[keys[k]];
+                List<IOPIN> pins = curvePins[k];
+                if (pins.Count == 0)
+                    continue;
+
+                if (!chart.Items.Select(s => s.Title).SequenceEqual(pins.Select(p => p.Name)))
+                {
+                    chart.Reset();
+                    if (keys[k] == AdcChartKey)
+                        chart.AxisCount = pins.Count;
+
+                    for (int i = 0; i < pins.Count; i++)
+                    {
+                        bool adc = keys[k] == AdcChartKey;
+                        chart.AddMarker(pins[i].Name, colors[param.PinList.IndexOf(pins[i])], adc ? RouteMode.Line : RouteMode.Stairs, true, adc ? i : 0);
+                    }
+                }
+
+                chart.BuildLabelText(curveValues[k], labels);
+            }
+
+            if (param.RTLogSave)
+            {
+                lock (Rtlogtxtlck)
+                {
+                    Rtlogtxt = Rtlogtxt + log;
+                }
+            }
+        });
     }
 
     // 按引脚类型刷新曲线区域
@@ -641,8 +750,8 @@ public partial class MainWindow : Window
         charts[DutyChartKey].UseInputAsX = true;
         // Digital levels 0 and 1 get half a unit of margin. Vertical pan and zoom are off, so this
         // range stays fixed.
-        charts[InputChartKey].Axes[0].Minimum = -0.5;
-        charts[InputChartKey].Axes[0].Maximum = 1.5;
+        charts[InputChartKey].Axes[0].LowerLimit = -0.5;
+        charts[InputChartKey].Axes[0].UpperLimit = 1.5;
         charts[InputChartKey].AllowVerticalPan = false;
         charts[InputChartKey].AllowVerticalZoom = false;
         charts[InputChartKey].UseInputAsX = true;

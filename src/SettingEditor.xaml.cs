@@ -25,11 +25,11 @@ public partial class SettingEditor : UserControl
             if (value.ErrorType != 0)
                 return;
 
-            SettingType = (ParamType)value.ParamDesc.aty;
+            SettingType = (ParamType)value.ParamDesc.Group;
 
-            // The guard avoids a division by zero. For example, aua 16 and atz 4 give 4 items.
-            if (value.ParamDesc.atz != 0)
-                Length = (int)(value.ParamDesc.aua / value.ParamDesc.atz);
+            // The guard avoids a division by zero. For example, Limit 16 and Scale 4 give 4 items.
+            if (value.ParamDesc.Scale != 0)
+                Length = (int)(value.ParamDesc.Limit / value.ParamDesc.Scale);
 
             nameLabel.Content = setting.ParamName.Replace(Module.er<string>(-919780250), Module.en<string>(-1499812574));
 
@@ -37,9 +37,9 @@ public partial class SettingEditor : UserControl
             // is visible. The byte editor turns read-only; the checkbox and drop-down have no such
             // mode, so the whole control is disabled instead.
             if (viewModel.Visibility == Visibility.Visible)
-                viewModel.Editor.IsReadOnly = Convert.ToBoolean(value.ParamDesc.atx);
+                viewModel.Editor.IsReadOnly = Convert.ToBoolean(value.ParamDesc.Index);
             else
-                IsEnabled = !Convert.ToBoolean(value.ParamDesc.atx);
+                IsEnabled = !Convert.ToBoolean(value.ParamDesc.Index);
 
             // Detach first so that assigning Setting again never attaches a handler twice, and so
             // that loading the new value raises no change.
@@ -68,7 +68,7 @@ public partial class SettingEditor : UserControl
                     break;
 
                 default:
-                    viewModel.ItemSize = value.ParamDesc.atz;
+                    viewModel.ItemSize = value.ParamDesc.Scale;
                     viewModel.Data = value.ParamContent;
                     viewModel.Editor.LostFocus += StringText_LostFocus;
                     break;
@@ -80,9 +80,9 @@ public partial class SettingEditor : UserControl
     {
         if (SettingChanged != null)
         {
-            // The result is always aua bytes long. The low bytes of the value come first, bytes
+            // The result is always Limit bytes long. The low bytes of the value come first, bytes
             // past the fourth stay zero, and no selection sends all zeros.
-            byte[] array = new byte[setting.ParamDesc.aua];
+            byte[] array = new byte[setting.ParamDesc.Limit];
             byte[] bytes = System.BitConverter.GetBytes((uint)valueComboBox.SelectedValue);
             for (int i = 0; i < array.Length; i++)
             {
@@ -113,7 +113,7 @@ public partial class SettingEditor : UserControl
         {
             // Only the first byte carries the flag. An unchecked or indeterminate box sends all
             // zeros.
-            byte[] array = new byte[setting.ParamDesc.aua];
+            byte[] array = new byte[setting.ParamDesc.Limit];
             bool? tmpValue = valueCheckBox.IsChecked;
             if (tmpValue == true)
                 array[0] = 0x01;

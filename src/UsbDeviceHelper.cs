@@ -804,4 +804,49 @@ internal static class UsbDeviceHelper
 		byte[] array = StructMarshal.StructToBytes(request);
 		return UsbDeviceHelper.CheckReply(UsbDeviceHelper.ExecuteCommand(reply, DeviceKind.DEVICE_IO, 17, array), reply);
 	}
+
+	/// <summary>
+	/// The pulse-output requests carry the pin mask, then one slot per mask bit (32 in all) in the
+	/// blocks that follow it.
+	/// </summary>
+	public static ResultFlags SendPulseRequest(uint b, uint[] count, uint[] freq)
+	{
+		ByteValueItem reply = new ByteValueItem();
+		HeaderBlock request = default(HeaderBlock);
+		request.Signature = b;
+		byte[] array = StructMarshal.StructToBytes(request);
+		Buffer.BlockCopy(count, 0, array, 4, Buffer.ByteLength(count));
+		Buffer.BlockCopy(freq, 0, array, 132, Buffer.ByteLength(freq));
+		return UsbDeviceHelper.CheckReply(UsbDeviceHelper.ExecuteCommand(reply, DeviceKind.DEVICE_IO, 4, array), reply);
+	}
+
+	public static ResultFlags SendTriggerRequest(uint b, uint[] freq)
+	{
+		ByteValueItem reply = new ByteValueItem();
+		Record request = default(Record);
+		request.Key = b;
+		byte[] array = StructMarshal.StructToBytes(request);
+		Buffer.BlockCopy(freq, 0, array, 4, Buffer.ByteLength(freq));
+		return UsbDeviceHelper.CheckReply(UsbDeviceHelper.ExecuteCommand(reply, DeviceKind.DEVICE_IO, 5, array), reply);
+	}
+
+	public static ResultFlags SendFrequencyRequest(uint b, uint[] freq)
+	{
+		ByteValueItem reply = new ByteValueItem();
+		ChannelHeader request = default(ChannelHeader);
+		request.Id = b;
+		byte[] array = StructMarshal.StructToBytes(request);
+		Buffer.BlockCopy(freq, 0, array, 4, Buffer.ByteLength(freq));
+		return UsbDeviceHelper.CheckReply(UsbDeviceHelper.ExecuteCommand(reply, DeviceKind.DEVICE_IO, 7, array), reply);
+	}
+
+	public static ResultFlags SendDutyRequest(uint b, ushort[] duty)
+	{
+		ByteValueItem reply = new ByteValueItem();
+		PageBlock request = default(PageBlock);
+		request.Id = b;
+		byte[] array = StructMarshal.StructToBytes(request);
+		Buffer.BlockCopy(duty, 0, array, 4, Buffer.ByteLength(duty));
+		return UsbDeviceHelper.CheckReply(UsbDeviceHelper.ExecuteCommand(reply, DeviceKind.DEVICE_IO, 10, array), reply);
+	}
 }

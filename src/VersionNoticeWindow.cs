@@ -30,13 +30,13 @@ public partial class VersionNoticeWindow : Window
     [MethodImpl(MethodImplOptions.NoInlining)]
     private void OnLoaded(object b, RoutedEventArgs e)
     {
-        softwareVersionLabel.Content = mainWindow.VersionInfo.SoftVersion;
+        softwareVersionLabel.Content = mainWindow.param.SoftVersion;
         // The upgrade link is shown only when an upgrade version is set and is newer than the
         // installed one.
-        if (mainWindow.VersionInfo.SoftVersionUpgrade != "" && Utilities.IsNewerVersion(mainWindow.VersionInfo.SoftVersion, mainWindow.VersionInfo.SoftVersionUpgrade))
+        if (mainWindow.param.SoftVersionUpgrade != "" && Utilities.IsNewerVersion(mainWindow.param.SoftVersion, mainWindow.param.SoftVersionUpgrade))
         {
             upgradeIndicator.Visibility = Visibility.Visible;
-            statusText.Text = MainApplication.GetThemeValue(Module.eq<string>(2015381184)) + mainWindow.VersionInfo.SoftVersionUpgrade;
+            statusText.Text = MainApplication.GetThemeValue(Module.eq<string>(2015381184)) + mainWindow.param.SoftVersionUpgrade;
             statusText.Foreground = new SolidColorBrush(Color.FromArgb(byte.MaxValue, 24, 68, 247));
             // The click handler is attached only in this branch, so the plain status text opens
             // nothing.
@@ -59,8 +59,8 @@ public partial class VersionNoticeWindow : Window
             statusText.Foreground = new SolidColorBrush(Color.FromArgb(byte.MaxValue, 0, 0, 0));
         }
         // These labels bind to the same VersionInfo instance that OnClosing later writes to.
-        upgradeLabel.DataContext = (upgradeVersionLabel.DataContext = (firmVersionLabel.DataContext = (firmStatusText.DataContext = mainWindow.VersionInfo)));
-        firmIndicator.DataContext = mainWindow.VersionInfo;
+        upgradeLabel.DataContext = (upgradeVersionLabel.DataContext = (firmVersionLabel.DataContext = (firmStatusText.DataContext = mainWindow.param)));
+        firmIndicator.DataContext = mainWindow.param;
     }
 
     [MethodImpl(MethodImplOptions.NoInlining)]
@@ -132,7 +132,7 @@ public partial class VersionNoticeWindow : Window
     [MethodImpl(MethodImplOptions.NoInlining)]
     private void OnFirmStatusMouseUp(object b, MouseButtonEventArgs e)
     {
-        if (mainWindow.VersionInfo.FirmNewVersionShow)
+        if (mainWindow.param.FirmNewVersionShow)
         {
             try
             {
@@ -154,8 +154,8 @@ public partial class VersionNoticeWindow : Window
         bool flag = true;
         if (isChecked.GetValueOrDefault() == flag && isChecked.HasValue)
         {
-            mainWindow.VersionInfo.SoftVersionNotNotice = mainWindow.VersionInfo.SoftVersionUpgrade;
-            mainWindow.VersionInfo.FirmVersionNotNotice = mainWindow.VersionInfo.FirmVersionUpgrade;
+            mainWindow.param.SoftVersionNotNotice = mainWindow.param.SoftVersionUpgrade;
+            mainWindow.param.FirmVersionNotNotice = mainWindow.param.FirmVersionUpgrade;
         }
     }
 }

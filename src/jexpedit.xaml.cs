@@ -36,7 +36,7 @@ public partial class ExpressionEditorWindow : Window
 
         try
         {
-            Expression e = new Expression(input, EvaluateOptions.IgnoreCase);
+            NCalc.Expression e = new NCalc.Expression(input, EvaluateOptions.IgnoreCase);
             // X is set to 1 only to test evaluation. The result value is discarded.
             e.Parameters["X"] = 1;
             // Boolean, string or null results fail here, and any exception from parsing or

@@ -64,70 +64,12 @@ namespace publicType
     }
 
 
-    // 引脚状态,设置时也使用这种类型
-    public enum PinTypeDef : byte
-    {
-        /// <summary>
-        /// Order fixes the numeric codes. usbboard casts a device byte straight to this type, and
-        /// each row of defaultIOMode lists the modes in this order. NONE is 0, the default value.
-        /// </summary>
-        NONE,        // 禁用
-        INFL,        // 输入浮空
-        INUP,        // 输入上拉
-        INDOWN,      // 输入下拉
-        OUTPP,       // 推挽输出
-        OUTOD,       // 开漏输出
-        PULSEOUTCNT, // 输出脉冲计时
-        DUTYCAPTURE, // 占空比测试
-        PWMOUT,      // 输出PWM波
-        ADCSINGLE,   // ADC采集单端输入
-        ADCDIFF      // pin0-3 差分使能
-    }
-
     public enum InitFinishDef : byte
     {
         NoFinish,
         FirmUpgrading,
         HardWareFinish,
     }
-
-    public class PinEnableInfoType
-    {
-        /// <summary>
-        /// Enable drives IsEnabled of the matching ComboBoxItem, so a disabled mode stays listed
-        /// but cannot be picked.
-        /// </summary>
-        public PinTypeDef Type { set; get; }
-        public bool Enable { set; get; }
-    }
-
-    // 引脚定义
-    public class IOPIN
-    {
-        /// <summary>
-        /// Index is a one-bit mask set by InitPinList. PinTypeList is the matching defaultIOMode
-        /// collection itself, not a copy.
-        /// </summary>
-        public uint Index { set; get; }
-        public string Name { set; get; }
-
-        public PinTypeDef PinType { set; get; } = PinTypeDef.NONE;
-        public ObservableCollection<PinEnableInfoType> PinTypeList { set; get; }
-
-        public bool SetHigh { set; get; } = false;
-        public bool ShowCurve { set; get; } = false;
-        public bool PWMOpen { set; get; } = false;
-        public bool PulseOpen { set; get; } = false;
-        public double PulseFreq { set; get; } = 0;
-        public double PulseWidth { set; get; } = 0;
-        /// <summary>
-        /// The device reports duty in tenths, and devinitLoadPrarm stores it here divided by 10.
-        /// </summary>
-        public double Duty { set; get; } = 50;     
-        public bool MeasureTime { set; get; } = false;
-    }
-
-
 
     // usb textbox显示的枚举类型
     public enum OtherParamDef : int
@@ -157,52 +99,20 @@ namespace publicType
         /// The property names are the JSON field names of the server reply.
         /// </summary>
         public string action { set; get; }
-        public HttpSoftInfoData data { set; get; }
         public long runtimeTime { set; get; }
         public string message { set; get; }
         public long updateTime { set; get; }
-        public int code { set; get; }
         public bool upgradeSoft { set; get; }
         public string serverTime { set; get; }
     }
 
-    public partial class HttpSoftInfoData
-    {
-        public List<HttpSoftInfoRows> rows { set; get; }
-        public int total { set; get; }
-    }
-
     public partial class HttpSoftInfoRows
     {
-        public string title { set; get; }
         public string ctime { set; get; }
         public string ctimeLabel { set; get; }
-        public string adimages { set; get; }
-        public int adheight { set; get; }
-        public int adwidth { set; get; }
-        public string adlinks { set; get; }
         public string sendtime { set; get; }
-        public string active { set; get; }
-        public string firmversion { set; get; }
-        public string softversion { set; get; }
     }
 
-    // http请求上行报告数据
-    public class HttpSoftUseDef
-    {
-        /// <summary>
-        /// ReportUsage serializes this as is, so the property names become the posted JSON keys.
-        /// </summary>
-        public string title { set; get; }
-        public string actived { set; get; }
-        public string softversion { set; get; }
-        public string firmversion { set; get; }
-        public double holdtim { set; get; }
-        public string osversion { set; get; }
-        public string eventtrackjson { set; get; }
-        public UInt64 ut { set; get; }
-    }
-    
     // 接口报文类型
     public partial class ResponseMessage
     {

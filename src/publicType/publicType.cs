@@ -6,7 +6,7 @@ namespace publicType
 	/// Every reference field starts non-null, so text or a list missing from a response stays empty
 	/// rather than null. code starts at 1.
 	/// </summary>
-	public class HttpSoftInfo
+	public partial class HttpSoftInfo
 	{
 		public int code = 1;
 
@@ -32,7 +32,7 @@ namespace publicType
 		/// </summary>
 		public List<HttpSoftInfoRows> rows = new List<HttpSoftInfoRows>();
 	}
-    public class HttpSoftInfoRows
+    public partial class HttpSoftInfoRows
     {
 		public int id;
 
@@ -78,7 +78,7 @@ namespace publicType
 
 		public string eventtrackjson = "";
 	}
-	public class PinEnableInfoType : NotifyBase
+	public class PinEnableInfoType : ObservableObject
 	{
 		private PinTypeDef _Type;
 
@@ -98,7 +98,7 @@ namespace publicType
 			{
 				// The property name goes through nameof, so it stays correct if the property is
 				// renamed.
-				PropertySetter.SetProperty(this, ref _Type, value, GetRaisePropertyChanged(), nameof(Type));
+				NotifyPropertyExtensions.SetProperty(this, ref _Type, value, GetRaisePropertyChanged(), nameof(Type));
 			}
 		}
 
@@ -111,7 +111,7 @@ namespace publicType
 			[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
 			set
 			{
-				PropertySetter.SetProperty(this, ref _Enable, value, GetRaisePropertyChanged(), nameof(Enable));
+				NotifyPropertyExtensions.SetProperty(this, ref _Enable, value, GetRaisePropertyChanged(), nameof(Enable));
 			}
 		}
 	}

@@ -1,0 +1,12 @@
+using System.Windows;
+
+/// <summary>
+/// The expression editor's help: the variable X and the operators and functions NCalc accepts.
+/// </summary>
+public partial class ShellWindow : Window
+{
+    public ShellWindow()
+    {
+        InitializeComponent();
+    }
+}
