@@ -136,6 +136,69 @@ public partial class ChartControl : Control
         base.OnMouseUp(e);
     }
 
+    protected override void OnMouseMove(MouseEventArgs e)
+    {
+        Point previous = LastMouseLocation;
+        LastMouseLocation = GetMouseLocation(e);
+        IsHotTrack = HandleBounds.Contains(LastMouseLocation);
+
+        if (IsPressed)
+        {
+            SetScrollPosition(LastMouseLocation.X);
+        }
+        else if (ActiveIndex >= 0 && GetMouseButton(e) == MouseButtons.Left)
+        {
+            if (allowHorizontalPan)
+            {
+                // Dragging right brings earlier frames into view, within the scrollable range.
+                baseOffset -= LastMouseLocation.X - previous.X;
+                if (baseOffset > lastTickX - availableHeight)
+                    baseOffset = lastTickX - availableHeight;
+                if (baseOffset < 0L)
+                    baseOffset = 0L;
+            }
+
+            if (allowVerticalPan)
+            {
+                // The limits move by the dragged share of the row, so the curve follows the
+                // pointer.
+                int rowHeight = (GetHeight(this) - topMargin - bottomMargin - (Axes.Count - 1) * 8) / Axes.Count;
+                AnimationSettings axis = Axes[ActiveIndex];
+                double shift = (double)(LastMouseLocation.Y - previous.Y) / rowHeight * (axis.UpperLimit - axis.LowerLimit);
+                axis.UpperLimit += shift;
+                axis.LowerLimit += shift;
+            }
+        }
+
+        if (IsDragging)
+        {
+            dragStartX = FrameAt(MouseDownLocation.X);
+            dragStartY = FrameAt(LastMouseLocation.X);
+            IsSelecting = true;
+        }
+
+        Rectangle plotArea = new Rectangle(leftMargin, topMargin, GetWidth(this) - leftMargin, GetHeight(this) - topMargin - bottomMargin);
+        IsDraggingBar = isLocked && plotArea.Contains(LastMouseLocation);
+        if (IsDraggingBar)
+        {
+            BuildItems();
+        }
+
+        ArrangeRows(false);
+        base.OnMouseMove(e);
+    }
+
+    /// <summary>
+    /// The plotted point under x, found as BuildItems finds it and kept inside the stored points.
+    /// </summary>
+    private int FrameAt(int x)
+    {
+        long frame = (long)RoundValue(((double)baseOffset + x - leftMargin) / currentLevel);
+        if (frame > endTicks - 1L)
+            frame = endTicks - 1L;
+        return frame < 0L ? 0 : (int)frame;
+    }
+
     protected override void OnMouseLeave(EventArgs e)
     {
         IsHotTrack = false;

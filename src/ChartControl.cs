@@ -903,6 +903,50 @@ public partial class ChartControl : Control
 
 	private IContainer components;
 
+	public ChartControl()
+	{
+		Axes = new List<AnimationSettings> { new AnimationSettings() };
+		Items = new List<ChartSeries>();
+		Labels = new List<string>();
+		annotations = new List<Marker>();
+		dataSource = new object();
+		// The [DefaultValue] of each property, set on its field so no layout runs before the
+		// control is sized.
+		autoScrollToEnd = true;
+		isLocked = true;
+		allowRightClickCapture = true;
+		maxCacheSize = int.MaxValue;
+		isMeasured = true;
+		isPaginated = true;
+		hasOverflow = true;
+		isCollapsed = true;
+		showGrid = true;
+		showLabels = true;
+		allowHorizontalPan = true;
+		allowVerticalPan = true;
+		allowHorizontalZoom = true;
+		allowVerticalZoom = true;
+		allowCtrlAFit = true;
+		scrollThumbHighlightColor = Color.LightGray;
+		borderColor = Color.Gray;
+		backColor = Color.Transparent;
+		headBackColor = Color.Black;
+		labelColor = Color.White;
+		barColor = Color.FromArgb(163, 72, 165);
+		axisColor = Color.FromArgb(115, 191, 250);
+		plotBackColor = Color.Black;
+		plotForeColor = Color.White;
+		isInteractive = true;
+		gridColor = Color.FromArgb(126, 126, 126);
+		groupSize = 1;
+		currentLevel = 1;
+		headerBottom = -1;
+		ActiveIndex = -1;
+		SetStyle(ControlStyles.UserPaint | ControlStyles.AllPaintingInWmPaint | ControlStyles.OptimizedDoubleBuffer, true);
+		InitializeLayout();
+		refreshTimer = new System.Threading.Timer(SyncFrameStamp, null, 0, 1000);
+	}
+
 	/// <summary>
 	/// Assignments through this property are discarded; the getter returns whatever the base
 	/// control resolves.
