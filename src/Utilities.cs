@@ -140,8 +140,8 @@ internal static class Utilities
                 return true;
             }
 
-            // Only the first run of digits followed by a dot or the end of the string is compared.
-            Regex versionRegex = CreateRegex("([0-9]+(?=\\.|$))");
+            // The first dotted version in each string is compared: "V1.2.3 beta" gives 1.2.3.
+            Regex versionRegex = CreateRegex("([0-9]+(\\.[0-9]+)+)");
             string _curVer = GetCaptureValue(RegexMatch(versionRegex, currentVersion));
             string _newVer = GetCaptureValue(RegexMatch(versionRegex, newVersion));
             try
