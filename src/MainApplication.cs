@@ -14,6 +14,7 @@ public partial class MainApplication : Application
 
     public MainApplication()
     {
+        AssemblyResolver.Register();
         StartupUri = new Uri(Module.er<string>(-827997814), UriKind.Relative);
     }
 

@@ -71,8 +71,8 @@ public partial class MainWindow
         if (UsbDeviceHelper.ExecuteCommand(firstOption, DeviceKind.DEVICE_COMMON, (byte)1, Encoding.UTF8.GetBytes("GetOptionA")) == ResultFlags.RetOK)
         {
             ComboBoxOptionA.ItemsSource = firstOption.EnumValues;
-            ComboBoxOptionA.DisplayMemberPath = "Name";
-            ComboBoxOptionA.SelectedValuePath = "Value";
+            ComboBoxOptionA.DisplayMemberPath = "EnumStr";
+            ComboBoxOptionA.SelectedValuePath = "EnumVal";
             // Concat pads four zero bytes so a payload shorter than 4 bytes still reads as a
             // little-endian uint: {0xE8, 0x03} gives 1000.
             uint value = BitConverter.ToUInt32(firstOption.ParamContent.Concat(new byte[4]).ToArray(), 0);
@@ -82,8 +82,8 @@ public partial class MainWindow
         if (UsbDeviceHelper.ExecuteCommand(secondOption, DeviceKind.DEVICE_COMMON, (byte)1, Encoding.UTF8.GetBytes("GetOptionB")) == ResultFlags.RetOK)
         {
             ComboBoxOptionB.ItemsSource = secondOption.EnumValues;
-            ComboBoxOptionB.DisplayMemberPath = "Name";
-            ComboBoxOptionB.SelectedValuePath = "Value";
+            ComboBoxOptionB.DisplayMemberPath = "EnumStr";
+            ComboBoxOptionB.SelectedValuePath = "EnumVal";
             uint value = BitConverter.ToUInt32(secondOption.ParamContent.Concat(new byte[4]).ToArray(), 0);
             ComboBoxOptionB.SelectedValue = value;
         }
