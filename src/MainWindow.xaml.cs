@@ -275,9 +275,9 @@ public partial class MainWindow : Window
                         dutyValues[0].Add(pin.FreqCap);
                         dutyValues[1].Add(pin.DutyCap);
                     }
-                    if (inputPins.Contains(pin))
+                    if (inputPins.IndexOf(pin) >= 0)
                         inputValues[inputPins.IndexOf(pin)].Add(reading.First);
-                    if (adcPins.Contains(pin))
+                    if (adcPins.IndexOf(pin) >= 0)
                         adcValues[adcPins.IndexOf(pin)].Add(pin.ADCValue);
 
                     line = line + " " + pin.Name + ":" + value;
@@ -299,20 +299,18 @@ public partial class MainWindow : Window
             {
                 ChartControl chart = charts[keys[k]];
                 List<IOPIN> pins = curvePins[k];
+                bool adc = keys[k] == AdcChartKey;
                 if (pins.Count == 0)
                     continue;
 
                 if (!chart.Items.Select(s => s.Title).SequenceEqual(pins.Select(p => p.Name)))
                 {
                     chart.Reset();
-                    if (keys[k] == AdcChartKey)
+                    if (adc)
                         chart.AxisCount = pins.Count;
 
                     for (int i = 0; i < pins.Count; i++)
-                    {
-                        bool adc = keys[k] == AdcChartKey;
                         chart.AddMarker(pins[i].Name, colors[param.PinList.IndexOf(pins[i])], adc ? RouteMode.Line : RouteMode.Stairs, true, adc ? i : 0);
-                    }
                 }
 
                 chart.BuildLabelText(curveValues[k], labels);
