@@ -275,10 +275,12 @@ public partial class MainWindow : Window
                         dutyValues[0].Add(pin.FreqCap);
                         dutyValues[1].Add(pin.DutyCap);
                     }
-                    if (inputPins.IndexOf(pin) >= 0)
-                        inputValues[inputPins.IndexOf(pin)].Add(reading.First);
-                    if (adcPins.IndexOf(pin) >= 0)
-                        adcValues[adcPins.IndexOf(pin)].Add(pin.ADCValue);
+                    int curve = inputPins.IndexOf(pin);
+                    if (curve >= 0)
+                        inputValues[curve].Add(reading.First);
+                    curve = adcPins.IndexOf(pin);
+                    if (curve >= 0)
+                        adcValues[curve].Add(pin.ADCValue);
 
                     line = line + " " + pin.Name + ":" + value;
                 }
