@@ -1,6 +1,7 @@
 using MadWizard.WinUSBNet;
 using publicType;
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using System.Runtime.InteropServices;
 using System.Text;
@@ -187,6 +188,22 @@ public partial class MainWindow
             }
         }
 
+        // 设备参数: each name the board lists is read with GET_PARAM and gets its own editor.
+        List<string> names = new List<string>();
+        if (UsbDeviceHelper.ExecuteCommand(names, DeviceKind.DEVICE_COMMON, (byte)0, null) == ResultFlags.RetOK)
+        {
+            foreach (string name in names)
+            {
+                ParameterDescriptor item = new ParameterDescriptor();
+                if (UsbDeviceHelper.ExecuteCommand(item, DeviceKind.DEVICE_COMMON, (byte)1, Encoding.UTF8.GetBytes(name)) == ResultFlags.RetOK)
+                {
+                    SettingEditor editor = new SettingEditor { Setting = item };
+                    editor.SettingChanged += ParamEditor_SettingChanged;
+                    ParamItems.Items.Add(editor);
+                }
+            }
+        }
+
         // Forces both combo boxes to re-read PWMFreq and ADCSamp, which were set above.
         BindingExpression binding = ComboBoxPwmFreq.GetBindingExpression(Selector.SelectedValueProperty);
         if (binding != null)
@@ -222,6 +239,7 @@ public partial class MainWindow
         // keep the last device's values.
         firstOption.EnumValues.Clear();
         secondOption.EnumValues.Clear();
+        ParamItems.Items.Clear();
         param.HardVersion = "";
         param.BootVersion = "";
         param.FirmVersion = "";
@@ -277,6 +295,26 @@ public partial class MainWindow
 
             byte[] send = Encoding.UTF8.GetBytes("SetOptionB").Concat(data).ToArray();
             UsbDeviceHelper.ExecuteCommand(null, DeviceKind.DEVICE_COMMON, 2, send);
+        }
+    }
+
+    /// <summary>
+    /// 设备参数修改后暂存, 应用时下发
+    /// </summary>
+    private void ParamEditor_SettingChanged(SettingEditor sender, string name, byte[] content)
+    {
+        paramEdits[name] = content;
+    }
+
+    private void ButtonApply_Click(object sender, RoutedEventArgs e)
+    {
+        // The payload is the UTF-8 name followed by the content, as OptionComboBox_SelectionChanged
+        // sends it. An edit the board takes is dropped; a failed one stays for the next Apply.
+        foreach (KeyValuePair<string, byte[]> edit in paramEdits.ToList())
+        {
+            byte[] send = Encoding.UTF8.GetBytes(edit.Key).Concat(edit.Value).ToArray();
+            if (UsbDeviceHelper.ExecuteCommand(null, DeviceKind.DEVICE_COMMON, 2, send) == ResultFlags.RetOK)
+                paramEdits.Remove(edit.Key);
         }
     }
 

@@ -170,6 +170,8 @@ public partial class MainWindow : Window
 
     ParameterDescriptor firstOption = new ParameterDescriptor();
     ParameterDescriptor secondOption = new ParameterDescriptor();
+    // 设备参数的待下发修改, 按参数名
+    Dictionary<string, byte[]> paramEdits = new Dictionary<string, byte[]>();
 
     Dictionary<string, ChartControl> charts = new Dictionary<string, ChartControl>()
     {

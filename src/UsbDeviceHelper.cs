@@ -385,6 +385,11 @@ internal static class UsbDeviceHelper
 					start = i + 1;
 				}
 			}
+			// The names go to the caller's list in b, as GET_PARAM fills the descriptor in b.
+			if (b is List<string> names)
+			{
+				names.AddRange(list);
+			}
 			break;
 		}
 		case CommonMessage.MSG_COMMON_OUT_GET_PARAM:
