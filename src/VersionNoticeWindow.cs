@@ -58,7 +58,7 @@ public partial class VersionNoticeWindow : Window
             statusText.Text = MainApplication.GetThemeValue(Module.eo<string>(560538442));
             statusText.Foreground = new SolidColorBrush(Color.FromArgb(byte.MaxValue, 0, 0, 0));
         }
-        // These labels bind to the same VersionInfo instance that OnClosing later writes to.
+        // These labels bind to the same mainWindow.param instance that OnClosing later writes to.
         upgradeLabel.DataContext = (upgradeVersionLabel.DataContext = (firmVersionLabel.DataContext = (firmStatusText.DataContext = mainWindow.param)));
         firmIndicator.DataContext = mainWindow.param;
     }
