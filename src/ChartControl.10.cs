@@ -98,7 +98,7 @@ public partial class ChartControl : System.Windows.Forms.Control
             double lower = 0d;
             bool first = true;
             // Only visible items whose Index equals this axis count. upper ends as the largest
-            // MinValue and lower as the smallest MaxValue among them.
+            // MaxValue and lower as the smallest MinValue among them.
             for (int i = 0; i < Items.Count; i++)
             {
                 if (Items[i].Index != axis || !Items[i].IsVisible)
@@ -107,19 +107,19 @@ public partial class ChartControl : System.Windows.Forms.Control
                 }
                 if (first)
                 {
-                    upper = Items[i].MinValue;
-                    lower = Items[i].MaxValue;
+                    upper = Items[i].MaxValue;
+                    lower = Items[i].MinValue;
                     first = false;
                 }
                 else
                 {
-                    if (upper < Items[i].MinValue)
+                    if (upper < Items[i].MaxValue)
                     {
-                        upper = Items[i].MinValue;
+                        upper = Items[i].MaxValue;
                     }
-                    if (lower > Items[i].MaxValue)
+                    if (lower > Items[i].MinValue)
                     {
-                        lower = Items[i].MaxValue;
+                        lower = Items[i].MinValue;
                     }
                 }
             }

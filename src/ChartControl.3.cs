@@ -17,7 +17,7 @@ public partial class ChartControl : Control
 		if (allowVerticalZoom && !control)
 		{
 			Rectangle plotArea = new Rectangle(leftMargin, topMargin, GetWidth(this), GetHeight(this) - topMargin - bottomMargin);
-			if (plotArea.Contains(LastMouseLocation))
+			if (plotArea.Contains(LastMouseLocation) && Axes.Count > 0)
 			{
 				// Rows share the height left after 8 px gaps: 350 px for 3 axes gives (350 − 16) /
 				// 3 = 111 px each.

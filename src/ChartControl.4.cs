@@ -68,12 +68,11 @@ public partial class ChartControl : Control
                     // top.
                     long num3 = (long)this.topMargin + (long)((long)current.Index * (long)num2) + (long)((long)current.Index * 8) + (long)this.CeilingValue((double)(((double)item.UpperLimit - current.YPositions[this.firstIndex]) / (double)(item.UpperLimit - item.LowerLimit) * (double)((long)(num2 - 1))));
                     bool flag = this.AbsoluteLong(this.LastMouseLocation.Y - num3) < 20L;
-                    // When the full list would not fit, listing stops at the first visible series
-                    // whose point is 20 px or more from the cursor. Later series are not listed,
-                    // even if they are near.
+                    // When the full list would not fit, only the visible series whose point is
+                    // within 20 px of the cursor are listed.
                     if (!(fits || flag))
                     {
-                        break;
+                        continue;
                     }
                     this.annotations.Add(new Marker(this.ConcatFour("  ", current.Title, "  (", current.YPositions[this.firstIndex].ToString()), true, current.Tint, flag));
                     // annotations[itemIndex + 1] is the row just added. The leading blank row
@@ -253,7 +252,10 @@ public partial class ChartControl : Control
             while (enumerator.MoveNext())
             {
                 Marker current = enumerator.Current;
-                this.DrawStringAt(graphics, current.Label, this.GetControlFont(this), (SolidBrush)this.CreateSolidBrush(this.rulerBoxForeColor), new PointF((float)(5 + state.EndPoint.X), (float)(5 + state.EndPoint.Y) + (float)num * (float)this.GetFontHeight(this.GetControlFont(this))));
+                using (SolidBrush textBrush = this.CreateSolidBrush(this.rulerBoxForeColor))
+                {
+                    this.DrawStringAt(graphics, current.Label, this.GetControlFont(this), textBrush, new PointF((float)(5 + state.EndPoint.X), (float)(5 + state.EndPoint.Y) + (float)num * (float)this.GetFontHeight(this.GetControlFont(this))));
+                }
 
                 if (current.IsSelected)
                 {

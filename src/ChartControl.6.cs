@@ -23,9 +23,14 @@ public partial class ChartControl : Control
 
         if (isPaginated)
         {
-            DrawStringAt(g, Module.ep<string>(912449627), CreateFont(Module.er<string>(-1108958602), 13f, GraphicsUnit.Pixel), CreateSolidBrush(labelColor), new Point(5, topMargin - 30));
-            if (isCollapsed)
-                DrawStringAt(g, Module.er<string>(-362349458), CreateFont(Module.ep<string>(-1537799900), 13f, GraphicsUnit.Pixel), CreateSolidBrush(labelColor), new Point(5, baseY - 11));
+            using (SolidBrush pageBrush = CreateSolidBrush(labelColor))
+            {
+                using (Font pageFont = CreateFont(Module.er<string>(-1108958602), 13f, GraphicsUnit.Pixel))
+                    DrawStringAt(g, Module.ep<string>(912449627), pageFont, pageBrush, new Point(5, topMargin - 30));
+                if (isCollapsed)
+                    using (Font pageFont = CreateFont(Module.ep<string>(-1537799900), 13f, GraphicsUnit.Pixel))
+                        DrawStringAt(g, Module.er<string>(-362349458), pageFont, pageBrush, new Point(5, baseY - 11));
+            }
         }
 
         //draw grid lines
@@ -94,8 +99,9 @@ public partial class ChartControl : Control
                         if (!isInteractive)
                             DrawLineCoords(g, axisPen, axisX, y, axisX - 5, y);
 
-                        DrawStringWithFormat(g, PadLeftString(value.ToString(), fontSize, ' '), GetControlFont(this), CreateSolidBrush(labelColor),
-                            new Point(7, y - GetFontHeight(GetControlFont(this)) / 2 + 2), GetTypographicFormat());
+                        using (SolidBrush labelBrush = CreateSolidBrush(labelColor))
+                            DrawStringWithFormat(g, PadLeftString(value.ToString(), fontSize, ' '), GetControlFont(this), labelBrush,
+                                new Point(7, y - GetFontHeight(GetControlFont(this)) / 2 + 2), GetTypographicFormat());
                     }
                 }
 
@@ -125,7 +131,8 @@ public partial class ChartControl : Control
 
             //status text
             int lp = 0;
-            DrawStringAt(g, Module.ep<string>(1742961345), GetControlFont(this), CreateSolidBrush(labelColor), new Point(leftMargin + lp, baseY + 10));
+            using (SolidBrush statusBrush = CreateSolidBrush(labelColor))
+                DrawStringAt(g, Module.ep<string>(1742961345), GetControlFont(this), statusBrush, new Point(leftMargin + lp, baseY + 10));
             lp += MeasureTextWidth(Module.eq<string>(-1205447669), GetControlFont(this));
 
             Color textColor = labelColor;
@@ -139,12 +146,18 @@ public partial class ChartControl : Control
                 textFont = CreateFontFromFamily(GetFontFamily(textFont), GetFontSize(textFont) + 5f, FontStyle.Bold, GraphicsUnit.Pixel);
                 textY = baseY + 5;
             }
-            DrawStringAt(g, currentLevel.ToString(), textFont, CreateSolidBrush(textColor), new Point(leftMargin + lp, textY));
+            using (SolidBrush levelBrush = CreateSolidBrush(textColor))
+                DrawStringAt(g, currentLevel.ToString(), textFont, levelBrush, new Point(leftMargin + lp, textY));
             lp += MeasureTextWidth(currentLevel.ToString(), textFont);
+            if (currentLevel > 1)
+                textFont.Dispose();
 
-            DrawStringAt(g, Module.eq<string>(1139897028), GetControlFont(this), CreateSolidBrush(labelColor), new Point(leftMargin + lp, baseY + 10));
-            lp += MeasureTextWidth(Module.eq<string>(-1337355035), GetControlFont(this));
-            DrawStringAt(g, Module.er<string>(-829120510), GetControlFont(this), CreateSolidBrush(labelColor), new Point(leftMargin + lp, baseY + 10));
+            using (SolidBrush statusBrush = CreateSolidBrush(labelColor))
+            {
+                DrawStringAt(g, Module.eq<string>(1139897028), GetControlFont(this), statusBrush, new Point(leftMargin + lp, baseY + 10));
+                lp += MeasureTextWidth(Module.eq<string>(-1337355035), GetControlFont(this));
+                DrawStringAt(g, Module.er<string>(-829120510), GetControlFont(this), statusBrush, new Point(leftMargin + lp, baseY + 10));
+            }
 
             textColor = labelColor;
             textFont = GetControlFont(this);
@@ -163,7 +176,10 @@ public partial class ChartControl : Control
             else
                 buff = ConcatTwo(Module.eq<string>(84638100), (2 * groupSize).ToString());
 
-            DrawStringAt(g, buff, textFont, CreateSolidBrush(textColor), new Point(leftMargin + lp, textY));
+            using (SolidBrush groupBrush = CreateSolidBrush(textColor))
+                DrawStringAt(g, buff, textFont, groupBrush, new Point(leftMargin + lp, textY));
+            if (groupSize > 1)
+                textFont.Dispose();
         }
     }
 

@@ -8,11 +8,14 @@ public partial class ChartControl : Control
 	[MethodImpl(MethodImplOptions.NoInlining)]
 	public string ExportRows(List<double> values, string label = null)
 	{
-		// The monitor is released in finally only if it was actually entered.
+		// Each monitor is released in finally only if it was actually entered. dataSource is
+		// taken before this, the order that ResetSeries and the layout methods use.
+		bool sourceTaken = false;
 		bool lockTaken = false;
 		string result;
 		try
 		{
+			EnterMonitor(this.dataSource, ref sourceTaken);
 			EnterMonitor(this, ref lockTaken);
 			if (values.Count == 0)
 			{
@@ -39,13 +42,13 @@ public partial class ChartControl : Control
 				{
 					for (int i = 0; i < this.Items.Count; i++)
 					{
-						if (this.Items[i].MinValue < values[i])
-						{
-							this.Items[i].MinValue = values[i];
-						}
-						if (this.Items[i].MaxValue > values[i])
+						if (this.Items[i].MaxValue < values[i])
 						{
 							this.Items[i].MaxValue = values[i];
+						}
+						if (this.Items[i].MinValue > values[i])
+						{
+							this.Items[i].MinValue = values[i];
 						}
 					}
 				}
@@ -171,6 +174,10 @@ public partial class ChartControl : Control
 			if (lockTaken)
 			{
 				ExitMonitor(this);
+			}
+			if (sourceTaken)
+			{
+				ExitMonitor(this.dataSource);
 			}
 		}
 		return result;

@@ -56,6 +56,8 @@ public partial class ChartControl : Control
 	[MethodImpl(MethodImplOptions.NoInlining)]
 	public string BuildLabelText(List<List<double>> b, List<string> e = null)
 	{
+		// dataSource before this, as ResetSeries takes them.
+		lock (this.dataSource)
 		lock (this)
 		{
 			if (b.Count == 0)
@@ -110,21 +112,21 @@ public partial class ChartControl : Control
 			{
 				for (int i = 0; i < this.Items.Count; i++)
 				{
-					this.Items[i].MinValue = MaxOfValues(b[i]);
-					this.Items[i].MaxValue = MinOfValues(b[i]);
+					this.Items[i].MaxValue = MaxOfValues(b[i]);
+					this.Items[i].MinValue = MinOfValues(b[i]);
 				}
 			}
 			else
 			{
 				for (int i = 0; i < this.Items.Count; i++)
 				{
-					if (this.Items[i].MinValue < MaxOfValues(b[i]))
+					if (this.Items[i].MaxValue < MaxOfValues(b[i]))
 					{
-						this.Items[i].MinValue = MaxOfValues(b[i]);
+						this.Items[i].MaxValue = MaxOfValues(b[i]);
 					}
-					if (this.Items[i].MaxValue > MinOfValues(b[i]))
+					if (this.Items[i].MinValue > MinOfValues(b[i]))
 					{
-						this.Items[i].MaxValue = MinOfValues(b[i]);
+						this.Items[i].MinValue = MinOfValues(b[i]);
 					}
 				}
 			}

@@ -608,7 +608,7 @@ public partial class ChartControl : Control
 
 	[Description("行头线条颜色")]
 	[Category("Customs")]
-	[DefaultValue(typeof(Color), "163, 72, 165)")]
+	[DefaultValue(typeof(Color), "163, 72, 165")]
 	public Color RowHeaderLineColor
 	{
 		get

@@ -146,6 +146,10 @@ public class ChartControlTests
         Assert.Equal(50, chart.Items[0].YPositions.Count);
         chart.Mouse("wheel", MouseButtons.None, chart.Left0 + 50, chart.PlotBottom + 5, 120);
         Assert.Equal(100, chart.Items[0].YPositions.Count);
+
+        // With no axis rows the wheel over the plot zooms nothing and does not throw.
+        chart.Axes.Clear();
+        chart.Mouse("wheel", MouseButtons.None, chart.Left0 + 50, chart.PlotTop + 10, 120);
     }
 
     [Fact]
@@ -225,5 +229,20 @@ public class ChartControlTests
         {
             Assert.Contains(Enumerable.Range(chart.PlotTop, 12), y => bitmap.GetPixel(x + 20, y).ToArgb() == chart.RulerLineColor.ToArgb());
         }
+    }
+
+    [Fact]
+    public void HoverInAShortChartListsTheSeriesNearThePointerOnly()
+    {
+        TestChart chart = NewChart(2);
+        chart.AutoFitY = false;
+        chart.Height = 100;
+        chart.BuildLabelText(new List<List<double>> { Enumerable.Repeat(10d, 50).ToList(), Enumerable.Repeat(-10d, 50).ToList() }, Labels(50));
+
+        // P1 sits at the top of the row, far from the pointer; P2 at the bottom, under it.
+        chart.Mouse("move", MouseButtons.None, chart.Left0 + 20, chart.PlotTop + chart.RowHeight - 3);
+        List<Marker> rows = (List<Marker>)typeof(ChartControl).GetField("annotations", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(chart);
+        Assert.Contains(rows, r => r.Label.Contains("P2") && r.IsLocked);
+        Assert.DoesNotContain(rows, r => r.Label.Contains("P1"));
     }
 }
