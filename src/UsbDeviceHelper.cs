@@ -165,6 +165,8 @@ internal static class UsbDeviceHelper
 		if (usbasyncResult.Error != null)
 		{
 			UsbDeviceHelper.OnIdle();
+			// A failed write frees pipe 1 as well, so TrySend can send again.
+			UsbDeviceHelper.ep2ReadDone = true;
 			return;
 		}
 		if (!usbasyncResult.IsCompleted)
@@ -240,6 +242,9 @@ internal static class UsbDeviceHelper
 		if (usbasyncResult.Error != null)
 		{
 			UsbDeviceHelper.OnIdle();
+			// A failed write frees pipe 2 as well; with no reply the command still times out.
+			UsbDeviceHelper.ep3ReadDone = true;
+			UsbDeviceHelper.syncEvents[1].Set();
 			return;
 		}
 		if (!usbasyncResult.IsCompleted)
@@ -599,6 +604,8 @@ internal static class UsbDeviceHelper
 			}
 			catch
 			{
+				// No write is outstanding, so pipe 2 is free for the next command.
+				UsbDeviceHelper.ep3ReadDone = true;
 				result = ResultFlags.RetDisconnect;
 			}
 		}

@@ -53,7 +53,7 @@ internal static class Utilities
             _retVal = RegexReplace(hex, "\\s", "");
             // Characters outside the kept set are dropped, not rejected, so the remaining digits
             // are paired as they stand.
-            _retVal = RegexReplaceInstance(CreateRegex("([^0-9a-f]+)"), _retVal, "");
+            _retVal = RegexReplaceInstance(CreateRegex("([^0-9a-fA-F]+)"), _retVal, "");
             // An odd count is padded on the right: "abc" becomes "abc0" and yields {0xAB, 0xC0}.
             if (GetLength(_retVal) % 2 == 1)
             {
@@ -91,7 +91,7 @@ internal static class Utilities
         if (hex != null)
         {
             _retVal = RegexReplace(hex, "\\s", "");
-            _retVal = RegexReplaceInstance(CreateRegex("([^0-9a-f]+)"), _retVal, "");
+            _retVal = RegexReplaceInstance(CreateRegex("([^0-9a-fA-F]+)"), _retVal, "");
             if (GetLength(_retVal) % 2 == 1)
             {
                 _retVal = Concat(_retVal, "0");
@@ -102,7 +102,7 @@ internal static class Utilities
             return null;
         }
 
-        return RegexReplace(_retVal, "0", "");
+        return _retVal;
     }
 
     public static bool ArraysEqual(byte[] first, byte[] second)

@@ -50,6 +50,21 @@ public class UsbDeviceHelperTests : IDisposable
         UsbDeviceHelper.IsPolling = false;
         Assert.Equal(ResultFlags.RetDisconnect, UsbDeviceHelper.BuildCommand(DeviceKind.DEVICE_IO, 1, null));
         Assert.True(UsbDeviceHelper.ep3ReadDone);
+
+        // A write that throws, as when the board is pulled, leaves pipe 2 free for the next one.
+        USBDevice device = UsbDeviceHelper.Device;
+        UsbDeviceHelper.IsPolling = true;
+        UsbDeviceHelper.Device = null;
+        Assert.Equal(ResultFlags.RetDisconnect, UsbDeviceHelper.BuildCommand(DeviceKind.DEVICE_IO, 1, null));
+        Assert.True(UsbDeviceHelper.ep3ReadDone);
+        UsbDeviceHelper.Device = device;
+    }
+
+    [Fact]
+    public void HexTextTakesBothCasesAndKeepsItsZeros()
+    {
+        Assert.Equal(new byte[] { 0x0A, 0xFF, 0x10 }, Utilities.FromHexString("0A ff 10"));
+        Assert.Equal("0AfF10", Utilities.NormalizeHexString("0A fF-10"));
     }
 
     [Theory]
