@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using System.Text;
 using System.Text.RegularExpressions;
@@ -196,11 +197,13 @@ public partial class ByteTextEditor : UserControl
                         case FieldType.TYPE_FLOAT:
                             switch (_valSize)
                             {
+                                // Decimals show and parse with a dot, the only separator the
+                                // input filter lets through, whatever the culture.
                                 case 4:
-                                    text += BitConverter.ToSingle(_vals, i);
+                                    text += BitConverter.ToSingle(_vals, i).ToString(CultureInfo.InvariantCulture);
                                     break;
                                 case 8:
-                                    text += BitConverter.ToDouble(_vals, i);
+                                    text += BitConverter.ToDouble(_vals, i).ToString(CultureInfo.InvariantCulture);
                                     break;
                                 default:
                                     invalid = true;
@@ -319,6 +322,12 @@ public partial class ByteTextEditor : UserControl
 
         var regex = new Regex(text);
         var paste = Clipboard.GetText();
+        var clipboardText = paste;
+
+        // With no text on the clipboard (an image, say) there is nothing to filter, and the
+        // clipboard is left as it is.
+        if (paste == "")
+            return;
 
         if (_valCount > 1)
         {
@@ -339,7 +348,9 @@ public partial class ByteTextEditor : UserControl
         }
         catch
         {
-            if (regex.IsMatch(paste))
+            // The clipboard could not be rewritten, so its unfiltered text is refused if it holds
+            // a character that the field does not take.
+            if (regex.IsMatch(clipboardText))
                 e.Handled = true;
         }
     }
@@ -375,9 +386,15 @@ public partial class ByteTextEditor : UserControl
         {
             var str = Encoding.UTF8.GetBytes(Text);
 
-            // Keep room for the terminating zero
+            // Keep room for the terminating zero, and cut before a UTF-8 continuation byte so no
+            // character is split
             if (str.Length >= _vals.Length)
-                str = str.Take(_vals.Length - 1).ToArray();
+            {
+                var cut = _vals.Length - 1;
+                while (cut > 0 && (str[cut] & 0xC0) == 0x80)
+                    cut--;
+                str = str.Take(cut).ToArray();
+            }
 
             // UpdateView pads the shorter array back with zeros, so the stored text always ends
             // with at least one zero byte.
@@ -489,11 +506,11 @@ public partial class ByteTextEditor : UserControl
                             switch (_valSize)
                             {
                                 case 4:
-                                    buffer = BitConverter.GetBytes(Convert.ToSingle(values[j]));
+                                    buffer = BitConverter.GetBytes(Convert.ToSingle(values[j], CultureInfo.InvariantCulture));
                                     break;
 
                                 case 8:
-                                    buffer = BitConverter.GetBytes(Convert.ToDouble(values[j]));
+                                    buffer = BitConverter.GetBytes(Convert.ToDouble(values[j], CultureInfo.InvariantCulture));
                                     break;
                             }
                             break;

@@ -23,6 +23,9 @@ public class HttpHelper
 	public static string PostText(string url, string data, ref bool success)
 	{
 		string result;
+		// Kept outside the try so the finally can release them when a step throws.
+		StreamWriter writer = null;
+		HttpWebResponse response = null;
 		try
 		{
 			HttpWebRequest request = (HttpWebRequest)CreateRequest(url);
@@ -31,14 +34,15 @@ public class HttpHelper
 			// The length is the UTF-8 byte count, not the character count: "é" counts as 2. It
 			// must be set before the request stream is opened.
 			SetContentLength(request, GetByteCount(GetUtf8Encoding(), data));
-			StreamWriter writer = CreateStreamWriter(GetRequestStream(request), GetEncoding(Module.er<string>(-993949883)));
+			writer = CreateStreamWriter(GetRequestStream(request), GetEncoding(Module.er<string>(-993949883)));
 			WriteText(writer, data);
 			// Closing the writer flushes and closes the request stream. The body must be complete
 			// before the response is requested.
 			CloseWriter(writer);
 			// A non-success status makes GetResponse throw a WebException, so it also lands in the
 			// catch.
-			Stream responseStream = GetResponseStream((HttpWebResponse)GetWebResponse(request));
+			response = (HttpWebResponse)GetWebResponse(request);
+			Stream responseStream = GetResponseStream(response);
 			StreamReader reader = CreateStreamReader(responseStream, GetEncoding(Module.er<string>(1036841002)));
 			string text = ReadToEnd(reader);
 			CloseReader(reader);
@@ -51,11 +55,22 @@ public class HttpHelper
 			WriteConsole(GetExceptionMessage(ex));
 			result = GetExceptionMessage(ex);
 		}
+		finally
+		{
+			if (writer != null)
+			{
+				DisposeItem(writer);
+			}
+			if (response != null)
+			{
+				DisposeItem(response);
+			}
+		}
 		return result;
 	}
 
 	/// <summary>
-	/// Errors are not caught here and propagate to the caller.
+	/// Errors are not caught here and propagate to the caller; the response is released first.
 	/// </summary>
 	[MethodImpl(MethodImplOptions.NoInlining)]
 	public static string GetText(string url, string query)
@@ -65,12 +80,20 @@ public class HttpHelper
 		HttpWebRequest request = (HttpWebRequest)CreateRequest(Concatenate(url, (AreEqual(query, "")) ? "" : Module.ep<string>(-441022595), query));
 		SetMethod(request, Module.eo<string>(-276221581));
 		SetContentType(request, Module.en<string>(1716628212));
-		Stream responseStream = GetResponseStream((HttpWebResponse)GetWebResponse(request));
-		StreamReader reader = CreateStreamReader(responseStream, GetEncoding(Module.eo<string>(1691320736)));
-		string text = ReadToEnd(reader);
-		CloseReader(reader);
-		CloseStream(responseStream);
-		return text;
+		HttpWebResponse response = (HttpWebResponse)GetWebResponse(request);
+		try
+		{
+			Stream responseStream = GetResponseStream(response);
+			StreamReader reader = CreateStreamReader(responseStream, GetEncoding(Module.eo<string>(1691320736)));
+			string text = ReadToEnd(reader);
+			CloseReader(reader);
+			CloseStream(responseStream);
+			return text;
+		}
+		finally
+		{
+			DisposeItem(response);
+		}
 	}
 
 	/// <summary>
@@ -129,11 +152,11 @@ public class HttpHelper
 					string key = enumerator.Current;
 					if (index > 0)
 					{
-						AppendFormatted(buffer, Module.eq<string>(-1793976628), key, parameters[key]);
+						AppendFormatted(buffer, Module.eq<string>(-1793976628), WebUtility.UrlEncode(key), WebUtility.UrlEncode(parameters[key]));
 					}
 					else
 					{
-						AppendFormatted(buffer, Module.ep<string>(1375572679), key, parameters[key]);
+						AppendFormatted(buffer, Module.ep<string>(1375572679), WebUtility.UrlEncode(key), WebUtility.UrlEncode(parameters[key]));
 					}
 					index++;
 				}
@@ -145,7 +168,7 @@ public class HttpHelper
 					DisposeItem(enumerator);
 				}
 			}
-			// ASCII encoding turns any non-ASCII character into '?'.
+			// Names and values are URL-encoded above, so the body is plain ASCII.
 			byte[] bytes = GetBytesOf(GetAsciiEncoding(), ToText(buffer));
 			Stream stream = GetRequestStream(request);
 			try

@@ -31,17 +31,19 @@ public partial class MainWindow : System.Windows.Window
         try
         {
             string path = Environment.GetEnvironmentVariable("LOCALAPPDATA") + "\\fjConfig\\fjFirmVerion";
-            var filestream = System.IO.File.Open(path + "\\FirmList.json", FileMode.Open);
-            var file = new StreamReader(filestream);
+            // The usings close the file even when the JSON is malformed and deserializing throws.
+            using (var filestream = System.IO.File.Open(path + "\\FirmList.json", FileMode.Open))
+            using (var file = new StreamReader(filestream))
+            {
+                string presetjson = file.ReadToEnd();
 
-            string presetjson = file.ReadToEnd();
+                // A missing or unreadable file leaves PresetParams as it was. A file holding JSON null
+                // makes it null, which is handled below.
+                PresetParams = JsonConvert.DeserializeObject<ObservableCollection<DeviceProfile>>(presetjson);
 
-            // A missing or unreadable file leaves PresetParams as it was. A file holding JSON null
-            // makes it null, which is handled below.
-            PresetParams = JsonConvert.DeserializeObject<ObservableCollection<DeviceProfile>>(presetjson);
-
-            file.Close();
-            filestream.Close();
+                file.Close();
+                filestream.Close();
+            }
         }
         catch
         {
@@ -96,7 +98,7 @@ public partial class MainWindow : System.Windows.Window
         if (firm.data.rows.Count != 1)
             return;
 
-        if (firm.data.rows[0].title != "notice')")
+        if (firm.data.rows[0].title != "notice")
             return;
 
         var firmw = firm.data.rows[0];

@@ -657,10 +657,15 @@ public partial class MainWindow : Window
         {
             // The final flush must come before the file is closed so buffered text is kept.
             // RTLogSave is already false here, so logTimerCall does not rearm the timer.
+            // The file is closed under the log lock, so a timer write already past its null check
+            // finds it gone and skips the write.
             logTimerCall(null);
             rtLogTime.Change(-1, 0);
-            Rtlogfile.Close();
-            Rtlogfile = null;
+            lock (Rtlogtxtlck)
+            {
+                Rtlogfile.Close();
+                Rtlogfile = null;
+            }
         }
     }
 
@@ -675,8 +680,11 @@ public partial class MainWindow : Window
             {
                 // Enter with the ref flag ensures Exit runs only if the lock was actually taken.
                 Monitor.Enter(tmpobj, ref t);
-                Rtlogfile.Write(Rtlogtxt);
-                Rtlogtxt = "";
+                if (Rtlogfile != null)
+                {
+                    Rtlogfile.Write(Rtlogtxt);
+                    Rtlogtxt = "";
+                }
             }
             finally
             {
@@ -923,13 +931,15 @@ public partial class MainWindow : Window
             line = line + chart.Items[i].Title + ",";
         }
 
-        // Drops the trailing comma; the same happens for each data row below.
-        line = line.Remove(line.Length - 1);
+        // Drops the trailing comma; the same happens for each data row below. A chart with no
+        // series and no Time column has none, and writes an empty header and no rows.
+        if (line != "")
+            line = line.Remove(line.Length - 1);
         writer.WriteLine(line);
 
         // The row count comes from the first series, and every series is read at the same row
         // index.
-        for (int row = 0; row < chart.Items[0].XOffsets.Count; row++)
+        for (int row = 0; chart.Items.Count > 0 && row < chart.Items[0].XOffsets.Count; row++)
         {
             line = "";
 

@@ -35,7 +35,7 @@ public class RegexCodeConverter : IValueConverter
 					// characters, or no match at all, makes Substring throw, and the catch returns
 					// an empty string.
 					input = ToUpperText(GetSubstring(input, GetLength(input) - 8, 4));
-					result = ConcatenateThree("\t\tpublic const uint", input, " = 0x0;\r\n");
+					result = ConcatenateThree("\t\tpublic const uint ", input, " = 0x0;\r\n");
 				}
 				else
 				{

@@ -35,9 +35,12 @@ public partial class SettingEditor : UserControl
 
             // This relies on SettingType being set first, since that is what decides which editor
             // is visible. The byte editor turns read-only; the checkbox and drop-down have no such
-            // mode, so the whole control is disabled instead.
+            // mode, so the whole control is disabled instead, and enabled again for the byte editor.
             if (viewModel.Visibility == Visibility.Visible)
+            {
                 viewModel.Editor.IsReadOnly = Convert.ToBoolean(value.ParamDesc.Index);
+                IsEnabled = true;
+            }
             else
                 IsEnabled = !Convert.ToBoolean(value.ParamDesc.Index);
 
@@ -83,7 +86,7 @@ public partial class SettingEditor : UserControl
             // The result is always Limit bytes long. The low bytes of the value come first, bytes
             // past the fourth stay zero, and no selection sends all zeros.
             byte[] array = new byte[setting.ParamDesc.Limit];
-            byte[] bytes = System.BitConverter.GetBytes((uint)valueComboBox.SelectedValue);
+            byte[] bytes = System.BitConverter.GetBytes(Convert.ToUInt32(valueComboBox.SelectedValue));
             for (int i = 0; i < array.Length; i++)
             {
                 if (valueComboBox.SelectedIndex < 0)

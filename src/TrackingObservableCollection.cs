@@ -14,16 +14,16 @@ public class TrackingObservableCollection<T> : ObservableCollection<T> where T :
    private ItemPropertyChangedHandler itemPropertyChanged;
 
    /// <summary>
-   /// Only Add and Remove change subscriptions here; clearing is handled in ClearItems.
+   /// Add, Remove and Replace change subscriptions here; clearing is handled in ClearItems.
    /// </summary>
    protected override void OnCollectionChanged(NotifyCollectionChangedEventArgs args)
    {
-      if (args.Action == NotifyCollectionChangedAction.Add)
+      if (args.Action == NotifyCollectionChangedAction.Add || args.Action == NotifyCollectionChangedAction.Replace)
       {
          SubscribeItems(args.NewItems);
       }
 
-      if (args.Action == NotifyCollectionChangedAction.Remove)
+      if (args.Action == NotifyCollectionChangedAction.Remove || args.Action == NotifyCollectionChangedAction.Replace)
       {
          UnsubscribeItems(args.OldItems);
       }

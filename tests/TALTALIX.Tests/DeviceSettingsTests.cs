@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Linq;
 using Microsoft.Win32;
 using TALTALIX;
@@ -55,6 +56,17 @@ public class DeviceSettingsTests
 
         settings.PinCnt = 0;
         Assert.Equal(3, settings.PinList.Count);
+
+        // A pin put in place of another passes on its changes; the one it replaced no longer does.
+        List<object> changed = new List<object>();
+        settings.PinList.ItemPropertyChanged += (sender, e) => changed.Add(sender);
+        publicType.IOPIN old = settings.PinList[0];
+        publicType.IOPIN pin = new publicType.IOPIN();
+        settings.PinList[0] = pin;
+        old.Name = "old";
+        pin.Name = "new";
+        Assert.Equal(new object[] { pin }, changed);
+        settings.PinList[0] = old;
 
         // Two words for three pins: the third keeps its (empty) list.
         settings.CanCheck = new ushort[] { 0x0005, 0x07FF };
