@@ -247,15 +247,13 @@ public partial class ChartControl : Control
         }
 
         int num = 0;
+        using (SolidBrush textBrush = this.CreateSolidBrush(this.rulerBoxForeColor))
         using (List<Marker>.Enumerator enumerator = state.Markers.GetEnumerator())
         {
             while (enumerator.MoveNext())
             {
                 Marker current = enumerator.Current;
-                using (SolidBrush textBrush = this.CreateSolidBrush(this.rulerBoxForeColor))
-                {
-                    this.DrawStringAt(graphics, current.Label, this.GetControlFont(this), textBrush, new PointF((float)(5 + state.EndPoint.X), (float)(5 + state.EndPoint.Y) + (float)num * (float)this.GetFontHeight(this.GetControlFont(this))));
-                }
+                this.DrawStringAt(graphics, current.Label, this.GetControlFont(this), textBrush, new PointF((float)(5 + state.EndPoint.X), (float)(5 + state.EndPoint.Y) + (float)num * (float)this.GetFontHeight(this.GetControlFont(this))));
 
                 if (current.IsSelected)
                 {

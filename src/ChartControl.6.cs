@@ -52,6 +52,7 @@ public partial class ChartControl : Control
 
         //draw data and label text
         using (Pen axisPen = CreatePenFromColor(axisColor))
+        using (SolidBrush labelBrush = CreateSolidBrush(labelColor))
         {
             // Must match the row height used for the axis lines above, or labels drift off their
             // rows.
@@ -99,9 +100,8 @@ public partial class ChartControl : Control
                         if (!isInteractive)
                             DrawLineCoords(g, axisPen, axisX, y, axisX - 5, y);
 
-                        using (SolidBrush labelBrush = CreateSolidBrush(labelColor))
-                            DrawStringWithFormat(g, PadLeftString(value.ToString(), fontSize, ' '), GetControlFont(this), labelBrush,
-                                new Point(7, y - GetFontHeight(GetControlFont(this)) / 2 + 2), GetTypographicFormat());
+                        DrawStringWithFormat(g, PadLeftString(value.ToString(), fontSize, ' '), GetControlFont(this), labelBrush,
+                            new Point(7, y - GetFontHeight(GetControlFont(this)) / 2 + 2), GetTypographicFormat());
                     }
                 }
 
@@ -131,8 +131,7 @@ public partial class ChartControl : Control
 
             //status text
             int lp = 0;
-            using (SolidBrush statusBrush = CreateSolidBrush(labelColor))
-                DrawStringAt(g, Module.ep<string>(1742961345), GetControlFont(this), statusBrush, new Point(leftMargin + lp, baseY + 10));
+            DrawStringAt(g, Module.ep<string>(1742961345), GetControlFont(this), labelBrush, new Point(leftMargin + lp, baseY + 10));
             lp += MeasureTextWidth(Module.eq<string>(-1205447669), GetControlFont(this));
 
             Color textColor = labelColor;
@@ -152,12 +151,9 @@ public partial class ChartControl : Control
             if (currentLevel > 1)
                 textFont.Dispose();
 
-            using (SolidBrush statusBrush = CreateSolidBrush(labelColor))
-            {
-                DrawStringAt(g, Module.eq<string>(1139897028), GetControlFont(this), statusBrush, new Point(leftMargin + lp, baseY + 10));
-                lp += MeasureTextWidth(Module.eq<string>(-1337355035), GetControlFont(this));
-                DrawStringAt(g, Module.er<string>(-829120510), GetControlFont(this), statusBrush, new Point(leftMargin + lp, baseY + 10));
-            }
+            DrawStringAt(g, Module.eq<string>(1139897028), GetControlFont(this), labelBrush, new Point(leftMargin + lp, baseY + 10));
+            lp += MeasureTextWidth(Module.eq<string>(-1337355035), GetControlFont(this));
+            DrawStringAt(g, Module.er<string>(-829120510), GetControlFont(this), labelBrush, new Point(leftMargin + lp, baseY + 10));
 
             textColor = labelColor;
             textFont = GetControlFont(this);

@@ -40,9 +40,6 @@ public partial class MainWindow : System.Windows.Window
                 // A missing or unreadable file leaves PresetParams as it was. A file holding JSON null
                 // makes it null, which is handled below.
                 PresetParams = JsonConvert.DeserializeObject<ObservableCollection<DeviceProfile>>(presetjson);
-
-                file.Close();
-                filestream.Close();
             }
         }
         catch
