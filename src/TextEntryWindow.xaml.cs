@@ -3,7 +3,7 @@ using System.Windows;
 using System.Windows.Controls;
 
 /// <summary>
-/// jdlg.xaml 的交互逻辑
+/// TextEntryWindow.xaml 的交互逻辑
 /// </summary>
 public partial class TextEntryWindow : Window
 {

@@ -6,7 +6,7 @@ using System.Windows.Input;
 using System.Text.RegularExpressions;
 
 /// <summary>
-/// jexpedit.xaml 的交互逻辑
+/// ExpressionEditorWindow.xaml 的交互逻辑
 /// </summary>
 public partial class ExpressionEditorWindow : Window
 {
