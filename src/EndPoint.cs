@@ -10,7 +10,7 @@ public enum DeviceKind : int
     DEVICE_IO,                     // IO口
     DEVICE_ID_MAX,                 // 设备数量
 }
-public enum IoMessage2 : int
+public enum IoInMessage : int
 { // IO类型
     MSG_IO_SET_IN_ACK = 0,
     MSG_IO_SET_OUT_ACK,

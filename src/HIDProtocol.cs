@@ -10,7 +10,7 @@ using taltalix;
 /// one is 1 byte.
 /// </summary>
 [StructLayout(LayoutKind.Sequential, Pack = 1)]
-public struct StatusByte // 普通按键
+public struct StatusReply // 普通按键
 {
     public Byte Code;
 }
@@ -19,10 +19,10 @@ public struct StatusByte // 普通按键
 /// 4 + 128 + 128 = 260 bytes in total.
 /// </summary>
 [StructLayout(LayoutKind.Sequential, Pack = 1)]
-public struct HeaderBlock // usb数据包内信息包
+public struct PulseCountRequest // usb数据包内信息包
 {
 
-    public UInt32 Signature;       // 数组大小(不算First这个)
+    public UInt32 PinMask;       // 数组大小(不算First这个)
 
     public FirstReserved FirstBlock;
     public SecondReserved SecondBlock;
@@ -50,9 +50,9 @@ public struct HeaderBlock // usb数据包内信息包
 /// 4 + 128 = 132 bytes in total.
 /// </summary>
 [StructLayout(LayoutKind.Sequential, Pack = 1)]
-public struct Record // usb数据包
+public struct PulseOnRequest // usb数据包
 {
-    public UInt32 Key;       // 数组大小
+    public UInt32 PinMask;       // 数组大小
     public BufferBlock Buffer;
 
     [StructLayout(LayoutKind.Sequential, Size = 128)]
@@ -64,15 +64,15 @@ public struct Record // usb数据包
 }
 
 [StructLayout(LayoutKind.Sequential, Pack = 1)]
-internal struct MiscRecord // 设备ID类型
+internal struct DutyClearRequest // 设备ID类型
 {
-    public UInt32 Value;
+    public UInt32 Pin;
 }
 
 [StructLayout(LayoutKind.Sequential, Pack = 1)]
-public struct Token // usb数据包序列号
+public struct AdcSampRequest // usb数据包序列号
 {
-    public UInt32 Value;       // 序列号
+    public UInt32 Rate;       // 序列号
 }
 
 /// <summary>
@@ -86,22 +86,22 @@ public struct Range // 操作区域查询请求
 }
 
 [StructLayout(LayoutKind.Sequential, Pack = 1)]
-public struct PairRecord // IAP启动参数
+public struct AdcInRequest // IAP启动参数
 {
-    public UInt32 First;       // 写入FLASH的地址
-    public UInt32 Second;       // 要写入的长度
+    public UInt32 Pin;       // 写入FLASH的地址
+    public UInt32 DiffPin;       // 要写入的长度
 }
 
 /// <summary>
 /// 整形类型定义
 /// </summary>
 [StructLayout(LayoutKind.Sequential, Pack = 1)]
-public struct ChannelHeader
+public struct PulseFreqRequest
 {
     /// <summary>
-    /// ChannelHeader is 132 bytes: 4 for Id plus the 128-byte block.
+    /// PulseFreqRequest is 132 bytes: 4 for PinMask plus the 128-byte block.
     /// </summary>
-    public UInt32 Id;               // 类型
+    public UInt32 PinMask;               // 类型
     public PayloadBlock Payload;
 
     [StructLayout(LayoutKind.Sequential, Size = 128)]

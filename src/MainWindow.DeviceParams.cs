@@ -69,7 +69,7 @@ public partial class MainWindow
     private void devinitLoadPrarm()
     {
         // The option queries are checked on their own and do not affect IsConnectedFlag.
-        if (UsbDeviceHelper.ExecuteCommand(firstOption, DeviceKind.DEVICE_COMMON, (byte)1, Encoding.UTF8.GetBytes("GetOptionA")) == ResultFlags.RetOK)
+        if (UsbDeviceHelper.ExecuteCommand(firstOption, DeviceKind.DEVICE_COMMON, (byte)CommonMessage.MSG_COMMON_OUT_GET_PARAM, Encoding.UTF8.GetBytes("GetOptionA")) == ResultFlags.RetOK)
         {
             ComboBoxOptionA.ItemsSource = firstOption.EnumValues;
             ComboBoxOptionA.DisplayMemberPath = "EnumStr";
@@ -80,7 +80,7 @@ public partial class MainWindow
             ComboBoxOptionA.SelectedValue = value;
         }
 
-        if (UsbDeviceHelper.ExecuteCommand(secondOption, DeviceKind.DEVICE_COMMON, (byte)1, Encoding.UTF8.GetBytes("GetOptionB")) == ResultFlags.RetOK)
+        if (UsbDeviceHelper.ExecuteCommand(secondOption, DeviceKind.DEVICE_COMMON, (byte)CommonMessage.MSG_COMMON_OUT_GET_PARAM, Encoding.UTF8.GetBytes("GetOptionB")) == ResultFlags.RetOK)
         {
             ComboBoxOptionB.ItemsSource = secondOption.EnumValues;
             ComboBoxOptionB.DisplayMemberPath = "EnumStr";
@@ -95,55 +95,55 @@ public partial class MainWindow
 
         // Each chained result is OR-ed into ret. A field is assigned only while the combined value
         // equals RetOK, and the same test sets IsConnectedFlag at the end.
-        ret |= UsbDeviceHelper.ExecuteCommand(desc, DeviceKind.DEVICE_COMMON, (byte)1, Encoding.UTF8.GetBytes("GetHardId"));
+        ret |= UsbDeviceHelper.ExecuteCommand(desc, DeviceKind.DEVICE_COMMON, (byte)CommonMessage.MSG_COMMON_OUT_GET_PARAM, Encoding.UTF8.GetBytes("GetHardId"));
         if (ret == ResultFlags.RetOK)
             param.HardId = desc.ParamContent[0];
 
-        ret |= UsbDeviceHelper.ExecuteCommand(desc, DeviceKind.DEVICE_COMMON, (byte)1, Encoding.UTF8.GetBytes("GetPinCount"));
+        ret |= UsbDeviceHelper.ExecuteCommand(desc, DeviceKind.DEVICE_COMMON, (byte)CommonMessage.MSG_COMMON_OUT_GET_PARAM, Encoding.UTF8.GetBytes("GetPinCount"));
         if (ret == ResultFlags.RetOK)
             param.PinCnt = desc.ParamContent[0];
 
-        ret |= UsbDeviceHelper.ExecuteCommand(desc, DeviceKind.DEVICE_COMMON, (byte)1, Encoding.UTF8.GetBytes("GetHardVersion"));
+        ret |= UsbDeviceHelper.ExecuteCommand(desc, DeviceKind.DEVICE_COMMON, (byte)CommonMessage.MSG_COMMON_OUT_GET_PARAM, Encoding.UTF8.GetBytes("GetHardVersion"));
         if (ret == ResultFlags.RetOK)
             param.HardVersion = Encoding.UTF8.GetString(desc.ParamContent).Replace("\0", "");
 
-        ret |= UsbDeviceHelper.ExecuteCommand(desc, DeviceKind.DEVICE_COMMON, (byte)1, Encoding.UTF8.GetBytes("GetFirmVersion"));
+        ret |= UsbDeviceHelper.ExecuteCommand(desc, DeviceKind.DEVICE_COMMON, (byte)CommonMessage.MSG_COMMON_OUT_GET_PARAM, Encoding.UTF8.GetBytes("GetFirmVersion"));
         if (ret == ResultFlags.RetOK)
             param.FirmVersion = Encoding.UTF8.GetString(desc.ParamContent).Replace("\0", "");
 
         // Boot version, CanCheck and pin config are checked on their own, outside ret.
-        if (UsbDeviceHelper.ExecuteCommand(desc, DeviceKind.DEVICE_COMMON, (byte)1, Encoding.UTF8.GetBytes("GetBootVersion")) == ResultFlags.RetOK)
+        if (UsbDeviceHelper.ExecuteCommand(desc, DeviceKind.DEVICE_COMMON, (byte)CommonMessage.MSG_COMMON_OUT_GET_PARAM, Encoding.UTF8.GetBytes("GetBootVersion")) == ResultFlags.RetOK)
             param.BootVersion = Encoding.UTF8.GetString(desc.ParamContent).Replace("\0", "");
 
-        ret |= UsbDeviceHelper.ExecuteCommand(desc, DeviceKind.DEVICE_COMMON, (byte)1, Encoding.UTF8.GetBytes("GetAdcMaxSamp"));
+        ret |= UsbDeviceHelper.ExecuteCommand(desc, DeviceKind.DEVICE_COMMON, (byte)CommonMessage.MSG_COMMON_OUT_GET_PARAM, Encoding.UTF8.GetBytes("GetAdcMaxSamp"));
         if (ret == ResultFlags.RetOK)
             param.ADC_MAX_SAMP = BitConverter.ToUInt32(desc.ParamContent.Concat(new byte[4]).ToArray(), 0);
 
-        ret |= UsbDeviceHelper.ExecuteCommand(desc, DeviceKind.DEVICE_COMMON, (byte)1, Encoding.UTF8.GetBytes("GetAdcMaxSampTimebase"));
+        ret |= UsbDeviceHelper.ExecuteCommand(desc, DeviceKind.DEVICE_COMMON, (byte)CommonMessage.MSG_COMMON_OUT_GET_PARAM, Encoding.UTF8.GetBytes("GetAdcMaxSampTimebase"));
         if (ret == ResultFlags.RetOK)
             param.ADC_MAX_SAMPTIMBASE = BitConverter.ToUInt32(desc.ParamContent.Concat(new byte[4]).ToArray(), 0);
 
-        ret |= UsbDeviceHelper.ExecuteCommand(desc, DeviceKind.DEVICE_COMMON, (byte)1, Encoding.UTF8.GetBytes("GetAdcMinSamp"));
+        ret |= UsbDeviceHelper.ExecuteCommand(desc, DeviceKind.DEVICE_COMMON, (byte)CommonMessage.MSG_COMMON_OUT_GET_PARAM, Encoding.UTF8.GetBytes("GetAdcMinSamp"));
         if (ret == ResultFlags.RetOK)
             param.ADC_MIN_SAMP = BitConverter.ToUInt32(desc.ParamContent.Concat(new byte[4]).ToArray(), 0);
 
-        ret |= UsbDeviceHelper.ExecuteCommand(desc, DeviceKind.DEVICE_COMMON, (byte)1, Encoding.UTF8.GetBytes("GetAdcSamp"));
+        ret |= UsbDeviceHelper.ExecuteCommand(desc, DeviceKind.DEVICE_COMMON, (byte)CommonMessage.MSG_COMMON_OUT_GET_PARAM, Encoding.UTF8.GetBytes("GetAdcSamp"));
         if (ret == ResultFlags.RetOK)
             param.ADCSamp = BitConverter.ToUInt32(desc.ParamContent.Concat(new byte[4]).ToArray(), 0);
 
-        ret |= UsbDeviceHelper.ExecuteCommand(desc, DeviceKind.DEVICE_COMMON, (byte)1, Encoding.UTF8.GetBytes("GetPulseMaxFreq"));
+        ret |= UsbDeviceHelper.ExecuteCommand(desc, DeviceKind.DEVICE_COMMON, (byte)CommonMessage.MSG_COMMON_OUT_GET_PARAM, Encoding.UTF8.GetBytes("GetPulseMaxFreq"));
         if (ret == ResultFlags.RetOK)
             param.PULSE_MAX_FREQ = BitConverter.ToUInt32(desc.ParamContent.Concat(new byte[4]).ToArray(), 0);
 
-        ret |= UsbDeviceHelper.ExecuteCommand(desc, DeviceKind.DEVICE_COMMON, (byte)1, Encoding.UTF8.GetBytes("GetPwmMaxFreq"));
+        ret |= UsbDeviceHelper.ExecuteCommand(desc, DeviceKind.DEVICE_COMMON, (byte)CommonMessage.MSG_COMMON_OUT_GET_PARAM, Encoding.UTF8.GetBytes("GetPwmMaxFreq"));
         if (ret == ResultFlags.RetOK)
             param.PWM_MAX_FREQ = BitConverter.ToUInt32(desc.ParamContent.Concat(new byte[4]).ToArray(), 0);
 
-        ret |= UsbDeviceHelper.ExecuteCommand(desc, DeviceKind.DEVICE_COMMON, (byte)1, Encoding.UTF8.GetBytes("GetPwmFreq"));
+        ret |= UsbDeviceHelper.ExecuteCommand(desc, DeviceKind.DEVICE_COMMON, (byte)CommonMessage.MSG_COMMON_OUT_GET_PARAM, Encoding.UTF8.GetBytes("GetPwmFreq"));
         if (ret == ResultFlags.RetOK)
             param.PWMFreq = BitConverter.ToUInt32(desc.ParamContent.Concat(new byte[4]).ToArray(), 0);
 
-        if (UsbDeviceHelper.ExecuteCommand(desc, DeviceKind.DEVICE_COMMON, (byte)1, Encoding.UTF8.GetBytes("GetCanCheck")) == ResultFlags.RetOK)
+        if (UsbDeviceHelper.ExecuteCommand(desc, DeviceKind.DEVICE_COMMON, (byte)CommonMessage.MSG_COMMON_OUT_GET_PARAM, Encoding.UTF8.GetBytes("GetCanCheck")) == ResultFlags.RetOK)
         {
             // Two bytes make one value and an odd trailing byte is ignored: 5 bytes give 2 values.
             ushort[] values = new ushort[desc.ParamContent.Length / 2];
@@ -157,7 +157,7 @@ public partial class MainWindow
         }
 
         // 引脚配置
-        if (UsbDeviceHelper.ExecuteCommand(desc, DeviceKind.DEVICE_COMMON, (byte)1, Encoding.UTF8.GetBytes("GetPinConfig")) == ResultFlags.RetOK)
+        if (UsbDeviceHelper.ExecuteCommand(desc, DeviceKind.DEVICE_COMMON, (byte)CommonMessage.MSG_COMMON_OUT_GET_PARAM, Encoding.UTF8.GetBytes("GetPinConfig")) == ResultFlags.RetOK)
         {
             int frameSize = Marshal.SizeOf(typeof(Frame));
             int length = desc.ParamContent.Length;
@@ -190,12 +190,12 @@ public partial class MainWindow
 
         // 设备参数: each name the board lists is read with GET_PARAM and gets its own editor.
         List<string> names = new List<string>();
-        if (UsbDeviceHelper.ExecuteCommand(names, DeviceKind.DEVICE_COMMON, (byte)0, null) == ResultFlags.RetOK)
+        if (UsbDeviceHelper.ExecuteCommand(names, DeviceKind.DEVICE_COMMON, (byte)CommonMessage.MSG_COMMON_OUT_GET_PNAMES, null) == ResultFlags.RetOK)
         {
             foreach (string name in names)
             {
                 ParameterDescriptor item = new ParameterDescriptor();
-                if (UsbDeviceHelper.ExecuteCommand(item, DeviceKind.DEVICE_COMMON, (byte)1, Encoding.UTF8.GetBytes(name)) == ResultFlags.RetOK)
+                if (UsbDeviceHelper.ExecuteCommand(item, DeviceKind.DEVICE_COMMON, (byte)CommonMessage.MSG_COMMON_OUT_GET_PARAM, Encoding.UTF8.GetBytes(name)) == ResultFlags.RetOK)
                 {
                     SettingEditor editor = new SettingEditor { Setting = item };
                     editor.SettingChanged += ParamEditor_SettingChanged;
@@ -278,7 +278,7 @@ public partial class MainWindow
             // The payload is the UTF-8 command name directly followed by the data bytes, with no
             // separator.
             byte[] send = Encoding.UTF8.GetBytes("SetOptionA").Concat(data).ToArray();
-            UsbDeviceHelper.ExecuteCommand(null, DeviceKind.DEVICE_COMMON, 2, send);
+            UsbDeviceHelper.ExecuteCommand(null, DeviceKind.DEVICE_COMMON, (byte)CommonMessage.MSG_COMMON_OUT_SET_PARAM, send);
         }
         else if (name == "ComboBoxOptionB")
         {
@@ -294,7 +294,7 @@ public partial class MainWindow
             }
 
             byte[] send = Encoding.UTF8.GetBytes("SetOptionB").Concat(data).ToArray();
-            UsbDeviceHelper.ExecuteCommand(null, DeviceKind.DEVICE_COMMON, 2, send);
+            UsbDeviceHelper.ExecuteCommand(null, DeviceKind.DEVICE_COMMON, (byte)CommonMessage.MSG_COMMON_OUT_SET_PARAM, send);
         }
     }
 
@@ -313,7 +313,7 @@ public partial class MainWindow
         foreach (KeyValuePair<string, byte[]> edit in paramEdits.ToList())
         {
             byte[] send = Encoding.UTF8.GetBytes(edit.Key).Concat(edit.Value).ToArray();
-            if (UsbDeviceHelper.ExecuteCommand(null, DeviceKind.DEVICE_COMMON, 2, send) == ResultFlags.RetOK)
+            if (UsbDeviceHelper.ExecuteCommand(null, DeviceKind.DEVICE_COMMON, (byte)CommonMessage.MSG_COMMON_OUT_SET_PARAM, send) == ResultFlags.RetOK)
                 paramEdits.Remove(edit.Key);
         }
     }
@@ -330,7 +330,7 @@ public partial class MainWindow
 
         byte[] data = Encoding.UTF8.GetBytes("SetDeviceId").Concat(BitConverter.GetBytes(dialog.ParsedValue)).ToArray();
 
-        if (UsbDeviceHelper.ExecuteCommand(null, DeviceKind.DEVICE_COMMON, 2, data) != ResultFlags.RetOK)
+        if (UsbDeviceHelper.ExecuteCommand(null, DeviceKind.DEVICE_COMMON, (byte)CommonMessage.MSG_COMMON_OUT_SET_PARAM, data) != ResultFlags.RetOK)
         {
             Utilities.ConfirmAction(MainApplication.GetThemeValue("ErrorTitle"), MainApplication.GetThemeValue("SetDeviceIdFailed"), this);
             return;

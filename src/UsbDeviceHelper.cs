@@ -19,7 +19,7 @@ internal static class UsbDeviceHelper
 
 	public static USBNotifier Notifier;
 
-	public static bool isConnected = false;
+	public static bool isPolling = false;
 
 	private static bool connectedFlag;
 
@@ -47,15 +47,15 @@ internal static class UsbDeviceHelper
 
 	public static byte currentCommandId = 0;
 
-	public static bool ep2ReadDone = true;
+	public static bool ep1WriteDone = true;
 
-	public static bool ep3ReadDone = true;
+	public static bool ep2WriteDone = true;
 
 	public static bool isInitialized = true;
 
 	public static double timeoutSeconds = 3.3;
 
-	private const byte PacketHeader = 74;
+	private const byte HeadByte = 74;
 
 	/// <summary>
 	/// Index 0 is set when a matching reply is parsed; index 1 when the command write on pipe 2
@@ -79,12 +79,12 @@ internal static class UsbDeviceHelper
 	{
 		get
 		{
-			return UsbDeviceHelper.isConnected;
+			return UsbDeviceHelper.isPolling;
 		}
 		// Setting true also arms the stream read on pipe 131; setting false aborts no read.
 		set
 		{
-			UsbDeviceHelper.isConnected = value;
+			UsbDeviceHelper.isPolling = value;
 			if (value)
 			{
 				UsbDeviceHelper.StartReading(UsbEndpoint.UsbEp3);
@@ -112,7 +112,7 @@ internal static class UsbDeviceHelper
 			{
 				// WinUSBNet indexes Pipes by endpoint address. 130 (0x82) and 131 (0x83) are IN
 				// endpoints 2 and 3; 1 and 2 are OUT endpoints.
-				UsbDeviceHelper.Device.Interfaces[0].Pipes[130].BeginRead(UsbDeviceHelper.ep2Buffer, 0, UsbDeviceHelper.ep2Buffer.Length, new AsyncCallback(UsbDeviceHelper.OnEp2ReadCallback), null);
+				UsbDeviceHelper.Device.Interfaces[0].Pipes[130].BeginRead(UsbDeviceHelper.ep2Buffer, 0, UsbDeviceHelper.ep2Buffer.Length, new AsyncCallback(UsbDeviceHelper.OnEp2ReadCompleted), null);
 			}
 			catch
 			{
@@ -159,14 +159,14 @@ internal static class UsbDeviceHelper
 	}
 
 	[MethodImpl(MethodImplOptions.NoInlining)]
-	public static void OnEp2WriteCompleted(IAsyncResult b)
+	public static void OnEp1WriteCompleted(IAsyncResult asyncResult)
 	{
-		USBAsyncResult usbasyncResult = b as USBAsyncResult;
+		USBAsyncResult usbasyncResult = asyncResult as USBAsyncResult;
 		if (usbasyncResult.Error != null)
 		{
 			UsbDeviceHelper.OnIdle();
 			// A failed write frees pipe 1 as well, so TrySend can send again.
-			UsbDeviceHelper.ep2ReadDone = true;
+			UsbDeviceHelper.ep1WriteDone = true;
 			return;
 		}
 		if (!usbasyncResult.IsCompleted)
@@ -188,13 +188,13 @@ internal static class UsbDeviceHelper
 				Utilities.ConfirmAction(MainApplication.GetThemeValue(Module.eq<string>(-1218479758)), Module.ep<string>(-915512548), null);
 			}
 		}
-		UsbDeviceHelper.ep2ReadDone = true;
+		UsbDeviceHelper.ep1WriteDone = true;
 	}
 
 	[MethodImpl(MethodImplOptions.NoInlining)]
-	public static void OnEp1ReadCompleted(IAsyncResult b)
+	public static void OnEp1ReadCompleted(IAsyncResult asyncResult)
 	{
-		USBAsyncResult usbasyncResult = b as USBAsyncResult;
+		USBAsyncResult usbasyncResult = asyncResult as USBAsyncResult;
 		if (usbasyncResult.Error != null)
 		{
 			UsbDeviceHelper.OnIdle();
@@ -217,15 +217,15 @@ internal static class UsbDeviceHelper
 		}
 	}
 
-	public static bool TrySend(byte[] b)
+	public static bool TrySend(byte[] data)
 	{
 		bool result;
 		// Only one write on pipe 1 may be outstanding. The caller gets false while a write is in
-		// flight, and OnEp2WriteCompleted sets the flag again.
-		if (UsbDeviceHelper.ep2ReadDone)
+		// flight, and OnEp1WriteCompleted sets the flag again.
+		if (UsbDeviceHelper.ep1WriteDone)
 		{
-			UsbDeviceHelper.ep2ReadDone = false;
-			UsbDeviceHelper.Device.Interfaces[0].Pipes[1].BeginWrite(b, 0, b.Length, new AsyncCallback(UsbDeviceHelper.OnEp2WriteCompleted), null);
+			UsbDeviceHelper.ep1WriteDone = false;
+			UsbDeviceHelper.Device.Interfaces[0].Pipes[1].BeginWrite(data, 0, data.Length, new AsyncCallback(UsbDeviceHelper.OnEp1WriteCompleted), null);
 			result = true;
 		}
 		else
@@ -236,14 +236,14 @@ internal static class UsbDeviceHelper
 	}
 
 	[MethodImpl(MethodImplOptions.NoInlining)]
-	public static void OnEp2ReadCompleted(IAsyncResult b)
+	public static void OnEp2WriteCompleted(IAsyncResult asyncResult)
 	{
-		USBAsyncResult usbasyncResult = b as USBAsyncResult;
+		USBAsyncResult usbasyncResult = asyncResult as USBAsyncResult;
 		if (usbasyncResult.Error != null)
 		{
 			UsbDeviceHelper.OnIdle();
 			// A failed write frees pipe 2 as well; with no reply the command still times out.
-			UsbDeviceHelper.ep3ReadDone = true;
+			UsbDeviceHelper.ep2WriteDone = true;
 			UsbDeviceHelper.syncEvents[1].Set();
 			return;
 		}
@@ -265,13 +265,13 @@ internal static class UsbDeviceHelper
 		}
 		// Pipe 2 is free again only here. Event 1 makes ExecuteCommand wait for the write to
 		// finish as well as for the reply.
-		UsbDeviceHelper.ep3ReadDone = true;
+		UsbDeviceHelper.ep2WriteDone = true;
 		UsbDeviceHelper.syncEvents[1].Set();
 	}
 
-	public static void OnEp2ReadCallback(IAsyncResult b)
+	public static void OnEp2ReadCompleted(IAsyncResult asyncResult)
 	{
-		USBAsyncResult usbasyncResult = b as USBAsyncResult;
+		USBAsyncResult usbasyncResult = asyncResult as USBAsyncResult;
 		if (usbasyncResult.Error != null)
 		{
 			UsbDeviceHelper.OnIdle();
@@ -283,30 +283,30 @@ internal static class UsbDeviceHelper
 		}
 	}
 
-	public static void ParseResponse(int b)
+	public static void ParseResponse(int bytesRead)
 	{
-		DeviceInfo header = default(DeviceInfo);
+		UsbFrameHeader header = default(UsbFrameHeader);
 		byte[] buffer = UsbDeviceHelper.ep2Buffer;
-		if (b < 6)
+		if (bytesRead < 6)
 		{
 			return;
 		}
-		header = (DeviceInfo)StructMarshal.BytesToStruct(buffer, typeof(DeviceInfo));
-		// A reply counts only if it carries header byte 74, Patch 1, a length that matches the
+		header = (UsbFrameHeader)StructMarshal.BytesToStruct(buffer, typeof(UsbFrameHeader));
+		// A reply counts only if it carries header byte 74, Direction 1, a length that matches the
 		// bytes read, and the channel and command id of the command now pending. Example: 10 bytes
-		// read need Revision 4, and the payload is bytes 6 to 9. Anything else is dropped, so
+		// read need Length 4, and the payload is bytes 6 to 9. Anything else is dropped, so
 		// ExecuteCommand's wait times out.
-		bool flag = header.Major != PacketHeader || header.Patch != 1 || header.Revision + 6 != b || !UsbDeviceHelper.isCommandPending || (int)UsbDeviceHelper.currentChannel != header.Minor || UsbDeviceHelper.currentCommandId != header.Build;
+		bool flag = header.Head != HeadByte || header.Direction != (byte)TransferDirection.TRANSC_IN || header.Length + 6 != bytesRead || !UsbDeviceHelper.isCommandPending || (int)UsbDeviceHelper.currentChannel != header.Device || UsbDeviceHelper.currentCommandId != header.Command;
 		if (flag)
 		{
 			return;
 		}
-		UsbDeviceHelper.responseData = buffer.Skip(6).Take((int)header.Revision).ToArray<byte>();
+		UsbDeviceHelper.responseData = buffer.Skip(6).Take((int)header.Length).ToArray<byte>();
 		UsbDeviceHelper.syncEvents[0].Set();
 	}
 
 	[MethodImpl(MethodImplOptions.NoInlining)]
-	public static ResultFlags ExecuteCommand(object b, DeviceKind e, byte sc, byte[] d)
+	public static ResultFlags ExecuteCommand(object target, DeviceKind device, byte command, byte[] payload)
 	{
 		bool completed = true;
 		ResultFlags result = ResultFlags.RetNone;
@@ -328,9 +328,9 @@ internal static class UsbDeviceHelper
 			UsbDeviceHelper.syncEvents[0].Reset();
 			UsbDeviceHelper.syncEvents[1].Reset();
 			UsbDeviceHelper.isCommandPending = true;
-			UsbDeviceHelper.currentChannel = e;
-			UsbDeviceHelper.currentCommandId = sc;
-			ResultFlags sendResult = UsbDeviceHelper.BuildCommand(e, sc, d);
+			UsbDeviceHelper.currentChannel = device;
+			UsbDeviceHelper.currentCommandId = command;
+			ResultFlags sendResult = UsbDeviceHelper.BuildCommand(device, command, payload);
 			if (sendResult != ResultFlags.RetOK)
 			{
 				result = sendResult;
@@ -358,23 +358,23 @@ internal static class UsbDeviceHelper
 		{
 			return ResultFlags.RetTimeout;
 		}
-		if (e == DeviceKind.DEVICE_IO)
+		if (device == DeviceKind.DEVICE_IO)
 		{
-			// For IO commands up to id 17, the first reply bytes are the device's status, and b
+			// For IO commands up to id 17, the first reply bytes are the device's status, and target
 			// must be a ByteValueItem.
-			if (sc <= 17)
+			if (command <= (byte)IoMessage.MSG_IO_SET_NONE)
 			{
-				StatusByte status = (StatusByte)StructMarshal.BytesToStruct(UsbDeviceHelper.responseData, typeof(StatusByte));
-				((ByteValueItem)b).Value = status.Code;
+				StatusReply status = (StatusReply)StructMarshal.BytesToStruct(UsbDeviceHelper.responseData, typeof(StatusReply));
+				((ByteValueItem)target).Value = status.Code;
 			}
 			return ResultFlags.RetOK;
 		}
 		// Kinds other than DEVICE_IO and the default kind return OK without parsing the reply.
-		if (e != default(DeviceKind))
+		if (device != default(DeviceKind))
 		{
 			return ResultFlags.RetOK;
 		}
-		switch ((CommonMessage)sc)
+		switch ((CommonMessage)command)
 		{
 		case CommonMessage.MSG_COMMON_OUT_GET_PNAMES:
 		{
@@ -390,8 +390,8 @@ internal static class UsbDeviceHelper
 					start = i + 1;
 				}
 			}
-			// The names go to the caller's list in b, as GET_PARAM fills the descriptor in b.
-			if (b is List<string> names)
+			// The names go to the caller's list in target, as GET_PARAM fills the descriptor in target.
+			if (target is List<string> names)
 			{
 				names.AddRange(list);
 			}
@@ -399,11 +399,11 @@ internal static class UsbDeviceHelper
 		}
 		case CommonMessage.MSG_COMMON_OUT_GET_PARAM:
 		{
-			if (b == null)
+			if (target == null)
 			{
 				break;
 			}
-			ParameterDescriptor parameter = (ParameterDescriptor)b;
+			ParameterDescriptor parameter = (ParameterDescriptor)target;
 			List<byte> data = UsbDeviceHelper.responseData.ToList<byte>();
 			int state = 0;
 			int length = 0;
@@ -564,21 +564,21 @@ internal static class UsbDeviceHelper
 		return ResultFlags.RetOK;
 	}
 
-	public static ResultFlags BuildCommand(DeviceKind b, byte e, byte[] bs)
+	public static ResultFlags BuildCommand(DeviceKind device, byte command, byte[] payload)
 	{
 		ResultFlags result = ResultFlags.RetOK;
 		List<byte> list = new List<byte>();
-		list.Add(PacketHeader);
-		list.Add((byte)b);
-		list.Add(0);
-		list.Add(e);
-		if (bs != null)
+		list.Add(HeadByte);
+		list.Add((byte)device);
+		list.Add((byte)TransferDirection.TRANSC_OUT);
+		list.Add(command);
+		if (payload != null)
 		{
 			// The payload length goes out as 16 bits, low byte first. Example: 300 bytes are sent
 			// as 0x2C, 0x01. Only the low 16 bits of a longer length survive the casts.
-			list.Add((byte)bs.Length);
-			list.Add((byte)(bs.Length >> 8));
-			list.AddRange(bs);
+			list.Add((byte)payload.Length);
+			list.Add((byte)(payload.Length >> 8));
+			list.AddRange(payload);
 		}
 		else
 		{
@@ -592,20 +592,20 @@ internal static class UsbDeviceHelper
 		}
 		// Pipe 2 carries one command write at a time; RetBusy means the previous write has not
 		// completed.
-		if (UsbDeviceHelper.ep3ReadDone)
+		if (UsbDeviceHelper.ep2WriteDone)
 		{
-			UsbDeviceHelper.ep3ReadDone = false;
+			UsbDeviceHelper.ep2WriteDone = false;
 			try
 			{
 				// The reply read on pipe 130 is posted before the request is written, so a read is
 				// already queued when the device answers.
 				UsbDeviceHelper.StartReading(UsbEndpoint.UsbEp2);
-				UsbDeviceHelper.Device.Interfaces[0].Pipes[2].BeginWrite(list.ToArray(), 0, list.Count, new AsyncCallback(UsbDeviceHelper.OnEp2ReadCompleted), null);
+				UsbDeviceHelper.Device.Interfaces[0].Pipes[2].BeginWrite(list.ToArray(), 0, list.Count, new AsyncCallback(UsbDeviceHelper.OnEp2WriteCompleted), null);
 			}
 			catch
 			{
 				// No write is outstanding, so pipe 2 is free for the next command.
-				UsbDeviceHelper.ep3ReadDone = true;
+				UsbDeviceHelper.ep2WriteDone = true;
 				result = ResultFlags.RetDisconnect;
 			}
 		}
@@ -616,9 +616,9 @@ internal static class UsbDeviceHelper
 		return result;
 	}
 
-	public static void OnEp3ReadCompleted(IAsyncResult b)
+	public static void OnEp3ReadCompleted(IAsyncResult asyncResult)
 	{
-		USBAsyncResult usbasyncResult = b as USBAsyncResult;
+		USBAsyncResult usbasyncResult = asyncResult as USBAsyncResult;
 		// After an error the read is not re-armed, and streaming stays stopped until IsPolling is
 		// set true again.
 		if (usbasyncResult.Error != null)
@@ -642,23 +642,23 @@ internal static class UsbDeviceHelper
 		}
 	}
 
-	public static void DispatchPacket(int b)
+	public static void DispatchPacket(int bytesRead)
 	{
-		DeviceInfo header = default(DeviceInfo);
+		UsbFrameHeader header = default(UsbFrameHeader);
 		byte[] buffer = UsbDeviceHelper.ep3Buffer;
-		if (b < 6)
+		if (bytesRead < 6)
 		{
 			return;
 		}
-		header = (DeviceInfo)StructMarshal.BytesToStruct(buffer, typeof(DeviceInfo));
-		// Stream frames are told apart from command replies by Minor 4 and Build 255, on a
+		header = (UsbFrameHeader)StructMarshal.BytesToStruct(buffer, typeof(UsbFrameHeader));
+		// Stream frames are told apart from command replies by Device 4 and Command 255, on a
 		// separate endpoint.
-		bool flag = header.Major != PacketHeader || header.Minor != 4 || header.Patch != 1 || header.Build != 255 || header.Revision + 6 != b;
+		bool flag = header.Head != HeadByte || header.Device != (byte)DeviceKind.DEVICE_IO || header.Direction != (byte)TransferDirection.TRANSC_IN || header.Command != (byte)IoInMessage.MSG_IO_IN_LEVEL_IN || header.Length + 6 != bytesRead;
 		if (flag)
 		{
 			return;
 		}
-		byte[] data = buffer.Skip(6).Take((int)header.Revision).ToArray<byte>();
+		byte[] data = buffer.Skip(6).Take((int)header.Length).ToArray<byte>();
 		if (UsbDeviceHelper.DataReceived != null)
 		{
 			UsbDeviceHelper.DataReceived(data);
@@ -683,182 +683,182 @@ internal static class UsbDeviceHelper
 	/// Each IO request marshals its struct as the payload and sends it under its own command id.
 	/// The reply status byte decides the result.
 	/// </summary>
-	public static ResultFlags SendIoRequest(uint b, uint b2, uint e)
+	public static ResultFlags SendSetIn(uint pin, uint pullUp, uint pullDown)
 	{
 		ByteValueItem reply = new ByteValueItem();
-		TimeSpan2 request = default(TimeSpan2);
-		request.Hours = b;
-		request.Minutes = b2;
-		request.Seconds = e;
+		SetInRequest request = default(SetInRequest);
+		request.Pin = pin;
+		request.PullUp = pullUp;
+		request.PullDown = pullDown;
 		byte[] array = StructMarshal.StructToBytes(request);
-		return UsbDeviceHelper.CheckReply(UsbDeviceHelper.ExecuteCommand(reply, DeviceKind.DEVICE_IO, 0, array), reply);
+		return UsbDeviceHelper.CheckReply(UsbDeviceHelper.ExecuteCommand(reply, DeviceKind.DEVICE_IO, (byte)IoMessage.MSG_IO_SET_IN, array), reply);
 	}
 
-	public static ResultFlags SendStatusRequest(uint b, uint e)
+	public static ResultFlags SendSetOut(uint b, uint e)
 	{
 		ByteValueItem reply = new ByteValueItem();
-		Window2 request = default(Window2);
+		SetOutRequest request = default(SetOutRequest);
 		request.Begin = b;
 		request.Finish = e;
 		byte[] array = StructMarshal.StructToBytes(request);
-		return UsbDeviceHelper.CheckReply(UsbDeviceHelper.ExecuteCommand(reply, DeviceKind.DEVICE_IO, 1, array), reply);
+		return UsbDeviceHelper.CheckReply(UsbDeviceHelper.ExecuteCommand(reply, DeviceKind.DEVICE_IO, (byte)IoMessage.MSG_IO_SET_OUT, array), reply);
 	}
 
-	public static ResultFlags SendControlRequest(uint b, uint e, uint third)
+	public static ResultFlags SendSetOutVal(uint pin, uint pushPull, uint third)
 	{
 		ByteValueItem reply = new ByteValueItem();
 		Triple request = default(Triple);
-		request.First = b;
-		request.Second = e;
+		request.First = pin;
+		request.Second = pushPull;
 		request.Third = third;
 		byte[] array = StructMarshal.StructToBytes(request);
-		return UsbDeviceHelper.CheckReply(UsbDeviceHelper.ExecuteCommand(reply, DeviceKind.DEVICE_IO, 2, array), reply);
+		return UsbDeviceHelper.CheckReply(UsbDeviceHelper.ExecuteCommand(reply, DeviceKind.DEVICE_IO, (byte)IoMessage.MSG_IO_SET_OUTVAL, array), reply);
 	}
 
-	public static ResultFlags SendConfigRequest(uint b, uint e)
+	public static ResultFlags SendSetVal(uint pin, uint level)
 	{
 		ByteValueItem reply = new ByteValueItem();
-		Interval request = default(Interval);
-		request.First = b;
-		request.Last = e;
+		SetValRequest request = default(SetValRequest);
+		request.Pin = pin;
+		request.Level = level;
 		byte[] array = StructMarshal.StructToBytes(request);
-		return UsbDeviceHelper.CheckReply(UsbDeviceHelper.ExecuteCommand(reply, DeviceKind.DEVICE_IO, 3, array), reply);
+		return UsbDeviceHelper.CheckReply(UsbDeviceHelper.ExecuteCommand(reply, DeviceKind.DEVICE_IO, (byte)IoMessage.MSG_IO_SET_VAL, array), reply);
 	}
 
-	public static ResultFlags SendResetRequest(uint b)
+	public static ResultFlags SendPulseOff(uint pin)
 	{
 		ByteValueItem reply = new ByteValueItem();
-		StatusReply request = default(StatusReply);
-		request.Status = b;
+		PulseOffRequest request = default(PulseOffRequest);
+		request.Pin = pin;
 		byte[] array = StructMarshal.StructToBytes(request);
-		return UsbDeviceHelper.CheckReply(UsbDeviceHelper.ExecuteCommand(reply, DeviceKind.DEVICE_IO, 6, array), reply);
+		return UsbDeviceHelper.CheckReply(UsbDeviceHelper.ExecuteCommand(reply, DeviceKind.DEVICE_IO, (byte)IoMessage.MSG_IO_PULSE_OFF, array), reply);
 	}
 
-	public static ResultFlags SendQueryRequest(uint b)
+	public static ResultFlags SendPwmFreq(uint frequency)
 	{
 		ByteValueItem reply = new ByteValueItem();
-		TimeStamp request = default(TimeStamp);
-		request.Ticks = b;
+		PwmFreqRequest request = default(PwmFreqRequest);
+		request.Frequency = frequency;
 		byte[] array = StructMarshal.StructToBytes(request);
-		return UsbDeviceHelper.CheckReply(UsbDeviceHelper.ExecuteCommand(reply, DeviceKind.DEVICE_IO, 9, array), reply);
+		return UsbDeviceHelper.CheckReply(UsbDeviceHelper.ExecuteCommand(reply, DeviceKind.DEVICE_IO, (byte)IoMessage.MSG_IO_PWM_FREQ, array), reply);
 	}
 
-	public static ResultFlags SendRangeRequest(uint b, uint e)
+	public static ResultFlags SendPwmOut(uint pin, uint e)
 	{
 		ByteValueItem reply = new ByteValueItem();
-		RangeInfo request = default(RangeInfo);
-		request.Start = b;
+		PwmOutRequest request = default(PwmOutRequest);
+		request.Pin = pin;
 		request.End = e;
 		byte[] array = StructMarshal.StructToBytes(request);
-		return UsbDeviceHelper.CheckReply(UsbDeviceHelper.ExecuteCommand(reply, DeviceKind.DEVICE_IO, 8, array), reply);
+		return UsbDeviceHelper.CheckReply(UsbDeviceHelper.ExecuteCommand(reply, DeviceKind.DEVICE_IO, (byte)IoMessage.MSG_IO_PWM_OUT, array), reply);
 	}
 
-	public static ResultFlags SendEnumRequest(uint b)
+	public static ResultFlags SendPwmOn(uint pin)
 	{
 		ByteValueItem reply = new ByteValueItem();
-		Counter request = default(Counter);
-		request.Total = b;
+		PwmSwitchRequest request = default(PwmSwitchRequest);
+		request.Pin = pin;
 		byte[] array = StructMarshal.StructToBytes(request);
-		return UsbDeviceHelper.CheckReply(UsbDeviceHelper.ExecuteCommand(reply, DeviceKind.DEVICE_IO, 11, array), reply);
+		return UsbDeviceHelper.CheckReply(UsbDeviceHelper.ExecuteCommand(reply, DeviceKind.DEVICE_IO, (byte)IoMessage.MSG_IO_PWM_ON, array), reply);
 	}
 
-	public static ResultFlags SendDescRequest(uint b)
+	public static ResultFlags SendPwmOff(uint pin)
 	{
 		ByteValueItem reply = new ByteValueItem();
-		Counter request = default(Counter);
-		request.Total = b;
+		PwmSwitchRequest request = default(PwmSwitchRequest);
+		request.Pin = pin;
 		byte[] array = StructMarshal.StructToBytes(request);
-		return UsbDeviceHelper.CheckReply(UsbDeviceHelper.ExecuteCommand(reply, DeviceKind.DEVICE_IO, 12, array), reply);
+		return UsbDeviceHelper.CheckReply(UsbDeviceHelper.ExecuteCommand(reply, DeviceKind.DEVICE_IO, (byte)IoMessage.MSG_IO_PWM_OFF, array), reply);
 	}
 
-	public static ResultFlags SendFixRequest(uint b)
+	public static ResultFlags SendDutyIn(uint pin)
 	{
 		ByteValueItem reply = new ByteValueItem();
-		ConfigBlock request = default(ConfigBlock);
-		request.Setting = b;
+		PinModeRequest request = default(PinModeRequest);
+		request.Pin = pin;
 		byte[] array = StructMarshal.StructToBytes(request);
-		return UsbDeviceHelper.CheckReply(UsbDeviceHelper.ExecuteCommand(reply, DeviceKind.DEVICE_IO, 14, array), reply);
+		return UsbDeviceHelper.CheckReply(UsbDeviceHelper.ExecuteCommand(reply, DeviceKind.DEVICE_IO, (byte)IoMessage.MSG_IO_DUTY_IN, array), reply);
 	}
 
-	public static ResultFlags SendDeleteRequest(uint b)
+	public static ResultFlags SendDutyClear(uint pin)
 	{
 		ByteValueItem reply = new ByteValueItem();
-		MiscRecord request = default(MiscRecord);
-		request.Value = b;
+		DutyClearRequest request = default(DutyClearRequest);
+		request.Pin = pin;
 		byte[] array = StructMarshal.StructToBytes(request);
-		return UsbDeviceHelper.CheckReply(UsbDeviceHelper.ExecuteCommand(reply, DeviceKind.DEVICE_IO, 13, array), reply);
+		return UsbDeviceHelper.CheckReply(UsbDeviceHelper.ExecuteCommand(reply, DeviceKind.DEVICE_IO, (byte)IoMessage.MSG_IO_DUTY_CLEAR, array), reply);
 	}
 
-	public static ResultFlags SendParamRequest(uint b, uint e)
+	public static ResultFlags SendAdcIn(uint pin, uint diffPin)
 	{
 		ByteValueItem reply = new ByteValueItem();
-		PairRecord request = default(PairRecord);
-		request.First = b;
-		request.Second = e;
+		AdcInRequest request = default(AdcInRequest);
+		request.Pin = pin;
+		request.DiffPin = diffPin;
 		byte[] array = StructMarshal.StructToBytes(request);
-		return UsbDeviceHelper.CheckReply(UsbDeviceHelper.ExecuteCommand(reply, DeviceKind.DEVICE_IO, 15, array), reply);
+		return UsbDeviceHelper.CheckReply(UsbDeviceHelper.ExecuteCommand(reply, DeviceKind.DEVICE_IO, (byte)IoMessage.MSG_IO_ADC_IN, array), reply);
 	}
 
-	public static ResultFlags SendSaveRequest(uint b)
+	public static ResultFlags SendAdcSamp(uint rate)
 	{
 		ByteValueItem reply = new ByteValueItem();
-		Token request = default(Token);
-		request.Value = b;
+		AdcSampRequest request = default(AdcSampRequest);
+		request.Rate = rate;
 		byte[] array = StructMarshal.StructToBytes(request);
-		return UsbDeviceHelper.CheckReply(UsbDeviceHelper.ExecuteCommand(reply, DeviceKind.DEVICE_IO, 16, array), reply);
+		return UsbDeviceHelper.CheckReply(UsbDeviceHelper.ExecuteCommand(reply, DeviceKind.DEVICE_IO, (byte)IoMessage.MSG_IO_ADC_SAMP, array), reply);
 	}
 
-	public static ResultFlags SendLoadRequest(uint b)
+	public static ResultFlags SendSetNone(uint pin)
 	{
 		ByteValueItem reply = new ByteValueItem();
-		ConfigBlock request = default(ConfigBlock);
-		request.Setting = b;
+		PinModeRequest request = default(PinModeRequest);
+		request.Pin = pin;
 		byte[] array = StructMarshal.StructToBytes(request);
-		return UsbDeviceHelper.CheckReply(UsbDeviceHelper.ExecuteCommand(reply, DeviceKind.DEVICE_IO, 17, array), reply);
+		return UsbDeviceHelper.CheckReply(UsbDeviceHelper.ExecuteCommand(reply, DeviceKind.DEVICE_IO, (byte)IoMessage.MSG_IO_SET_NONE, array), reply);
 	}
 
 	/// <summary>
 	/// The pulse-output requests carry the pin mask, then one slot per mask bit (32 in all) in the
 	/// blocks that follow it.
 	/// </summary>
-	public static ResultFlags SendPulseRequest(uint b, uint[] count, uint[] freq)
+	public static ResultFlags SendPulseCount(uint pinMask, uint[] count, uint[] freq)
 	{
 		ByteValueItem reply = new ByteValueItem();
-		HeaderBlock request = default(HeaderBlock);
-		request.Signature = b;
+		PulseCountRequest request = default(PulseCountRequest);
+		request.PinMask = pinMask;
 		byte[] array = StructMarshal.StructToBytes(request);
 		Buffer.BlockCopy(count, 0, array, 4, Buffer.ByteLength(count));
 		Buffer.BlockCopy(freq, 0, array, 132, Buffer.ByteLength(freq));
-		return UsbDeviceHelper.CheckReply(UsbDeviceHelper.ExecuteCommand(reply, DeviceKind.DEVICE_IO, 4, array), reply);
+		return UsbDeviceHelper.CheckReply(UsbDeviceHelper.ExecuteCommand(reply, DeviceKind.DEVICE_IO, (byte)IoMessage.MSG_IO_PULSE_CNT, array), reply);
 	}
 
-	public static ResultFlags SendTriggerRequest(uint b, uint[] freq)
+	public static ResultFlags SendPulseOn(uint pinMask, uint[] freq)
 	{
 		ByteValueItem reply = new ByteValueItem();
-		Record request = default(Record);
-		request.Key = b;
+		PulseOnRequest request = default(PulseOnRequest);
+		request.PinMask = pinMask;
 		byte[] array = StructMarshal.StructToBytes(request);
 		Buffer.BlockCopy(freq, 0, array, 4, Buffer.ByteLength(freq));
-		return UsbDeviceHelper.CheckReply(UsbDeviceHelper.ExecuteCommand(reply, DeviceKind.DEVICE_IO, 5, array), reply);
+		return UsbDeviceHelper.CheckReply(UsbDeviceHelper.ExecuteCommand(reply, DeviceKind.DEVICE_IO, (byte)IoMessage.MSG_IO_PULSE_ON, array), reply);
 	}
 
-	public static ResultFlags SendFrequencyRequest(uint b, uint[] freq)
+	public static ResultFlags SendPulseFreq(uint pinMask, uint[] freq)
 	{
 		ByteValueItem reply = new ByteValueItem();
-		ChannelHeader request = default(ChannelHeader);
-		request.Id = b;
+		PulseFreqRequest request = default(PulseFreqRequest);
+		request.PinMask = pinMask;
 		byte[] array = StructMarshal.StructToBytes(request);
 		Buffer.BlockCopy(freq, 0, array, 4, Buffer.ByteLength(freq));
-		return UsbDeviceHelper.CheckReply(UsbDeviceHelper.ExecuteCommand(reply, DeviceKind.DEVICE_IO, 7, array), reply);
+		return UsbDeviceHelper.CheckReply(UsbDeviceHelper.ExecuteCommand(reply, DeviceKind.DEVICE_IO, (byte)IoMessage.MSG_IO_PULSE_FREQ, array), reply);
 	}
 
-	public static ResultFlags SendDutyRequest(uint b, ushort[] duty)
+	public static ResultFlags SendPwmVal(uint pinMask, ushort[] duty)
 	{
 		ByteValueItem reply = new ByteValueItem();
-		PageBlock request = default(PageBlock);
-		request.Id = b;
+		PwmValRequest request = default(PwmValRequest);
+		request.PinMask = pinMask;
 		byte[] array = StructMarshal.StructToBytes(request);
 		Buffer.BlockCopy(duty, 0, array, 4, Buffer.ByteLength(duty));
-		return UsbDeviceHelper.CheckReply(UsbDeviceHelper.ExecuteCommand(reply, DeviceKind.DEVICE_IO, 10, array), reply);
+		return UsbDeviceHelper.CheckReply(UsbDeviceHelper.ExecuteCommand(reply, DeviceKind.DEVICE_IO, (byte)IoMessage.MSG_IO_PWM_VAL, array), reply);
 	}
 }

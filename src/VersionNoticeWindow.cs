@@ -90,15 +90,15 @@ public partial class VersionNoticeWindow : Window
         // The payload is the UTF-8 name followed by one byte of 1. A 5-byte name gives a 6-byte
         // payload.
         byte[] array = Enumerable.ToArray(Enumerable.Concat(Encoding.UTF8.GetBytes(Module.er<string>(1016982807)), new byte[] { 1 }));
-        // Order is write, read back, then command 3. Each failure shows a message and returns
+        // Order is write, read back, then reboot. Each failure shows a message and returns
         // without closing, so the user can retry.
-        if (UsbDeviceHelper.ExecuteCommand(null, DeviceKind.DEVICE_COMMON, 2, array) != ResultFlags.RetOK)
+        if (UsbDeviceHelper.ExecuteCommand(null, DeviceKind.DEVICE_COMMON, (byte)CommonMessage.MSG_COMMON_OUT_SET_PARAM, array) != ResultFlags.RetOK)
         {
             Utilities.ConfirmAction(MainApplication.GetThemeValue(Module.eq<string>(-1218479758)), MainApplication.GetThemeValue(Module.eq<string>(-2063638786)), this);
             return;
         }
         ParameterDescriptor descriptor = new ParameterDescriptor();
-        if (UsbDeviceHelper.ExecuteCommand(descriptor, DeviceKind.DEVICE_COMMON, 1, Encoding.UTF8.GetBytes(Module.er<string>(1016982807))) != ResultFlags.RetOK)
+        if (UsbDeviceHelper.ExecuteCommand(descriptor, DeviceKind.DEVICE_COMMON, (byte)CommonMessage.MSG_COMMON_OUT_GET_PARAM, Encoding.UTF8.GetBytes(Module.er<string>(1016982807))) != ResultFlags.RetOK)
         {
             Utilities.ConfirmAction(MainApplication.GetThemeValue(Module.ep<string>(2108553780)), MainApplication.GetThemeValue(Module.eq<string>(-2063638786)), this);
             return;
@@ -109,7 +109,7 @@ public partial class VersionNoticeWindow : Window
             Utilities.ConfirmAction(MainApplication.GetThemeValue(Module.en<string>(1207746432)), MainApplication.GetThemeValue(Module.eq<string>(-2063638786)), this);
             return;
         }
-        if (UsbDeviceHelper.ExecuteCommand(null, DeviceKind.DEVICE_COMMON, 3, null) != ResultFlags.RetOK)
+        if (UsbDeviceHelper.ExecuteCommand(null, DeviceKind.DEVICE_COMMON, (byte)CommonMessage.MSG_COMMON_OUT_REBOOT, null) != ResultFlags.RetOK)
         {
             Utilities.ConfirmAction(MainApplication.GetThemeValue(Module.en<string>(1207746432)), MainApplication.GetThemeValue(Module.ep<string>(1478491989)), this);
             return;

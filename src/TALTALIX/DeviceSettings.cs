@@ -196,12 +196,12 @@ namespace TALTALIX
 			set
 			{
 				NotifyPropertyExtensions.SetProperty(this, ref openStatus, value, GetRaisePropertyChanged(), Module.er<string>(429589556));
-				// Both endpoint read flags are set before IsPolling, which is assigned last on
+				// Both endpoint write flags are set before IsPolling, which is assigned last on
 				// both paths.
 				if (value)
 				{
-					UsbDeviceHelper.ep2ReadDone = true;
-					UsbDeviceHelper.ep3ReadDone = true;
+					UsbDeviceHelper.ep1WriteDone = true;
+					UsbDeviceHelper.ep2WriteDone = true;
 				}
 				else
 				{
@@ -614,7 +614,7 @@ namespace TALTALIX
 				// On failure the old rate is kept and no change is raised.
 				if (UsbDeviceHelper.IsPolling && !UsbDeviceHelper.IsConnectedFlag)
 				{
-					if (UsbDeviceHelper.SendSaveRequest(value) != ResultFlags.RetOK)
+					if (UsbDeviceHelper.SendAdcSamp(value) != ResultFlags.RetOK)
 					{
 						return;
 					}
@@ -634,7 +634,7 @@ namespace TALTALIX
 				// Same gate as ADCSamp: a failed send leaves the stored frequency unchanged.
 				if (UsbDeviceHelper.IsPolling && !UsbDeviceHelper.IsConnectedFlag)
 				{
-					if (UsbDeviceHelper.SendQueryRequest(value) != ResultFlags.RetOK)
+					if (UsbDeviceHelper.SendPwmFreq(value) != ResultFlags.RetOK)
 					{
 						return;
 					}

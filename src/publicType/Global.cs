@@ -25,9 +25,9 @@ public struct FrameHeader
 }
 
 [StructLayout(LayoutKind.Sequential, Pack = 1)]
-public struct StatusReply
+public struct PulseOffRequest
 {
-    public uint Status;
+    public uint Pin;
 }
 
 [StructLayout(LayoutKind.Sequential, Pack = 1)]
@@ -67,7 +67,7 @@ public struct ShortPair
 public struct PacketBundle
 {
     public Range Header;
-    public ChannelHeader Body;
+    public PulseFreqRequest Body;
     public PacketHeader Tail;
     public ChannelState State;
 }
@@ -106,9 +106,9 @@ public enum UsbEndpoint
 };
 
 [StructLayout(LayoutKind.Sequential, Pack = 1)]
-public struct RangeInfo
+public struct PwmOutRequest
 {
-    public uint Start;
+    public uint Pin;
 
     public uint End;
 }
@@ -127,11 +127,11 @@ public enum ResultFlags
 };
 
 [StructLayout(LayoutKind.Sequential, Pack = 1)]
-public struct PageBlock
+public struct PwmValRequest
 {
-    public uint Id;
+    public uint PinMask;
 
-    public PageBlock.PageSlot Slot;
+    public PwmValRequest.PageSlot Slot;
     /// <summary>
     /// Size = 64 pads each slot to 64 bytes.
     /// </summary>
@@ -176,40 +176,40 @@ public enum IoMessage
 };
 
 [StructLayout(LayoutKind.Sequential, Pack = 1)]
-public struct TimeStamp
+public struct PwmFreqRequest
 {
-    public uint Ticks;
+    public uint Frequency;
 }
 
 [StructLayout(LayoutKind.Sequential, Pack = 1)]
-public struct Window2
+public struct SetOutRequest
 {
     public uint Begin;
     public uint Finish;
 }
 
 [StructLayout(LayoutKind.Sequential, Pack = 1)]
-public struct Interval
+public struct SetValRequest
 {
-    public uint First;
+    public uint Pin;
 
-    public uint Last;
+    public uint Level;
 }
 
 [StructLayout(LayoutKind.Sequential, Pack = 1)]
-public struct DeviceInfo
+public struct UsbFrameHeader
 {
-    public byte Major;
-    public byte Minor;
-    public byte Patch;
-    public byte Build;
-    public ushort Revision;
+    public byte Head;
+    public byte Device;
+    public byte Direction;
+    public byte Command;
+    public ushort Length;
 }
 
 [StructLayout(LayoutKind.Sequential, Pack = 1)]
-internal struct ConfigBlock
+internal struct PinModeRequest
 {
-    public uint Setting;
+    public uint Pin;
 }
 
 internal class VersionInfo
@@ -219,19 +219,19 @@ internal class VersionInfo
 }
 
 [StructLayout(LayoutKind.Sequential, Pack = 1)]
-public struct Counter
+public struct PwmSwitchRequest
 {
-    public uint Total;
+    public uint Pin;
 }
 
 [StructLayout(LayoutKind.Sequential, Pack = 1)]
-public struct TimeSpan2
+public struct SetInRequest
 {
-    public uint Hours;
+    public uint Pin;
 
-    public uint Minutes;
+    public uint PullUp;
 
-    public uint Seconds;
+    public uint PullDown;
 }
 
 /// <summary>

@@ -72,7 +72,7 @@ namespace publicType
                         {
                             pullUp = this.Index;
                         }
-                        if (UsbDeviceHelper.SendIoRequest(this.Index, pullUp, pullDown) != ResultFlags.RetOK)
+                        if (UsbDeviceHelper.SendSetIn(this.Index, pullUp, pullDown) != ResultFlags.RetOK)
                         {
                             Utilities.ShowNotice(MainApplication.GetThemeValue("ipSetErr"), MainApplication.GetThemeValue("ipSetErrMes"), null);
                             return;
@@ -83,7 +83,7 @@ namespace publicType
                         // Index is used as a bit mask for the pin. Push-pull and pulse output pass
                         // that mask, while open-drain passes 0.
                         uint pushPull = (value == PinTypeDef.OUTPP || value == PinTypeDef.PULSEOUTCNT) ? this.Index : 0;
-                        if (UsbDeviceHelper.SendControlRequest(this.Index, pushPull, 0) != ResultFlags.RetOK)
+                        if (UsbDeviceHelper.SendSetOutVal(this.Index, pushPull, 0) != ResultFlags.RetOK)
                         {
                             Utilities.ShowNotice(MainApplication.GetThemeValue("ipSetErr"), MainApplication.GetThemeValue("ipSetErrMes"), null);
                             return;
@@ -102,7 +102,7 @@ namespace publicType
                     }
                     else if (value == PinTypeDef.PWMOUT)
                     {
-                        if (UsbDeviceHelper.SendRangeRequest(this.Index, 0) != ResultFlags.RetOK)
+                        if (UsbDeviceHelper.SendPwmOut(this.Index, 0) != ResultFlags.RetOK)
                         {
                             Utilities.ShowNotice(MainApplication.GetThemeValue("ipSetErr"), MainApplication.GetThemeValue("ipSetErrMes"), null);
                             return;
@@ -115,7 +115,7 @@ namespace publicType
                     }
                     else if (value == PinTypeDef.DUTYCAPTURE)
                     {
-                        if (UsbDeviceHelper.SendFixRequest(this.Index) != ResultFlags.RetOK)
+                        if (UsbDeviceHelper.SendDutyIn(this.Index) != ResultFlags.RetOK)
                         {
                             Utilities.ShowNotice(MainApplication.GetThemeValue("ipSetErr"), MainApplication.GetThemeValue("ipSetErrMes"), null);
                             return;
@@ -135,7 +135,7 @@ namespace publicType
                             }
                             diffPin = this.Index;
                         }
-                        if (UsbDeviceHelper.SendParamRequest(this.Index, diffPin) != ResultFlags.RetOK)
+                        if (UsbDeviceHelper.SendAdcIn(this.Index, diffPin) != ResultFlags.RetOK)
                         {
                             Utilities.ShowNotice(MainApplication.GetThemeValue("ipSetErr"), MainApplication.GetThemeValue("ipSetErrMes"), null);
                             return;
@@ -143,7 +143,7 @@ namespace publicType
                     }
                     else
                     {
-                        if (UsbDeviceHelper.SendLoadRequest(this.Index) != ResultFlags.RetOK)
+                        if (UsbDeviceHelper.SendSetNone(this.Index) != ResultFlags.RetOK)
                         {
                             Utilities.ShowNotice(MainApplication.GetThemeValue("ipSetErr"), MainApplication.GetThemeValue("ipSetErrMes"), null);
                             return;
@@ -198,7 +198,7 @@ namespace publicType
                         }
                         // A failed send returns before storing, so the bound value keeps showing
                         // the previous level.
-                        if (UsbDeviceHelper.SendConfigRequest(this.Index, setOut) != ResultFlags.RetOK)
+                        if (UsbDeviceHelper.SendSetVal(this.Index, setOut) != ResultFlags.RetOK)
                         {
                             return;
                         }
@@ -232,14 +232,14 @@ namespace publicType
                             }
                         }
                         // A failed trigger or reset keeps PulseOpen at its old value.
-                        if (UsbDeviceHelper.SendTriggerRequest(pinTrriger, pinTrrigerCnt) != ResultFlags.RetOK)
+                        if (UsbDeviceHelper.SendPulseOn(pinTrriger, pinTrrigerCnt) != ResultFlags.RetOK)
                         {
                             return;
                         }
                     }
                     else
                     {
-                        if (UsbDeviceHelper.SendResetRequest(this.Index) != ResultFlags.RetOK)
+                        if (UsbDeviceHelper.SendPulseOff(this.Index) != ResultFlags.RetOK)
                         {
                             return;
                         }
@@ -290,7 +290,7 @@ namespace publicType
                         }
                         // The frequency is pushed to the board only for pulse output. For other
                         // types it is just stored, to be used when a run is triggered.
-                        if (UsbDeviceHelper.SendFrequencyRequest(Update, UpdateCnt) != ResultFlags.RetOK)
+                        if (UsbDeviceHelper.SendPulseFreq(Update, UpdateCnt) != ResultFlags.RetOK)
                         {
                             return;
                         }
@@ -332,7 +332,7 @@ namespace publicType
                         }
                         // PulseCntRemain is set only after the board accepts the request. Without
                         // a board this command changes nothing.
-                        if (UsbDeviceHelper.SendPulseRequest(Update, Value, UpdateCnt) == ResultFlags.RetOK)
+                        if (UsbDeviceHelper.SendPulseCount(Update, Value, UpdateCnt) == ResultFlags.RetOK)
                         {
                             this.PulseCntRemain = this.PulseCntSend;
                         }
@@ -358,7 +358,7 @@ namespace publicType
                             {
                                 return;
                             }
-                            if (UsbDeviceHelper.SendResetRequest(this.Index) != ResultFlags.RetOK)
+                            if (UsbDeviceHelper.SendPulseOff(this.Index) != ResultFlags.RetOK)
                             {
                                 return;
                             }
@@ -383,14 +383,14 @@ namespace publicType
                     {
                         if (value)
                         {
-                            if (UsbDeviceHelper.SendEnumRequest(this.Index) != ResultFlags.RetOK)
+                            if (UsbDeviceHelper.SendPwmOn(this.Index) != ResultFlags.RetOK)
                             {
                                 return;
                             }
                         }
                         else
                         {
-                            if (UsbDeviceHelper.SendDescRequest(this.Index) != ResultFlags.RetOK)
+                            if (UsbDeviceHelper.SendPwmOff(this.Index) != ResultFlags.RetOK)
                             {
                                 return;
                             }
@@ -444,7 +444,7 @@ namespace publicType
                             Duty[i] = 0;
                         }
                     }
-                    if (UsbDeviceHelper.SendDutyRequest(Update, Duty) != ResultFlags.RetOK)
+                    if (UsbDeviceHelper.SendPwmVal(Update, Duty) != ResultFlags.RetOK)
                     {
                         return;
                     }
@@ -560,7 +560,7 @@ namespace publicType
                         }
                         // In board mode the counter is zeroed only if the board accepts the delete
                         // request. Outside board mode it is zeroed directly.
-                        if (UsbDeviceHelper.SendDeleteRequest(this.Index) != ResultFlags.RetOK)
+                        if (UsbDeviceHelper.SendDutyClear(this.Index) != ResultFlags.RetOK)
                         {
                             return;
                         }

@@ -12,8 +12,8 @@ public class UsbDeviceHelperTests : IDisposable
     public UsbDeviceHelperTests()
     {
         UsbDeviceHelper.Device = new USBDevice(new USBDeviceInfo());
-        UsbDeviceHelper.ep2ReadDone = true;
-        UsbDeviceHelper.ep3ReadDone = true;
+        UsbDeviceHelper.ep1WriteDone = true;
+        UsbDeviceHelper.ep2WriteDone = true;
         UsbDeviceHelper.isCommandPending = false;
         UsbDeviceHelper.IsPolling = true;
     }
@@ -41,22 +41,22 @@ public class UsbDeviceHelperTests : IDisposable
     [Fact]
     public void BuildCommandSendsNothingWhileNotPollingOrWhileAWriteIsOutstanding()
     {
-        // A completed write (OnEp2ReadCompleted) and ExecuteCommand reach WPF's message windows,
+        // A completed write (OnEp2WriteCompleted) and ExecuteCommand reach WPF's message windows,
         // which Mono cannot load, so the send itself is not run here.
-        UsbDeviceHelper.ep3ReadDone = false;
+        UsbDeviceHelper.ep2WriteDone = false;
         Assert.Equal(ResultFlags.RetBusy, UsbDeviceHelper.BuildCommand(DeviceKind.DEVICE_IO, 1, new byte[3]));
 
-        UsbDeviceHelper.ep3ReadDone = true;
+        UsbDeviceHelper.ep2WriteDone = true;
         UsbDeviceHelper.IsPolling = false;
         Assert.Equal(ResultFlags.RetDisconnect, UsbDeviceHelper.BuildCommand(DeviceKind.DEVICE_IO, 1, null));
-        Assert.True(UsbDeviceHelper.ep3ReadDone);
+        Assert.True(UsbDeviceHelper.ep2WriteDone);
 
         // A write that throws, as when the board is pulled, leaves pipe 2 free for the next one.
         USBDevice device = UsbDeviceHelper.Device;
         UsbDeviceHelper.IsPolling = true;
         UsbDeviceHelper.Device = null;
         Assert.Equal(ResultFlags.RetDisconnect, UsbDeviceHelper.BuildCommand(DeviceKind.DEVICE_IO, 1, null));
-        Assert.True(UsbDeviceHelper.ep3ReadDone);
+        Assert.True(UsbDeviceHelper.ep2WriteDone);
         UsbDeviceHelper.Device = device;
     }
 
@@ -97,7 +97,7 @@ public class UsbDeviceHelperTests : IDisposable
             return;
         }
 
-        // Header byte, channel, Patch, command id, or a length that is not the bytes read.
+        // Header byte, channel, direction, command id, or a length that is not the bytes read.
         UsbDeviceHelper.ep2Buffer[index] = value;
         UsbDeviceHelper.ParseResponse(length);
         Assert.Null(UsbDeviceHelper.responseData);
