@@ -6,16 +6,16 @@ using System.Windows.Forms;
 public partial class ChartControl : Control
 {
 	[MethodImpl(MethodImplOptions.NoInlining)]
-	public string ExportRows(List<double> values, string label = null)
+	public string AddReading(List<double> values, string label = null)
 	{
-		// Each monitor is released in finally only if it was actually entered. dataSource is
+		// Each monitor is released in finally only if it was actually entered. dataLock is
 		// taken before this, the order that ResetSeries and the layout methods use.
 		bool sourceTaken = false;
 		bool lockTaken = false;
 		string result;
 		try
 		{
-			EnterMonitor(this.dataSource, ref sourceTaken);
+			EnterMonitor(this.dataLock, ref sourceTaken);
 			EnterMonitor(this, ref lockTaken);
 			if (values.Count == 0)
 			{
@@ -26,19 +26,19 @@ public partial class ChartControl : Control
 				return Module.ep<string>(1784246972);
 			}
 			// Rejects a reading when the stored count would reach int.MaxValue.
-			if (this.Items[0].XOffsets.Count + 1 >= int.MaxValue)
+			if (this.Items[0].Samples.Count + 1 >= int.MaxValue)
 			{
 				return Module.en<string>(-1699566809);
 			}
-			if (this.autoFit)
+			if (this.isOpen)
 			{
-				if (this.isFiltered && this.lastTickW >= MaxCacheSize)
+				if (this.limitDataCache && this.sampleCount >= MaxCacheSize)
 				{
 					this.ResetSeries();
 				}
-				// A lastTickW of zero means no reading is stored yet, so the first reading seeds
+				// A sampleCount of zero means no reading is stored yet, so the first reading seeds
 				// both limits.
-				if (this.lastTickW != 0L)
+				if (this.sampleCount != 0L)
 				{
 					for (int i = 0; i < this.Items.Count; i++)
 					{
@@ -62,16 +62,16 @@ public partial class ChartControl : Control
 				}
 				if (this.autoFitY)
 				{
-					this.ArrangeSegments();
+					this.FitAxesToData();
 				}
 				int count = this.Items.Count;
 				int step;
 				for (int i = 0; i < count; i++)
 				{
-					this.Items[i].XOffsets.Add(values[i]);
+					this.Items[i].Samples.Add(values[i]);
 				}
 				this.Labels.Add(label);
-				this.lastTickW = this.Items[0].XOffsets.Count;
+				this.sampleCount = this.Items[0].Samples.Count;
 				if (this.groupSize != 1)
 				{
 					// Each full group of step readings becomes exactly two points, its high and
@@ -79,44 +79,44 @@ public partial class ChartControl : Control
 					step = 2 * this.groupSize;
 					for (int i = 0; i < count; i++)
 					{
-						this.Items[i].YOffsets.Add(values[i]);
+						this.Items[i].PendingSamples.Add(values[i]);
 					}
-					int pending = this.Items[0].YOffsets.Count;
+					int pending = this.Items[0].PendingSamples.Count;
 					double high = 0.0;
 					double low = 0.0;
 					int highIndex = 0;
 					int lowIndex = 0;
 					if (pending >= step)
 					{
-						// Adding 2 points per full group would pass availableHeight, so everything
+						// Adding 2 points per full group would pass plotWidth, so everything
 						// is laid out again instead of appended.
-						if (this.autoFitX && (int)(this.lastTickX + 2 * (pending / step)) > this.availableHeight)
+						if (this.autoFitX && (int)(this.contentWidth + 2 * (pending / step)) > this.plotWidth)
 						{
-							this.LayoutItems(true);
+							this.FitPointsToWidth(true);
 						}
 						else
 						{
 							for (int i = 0; i < count; i++)
 							{
-								for (int j = 0; j < this.Items[i].YOffsets.Count; j++)
+								for (int j = 0; j < this.Items[i].PendingSamples.Count; j++)
 								{
 									if (j % step == 0)
 									{
-										high = this.Items[i].YOffsets[j];
-										low = this.Items[i].YOffsets[j];
+										high = this.Items[i].PendingSamples[j];
+										low = this.Items[i].PendingSamples[j];
 										highIndex = 0;
 										lowIndex = 0;
 									}
 									else
 									{
-										if (high < this.Items[i].YOffsets[j])
+										if (high < this.Items[i].PendingSamples[j])
 										{
-											high = this.Items[i].YOffsets[j];
+											high = this.Items[i].PendingSamples[j];
 											highIndex = j;
 										}
-										if (low > this.Items[i].YOffsets[j])
+										if (low > this.Items[i].PendingSamples[j])
 										{
-											low = this.Items[i].YOffsets[j];
+											low = this.Items[i].PendingSamples[j];
 											lowIndex = j;
 										}
 									}
@@ -127,22 +127,22 @@ public partial class ChartControl : Control
 										// high.
 										if (highIndex > lowIndex)
 										{
-											this.Items[i].YPositions.Add(low);
-											this.Items[i].YPositions.Add(high);
+											this.Items[i].Points.Add(low);
+											this.Items[i].Points.Add(high);
 										}
 										else
 										{
-											this.Items[i].YPositions.Add(high);
-											this.Items[i].YPositions.Add(low);
+											this.Items[i].Points.Add(high);
+											this.Items[i].Points.Add(low);
 										}
 									}
 								}
-								this.Items[i].YOffsets.Clear();
+								this.Items[i].PendingSamples.Clear();
 							}
 						}
-						this.endTicks = this.Items[0].YPositions.Count;
-						// Example: endTicks 10 and currentLevel 4 give lastTickX 37.
-						this.lastTickX = (this.endTicks - 1L) * this.currentLevel + 1L;
+						this.pointCount = this.Items[0].Points.Count;
+						// Example: pointCount 10 and pointSpacing 4 give contentWidth 37.
+						this.contentWidth = (this.pointCount - 1L) * this.pointSpacing + 1L;
 						this.UpdateScrollRange(2);
 					}
 				}
@@ -153,15 +153,15 @@ public partial class ChartControl : Control
 					{
 						for (int i = 0; i < count; i++)
 						{
-							this.Items[i].YPositions.Add(values[i]);
+							this.Items[i].Points.Add(values[i]);
 						}
-						this.endTicks = this.Items[0].YPositions.Count;
-						this.lastTickX = (this.endTicks - 1L) * this.currentLevel + 1L;
+						this.pointCount = this.Items[0].Points.Count;
+						this.contentWidth = (this.pointCount - 1L) * this.pointSpacing + 1L;
 						this.UpdateScrollRange(1);
 					}
 					else
 					{
-						this.LayoutItems(true);
+						this.FitPointsToWidth(true);
 					}
 				}
 				this.frameStamp += 1UL;
@@ -177,7 +177,7 @@ public partial class ChartControl : Control
 			}
 			if (sourceTaken)
 			{
-				ExitMonitor(this.dataSource);
+				ExitMonitor(this.dataLock);
 			}
 		}
 		return result;

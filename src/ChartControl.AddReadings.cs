@@ -23,57 +23,57 @@ public partial class ChartControl : Control
 
 	private const string GroupFailedMessage = "[unreadable string 8]";
 
-	public event ChartControl.ItemsSwappedHandler RangeChanged2
+	public event ChartControl.RangeChangedHandler RangeChanged
 	{
 		add
 		{
-			ChartControl.ItemsSwappedHandler ab2 = this.cursorState;
-			ChartControl.ItemsSwappedHandler ab;
+			ChartControl.RangeChangedHandler current = this.rangeChangedHandler;
+			ChartControl.RangeChangedHandler previous;
 			do
 			{
-				ab = ab2;
-				ChartControl.ItemsSwappedHandler ab3 = (ChartControl.ItemsSwappedHandler)Delegate.Combine(ab, value);
+				previous = current;
+				ChartControl.RangeChangedHandler combined = (ChartControl.RangeChangedHandler)Delegate.Combine(previous, value);
 				// Lock-free subscribe. The loop retries whenever another thread changed the
 				// handler between the read and the exchange, so no subscription is lost.
-				ab2 = Interlocked.CompareExchange<ChartControl.ItemsSwappedHandler>(ref this.cursorState, ab3, ab);
+				current = Interlocked.CompareExchange<ChartControl.RangeChangedHandler>(ref this.rangeChangedHandler, combined, previous);
 			}
-			while (ab2 != ab);
+			while (current != previous);
 		}
 		remove
 		{
-			ChartControl.ItemsSwappedHandler ab2 = this.cursorState;
-			ChartControl.ItemsSwappedHandler ab;
+			ChartControl.RangeChangedHandler current = this.rangeChangedHandler;
+			ChartControl.RangeChangedHandler previous;
 			do
 			{
-				ab = ab2;
-				ChartControl.ItemsSwappedHandler ab3 = (ChartControl.ItemsSwappedHandler)Delegate.Remove(ab, value);
-				ab2 = Interlocked.CompareExchange<ChartControl.ItemsSwappedHandler>(ref this.cursorState, ab3, ab);
+				previous = current;
+				ChartControl.RangeChangedHandler combined = (ChartControl.RangeChangedHandler)Delegate.Remove(previous, value);
+				current = Interlocked.CompareExchange<ChartControl.RangeChangedHandler>(ref this.rangeChangedHandler, combined, previous);
 			}
-			while (ab2 != ab);
+			while (current != previous);
 		}
 	}
 
 	[MethodImpl(MethodImplOptions.NoInlining)]
-	public string BuildLabelText(List<List<double>> b, List<string> e = null)
+	public string AddReadings(List<List<double>> readings, List<string> labels = null)
 	{
-		// dataSource before this, as ResetSeries takes them.
-		lock (this.dataSource)
+		// dataLock before this, as ResetSeries takes them.
+		lock (this.dataLock)
 		lock (this)
 		{
-			if (b.Count == 0)
+			if (readings.Count == 0)
 			{
 				return EmptyDataMessage;
 			}
-			if (b[0].Count == 0)
+			if (readings[0].Count == 0)
 			{
 				return EmptyDataMessage;
 			}
-			if (b.Count != this.Items.Count)
+			if (readings.Count != this.Items.Count)
 			{
 				return SeriesCountMessage;
 			}
-			int count = b[0].Count;
-			foreach (List<double> current in b)
+			int count = readings[0].Count;
+			foreach (List<double> current in readings)
 			{
 				if (current.Count != count)
 				{
@@ -82,65 +82,65 @@ public partial class ChartControl : Control
 			}
 			// The sum is taken in long so it cannot overflow. A batch is refused if the stored
 			// count would reach int.MaxValue.
-			if ((long)this.Items[0].XOffsets.Count + (long)count >= 2147483647L)
+			if ((long)this.Items[0].Samples.Count + count >= int.MaxValue)
 			{
 				return CapacityMessage;
 			}
-			if (e == null)
+			if (labels == null)
 			{
 				// Null placeholders keep Labels aligned one-to-one with the samples.
-				e = new string[count].ToList();
+				labels = new string[count].ToList();
 			}
-			else if (e.Count != count)
+			else if (labels.Count != count)
 			{
 				return LabelCountMessage;
 			}
-			if (!this.autoFit)
+			if (!this.isOpen)
 			{
-				// With autoFit off, the batch is only validated. Nothing is stored, and success is
+				// With isOpen off, the batch is only validated. Nothing is stored, and success is
 				// returned.
 				return "";
 			}
-			if (this.isFiltered && this.lastTickW >= MaxCacheSize)
+			if (this.limitDataCache && this.sampleCount >= MaxCacheSize)
 			{
 				this.ResetSeries();
 			}
 			int seriesCount = this.Items.Count;
 			int groupLength = 2 * this.groupSize;
 			// No samples are stored yet, so the extremes come from this batch alone.
-			if (this.lastTickW == 0L)
+			if (this.sampleCount == 0L)
 			{
 				for (int i = 0; i < this.Items.Count; i++)
 				{
-					this.Items[i].MaxValue = MaxOfValues(b[i]);
-					this.Items[i].MinValue = MinOfValues(b[i]);
+					this.Items[i].MaxValue = MaxOfValues(readings[i]);
+					this.Items[i].MinValue = MinOfValues(readings[i]);
 				}
 			}
 			else
 			{
 				for (int i = 0; i < this.Items.Count; i++)
 				{
-					if (this.Items[i].MaxValue < MaxOfValues(b[i]))
+					if (this.Items[i].MaxValue < MaxOfValues(readings[i]))
 					{
-						this.Items[i].MaxValue = MaxOfValues(b[i]);
+						this.Items[i].MaxValue = MaxOfValues(readings[i]);
 					}
-					if (this.Items[i].MinValue > MinOfValues(b[i]))
+					if (this.Items[i].MinValue > MinOfValues(readings[i]))
 					{
-						this.Items[i].MinValue = MinOfValues(b[i]);
+						this.Items[i].MinValue = MinOfValues(readings[i]);
 					}
 				}
 			}
 			if (this.autoFitY)
 			{
-				this.ArrangeSegments();
+				this.FitAxesToData();
 			}
 			try
 			{
 				for (int j = 0; j < seriesCount; j++)
 				{
-					this.Items[j].XOffsets.AddRange(b[j]);
+					this.Items[j].Samples.AddRange(readings[j]);
 				}
-				this.Labels.AddRange(e);
+				this.Labels.AddRange(labels);
 			}
 			catch (Exception)
 			{
@@ -150,12 +150,12 @@ public partial class ChartControl : Control
 				return AppendFailedMessage;
 			}
 			// All series hold equal counts, so the first series stands for all of them.
-			this.lastTickW = (long)this.Items[0].XOffsets.Count;
+			this.sampleCount = (long)this.Items[0].Samples.Count;
 			if (this.groupSize == 1)
 			{
 				if (this.autoFitX)
 				{
-					this.LayoutItems(false);
+					this.FitPointsToWidth(false);
 				}
 				else
 				{
@@ -163,7 +163,7 @@ public partial class ChartControl : Control
 					{
 						for (int k = 0; k < seriesCount; k++)
 						{
-							this.Items[k].YPositions.AddRange(b[k]);
+							this.Items[k].Points.AddRange(readings[k]);
 						}
 					}
 					catch (Exception)
@@ -171,9 +171,9 @@ public partial class ChartControl : Control
 						this.ResetSeries();
 						return PlotFailedMessage;
 					}
-					this.endTicks = (long)this.Items[0].YPositions.Count;
-					// With endTicks 5 and currentLevel 3, lastTickX is 13.
-					this.lastTickX = (this.endTicks - 1L) * (long)this.currentLevel + 1L;
+					this.pointCount = (long)this.Items[0].Points.Count;
+					// With pointCount 5 and pointSpacing 3, contentWidth is 13.
+					this.contentWidth = (this.pointCount - 1L) * (long)this.pointSpacing + 1L;
 					this.UpdateScrollRange(count);
 				}
 			}
@@ -186,7 +186,7 @@ public partial class ChartControl : Control
 				{
 					for (int k = 0; k < seriesCount; k++)
 					{
-						this.Items[k].YOffsets.AddRange(b[k]);
+						this.Items[k].PendingSamples.AddRange(readings[k]);
 					}
 				}
 				catch (Exception)
@@ -194,17 +194,17 @@ public partial class ChartControl : Control
 					this.ResetSeries();
 					return GroupFailedMessage;
 				}
-				int pending = this.Items[0].YOffsets.Count;
+				int pending = this.Items[0].PendingSamples.Count;
 				if (pending >= groupLength)
 				{
 					// Only whole groups are reduced. With pending 19 and groupLength 8, 16 are
-					// processed and 3 stay in YOffsets for the next batch.
+					// processed and 3 stay in PendingSamples for the next batch.
 					int processed = groupLength * (pending / groupLength);
-					// If adding two points per group would pass availableHeight, the layout is
+					// If adding two points per group would pass plotWidth, the layout is
 					// rebuilt instead of extended.
-					if (this.autoFitX && (int)(this.lastTickX + (long)(2 * (pending / groupLength))) > this.availableHeight)
+					if (this.autoFitX && (int)(this.contentWidth + (long)(2 * (pending / groupLength))) > this.plotWidth)
 					{
-						this.LayoutItems(false);
+						this.FitPointsToWidth(false);
 					}
 					else
 					{
@@ -212,7 +212,7 @@ public partial class ChartControl : Control
 						double low = 0.0;
 						for (int n = 0; n < seriesCount; n++)
 						{
-							List<double> values = this.Items[n].YOffsets;
+							List<double> values = this.Items[n].PendingSamples;
 							int highIndex = 0;
 							int lowIndex = 0;
 							for (int m = 0; m < values.Count; m++)
@@ -244,21 +244,21 @@ public partial class ChartControl : Control
 									// equal the group start (0), high goes first.
 									if (highIndex <= lowIndex)
 									{
-										this.Items[n].YPositions.Add(high);
-										this.Items[n].YPositions.Add(low);
+										this.Items[n].Points.Add(high);
+										this.Items[n].Points.Add(low);
 									}
 									else
 									{
-										this.Items[n].YPositions.Add(low);
-										this.Items[n].YPositions.Add(high);
+										this.Items[n].Points.Add(low);
+										this.Items[n].Points.Add(high);
 									}
 								}
 							}
-							this.Items[n].YOffsets.RemoveRange(0, processed);
+							this.Items[n].PendingSamples.RemoveRange(0, processed);
 						}
 					}
-					this.endTicks = (long)this.Items[0].YPositions.Count;
-					this.lastTickX = (this.endTicks - 1L) * (long)this.currentLevel + 1L;
+					this.pointCount = (long)this.Items[0].Points.Count;
+					this.contentWidth = (this.pointCount - 1L) * (long)this.pointSpacing + 1L;
 					// The scroll range grows by two points for each completed group.
 					this.UpdateScrollRange(2 * (pending / groupLength));
 				}
@@ -282,16 +282,16 @@ public partial class ChartControl : Control
 				int lowIndex = 0;
 				for (int i = 0; i < this.Items.Count; i++)
 				{
-					this.Items[i].YPositions.Clear();
+					this.Items[i].Points.Clear();
 					if (this.groupSize == 1)
 					{
-						this.Items[i].YPositions.AddRange(this.Items[i].XOffsets);
-						this.Items[i].YOffsets.Clear();
+						this.Items[i].Points.AddRange(this.Items[i].Samples);
+						this.Items[i].PendingSamples.Clear();
 						continue;
 					}
 					int groupLength = 2 * this.groupSize;
 					int index = 0;
-					foreach (double value in this.Items[i].XOffsets)
+					foreach (double value in this.Items[i].Samples)
 					{
 						if (index % groupLength == 0)
 						{
@@ -317,26 +317,26 @@ public partial class ChartControl : Control
 						{
 							if (highIndex > lowIndex)
 							{
-								this.Items[i].YPositions.Add(low);
-								this.Items[i].YPositions.Add(high);
+								this.Items[i].Points.Add(low);
+								this.Items[i].Points.Add(high);
 							}
 							else
 							{
-								this.Items[i].YPositions.Add(high);
-								this.Items[i].YPositions.Add(low);
+								this.Items[i].Points.Add(high);
+								this.Items[i].Points.Add(low);
 							}
 						}
 						index++;
 					}
-					int complete = groupLength * (int)(this.lastTickW / (long)groupLength);
-					int remainder = (int)this.lastTickW % groupLength;
-					// Samples past the last complete group go back into YOffsets, so later batches
-					// continue the partial group. With lastTickW 19 and groupLength 8, complete is
+					int complete = groupLength * (int)(this.sampleCount / (long)groupLength);
+					int remainder = (int)this.sampleCount % groupLength;
+					// Samples past the last complete group go back into PendingSamples, so later batches
+					// continue the partial group. With sampleCount 19 and groupLength 8, complete is
 					// 16 and remainder is 3.
-					this.Items[i].YOffsets = this.Items[i].XOffsets.GetRange(complete, remainder);
+					this.Items[i].PendingSamples = this.Items[i].Samples.GetRange(complete, remainder);
 				}
-				this.endTicks = (long)this.Items[0].YPositions.Count;
-				this.lastTickX = (this.endTicks - 1L) * (long)this.currentLevel + 1L;
+				this.pointCount = (long)this.Items[0].Points.Count;
+				this.contentWidth = (this.pointCount - 1L) * (long)this.pointSpacing + 1L;
 			}
 			catch (Exception)
 			{
@@ -345,28 +345,28 @@ public partial class ChartControl : Control
 		}
 	}
 
-	public void OnRangeChanged(int b, int e)
+	public void OnRangeChanged(int start, int end)
 	{
-		if (this.cursorState != null)
+		if (this.rangeChangedHandler != null)
 		{
-			this.cursorState(this, b, e);
+			this.rangeChangedHandler(this, start, end);
 		}
 	}
 
-	private bool IsWholeRatio(int b)
+	private bool IsPowerOfTwo(int value)
 	{
-		return LogarithmOf((double)b, 2.0) % 1.0 == 0.0;
+		return LogarithmOf((double)value, 2.0) % 1.0 == 0.0;
 	}
 
-	private int FloorLog2(int b)
+	private int NextPowerOfTwo(int value)
 	{
-		double num = CeilingValue(LogarithmOf((double)b, 2.0));
+		double num = CeilingValue(LogarithmOf((double)value, 2.0));
 		return (int)PowerValue(2.0, num);
 	}
 
-	private int CeilLog2(int b)
+	private int PreviousPowerOfTwo(int value)
 	{
-		double num = FloorValue(LogarithmOf((double)b, 2.0));
+		double num = FloorValue(LogarithmOf((double)value, 2.0));
 		return (int)PowerValue(2.0, num);
 	}
 }

@@ -6,14 +6,14 @@ using System.Windows.Forms;
 
 public partial class ChartControl : Control
 {
-    protected virtual void DrawContent(Graphics g)
+    protected virtual void DrawHeadsAndLabels(Graphics g)
     {
         int width = GetWidth(this);
         int height = GetHeight(this);
         int axisX = leftMargin - 1;
-        // Bottom edge of the footer band, which starts at height - bottomMargin and is ColumnGap
+        // Bottom edge of the footer band, which starts at height - bottomMargin and is ScrollBarHeight
         // tall.
-        int baseY = height - bottomMargin + ColumnGap;
+        int baseY = height - bottomMargin + ScrollBarHeight;
 
         //draw background
         using (SolidBrush backBrush = CreateSolidBrush(GetBackColor(this)))
@@ -21,20 +21,20 @@ public partial class ChartControl : Control
             FillRectangleArea(g, backBrush, new Rectangle(0, topMargin, leftMargin, height - topMargin - bottomMargin));
         }
 
-        if (isPaginated)
+        if (showLeftHead)
         {
-            using (SolidBrush pageBrush = CreateSolidBrush(labelColor))
+            using (SolidBrush pageBrush = CreateSolidBrush(rowHeaderColor))
             {
                 using (Font pageFont = CreateFont(Module.er<string>(-1108958602), 13f, GraphicsUnit.Pixel))
                     DrawStringAt(g, Module.ep<string>(912449627), pageFont, pageBrush, new Point(5, topMargin - 30));
-                if (isCollapsed)
+                if (showScrollBar)
                     using (Font pageFont = CreateFont(Module.ep<string>(-1537799900), 13f, GraphicsUnit.Pixel))
                         DrawStringAt(g, Module.er<string>(-362349458), pageFont, pageBrush, new Point(5, baseY - 11));
             }
         }
 
         //draw grid lines
-        using (Pen barPen = CreatePenFromColor(barColor))
+        using (Pen barPen = CreatePenFromColor(rowHeaderLineColor))
         {
             DrawLineCoords(g, barPen, leftMargin, baseY, width, baseY);
 
@@ -51,8 +51,8 @@ public partial class ChartControl : Control
         }
 
         //draw data and label text
-        using (Pen axisPen = CreatePenFromColor(axisColor))
-        using (SolidBrush labelBrush = CreateSolidBrush(labelColor))
+        using (Pen axisPen = CreatePenFromColor(rowHeaderSegmentColor))
+        using (SolidBrush labelBrush = CreateSolidBrush(rowHeaderColor))
         {
             // Must match the row height used for the axis lines above, or labels drift off their
             // rows.
@@ -62,30 +62,30 @@ public partial class ChartControl : Control
             {
                 int rowTop = topMargin + i * rowHeight + i * 8;
 
-                if (isPaginated && showGrid)
+                if (showLeftHead && showYLabels)
                 {
-                    AnimationSettings axis = Axes[i];
+                    ChartAxis axis = Axes[i];
 
                     //find the distance from the start value to the first value on the period
-                    uint step = (uint)AbsoluteInt(axis.StartIndex) % axis.Period;
+                    uint step = (uint)AbsoluteInt(axis.TopValue) % axis.Period;
                     if (step != 0)
                     {
-                        if (axis.StartIndex > 0 && axis.StartIndex < axis.Period)
-                            step = (uint)axis.StartIndex;
-                        else if (axis.StartIndex > -(long)axis.Period && axis.StartIndex < 0)
-                            step = (uint)(axis.Period + axis.StartIndex);
-                        else if (axis.StartIndex < -(long)axis.Period)
-                            step = axis.Period - (uint)AbsoluteInt(axis.StartIndex) % axis.Period;
+                        if (axis.TopValue > 0 && axis.TopValue < axis.Period)
+                            step = (uint)axis.TopValue;
+                        else if (axis.TopValue > -(long)axis.Period && axis.TopValue < 0)
+                            step = (uint)(axis.Period + axis.TopValue);
+                        else if (axis.TopValue < -(long)axis.Period)
+                            step = axis.Period - (uint)AbsoluteInt(axis.TopValue) % axis.Period;
                     }
                     else
                     {
                         step = axis.Period;
                     }
 
-                    // Walks downward from StartIndex to EndIndex. The first stride lands on a
+                    // Walks downward from TopValue to BottomValue. The first stride lands on a
                     // multiple of Period, and after that the stride is a whole Period. Step must
                     // not be zero or the loop never ends.
-                    for (long value = axis.StartIndex; value >= axis.EndIndex; value -= (int)step)
+                    for (long value = axis.TopValue; value >= axis.BottomValue; value -= (int)step)
                     {
                         if (value % axis.Period != 0) continue;
 
@@ -97,35 +97,35 @@ public partial class ChartControl : Control
                         // Skips labels whose position is off the control or far out of range.
                         if (y < 0 || y > 100000) continue;
 
-                        if (!isInteractive)
+                        if (!showGrid)
                             DrawLineCoords(g, axisPen, axisX, y, axisX - 5, y);
 
-                        DrawStringWithFormat(g, PadLeftString(value.ToString(), fontSize, ' '), GetControlFont(this), labelBrush,
+                        DrawStringWithFormat(g, PadLeftString(value.ToString(), labelChars, ' '), GetControlFont(this), labelBrush,
                             new Point(7, y - GetFontHeight(GetControlFont(this)) / 2 + 2), GetTypographicFormat());
                     }
                 }
 
                 if (i < Axes.Count - 1)
                 {
-                    using (SolidBrush gapBrush = CreateSolidBrush(Color.FromArgb(55, barColor.R, barColor.G, barColor.B)))
+                    using (SolidBrush gapBrush = CreateSolidBrush(Color.FromArgb(55, rowHeaderLineColor.R, rowHeaderLineColor.G, rowHeaderLineColor.B)))
                     {
                         FillRectangleArea(g, gapBrush, new Rectangle(axisX, rowTop + rowHeight, width, 8));
                     }
                 }
             }
 
-            using (SolidBrush footBrush = CreateSolidBrush(Color.FromArgb(55, barColor.R, barColor.G, barColor.B)))
+            using (SolidBrush footBrush = CreateSolidBrush(Color.FromArgb(55, rowHeaderLineColor.R, rowHeaderLineColor.G, rowHeaderLineColor.B)))
             {
-                FillRectangleArea(g, footBrush, new Rectangle(axisX, height - bottomMargin, width, ColumnGap));
+                FillRectangleArea(g, footBrush, new Rectangle(axisX, height - bottomMargin, width, ScrollBarHeight));
             }
 
-            if (showLabels && AxisCount == 1)
+            if (showXLabels && AxisCount == 1)
             {
-                // One tick every offsetX pixels across the plot width, so offsetX must be
+                // One tick every tickSpacing pixels across the plot width, so tickSpacing must be
                 // non-zero.
-                for (int tick = 0; tick < (int)CeilingValue((double)(width - leftMargin) / (double)offsetX); tick++)
+                for (int tick = 0; tick < (int)CeilingValue((double)(width - leftMargin) / (double)tickSpacing); tick++)
                 {
-                    DrawLineCoords(g, axisPen, leftMargin + offsetX * tick, baseY, leftMargin + offsetX * tick, baseY - 3);
+                    DrawLineCoords(g, axisPen, leftMargin + tickSpacing * tick, baseY, leftMargin + tickSpacing * tick, baseY - 3);
                 }
             }
 
@@ -134,28 +134,28 @@ public partial class ChartControl : Control
             DrawStringAt(g, Module.ep<string>(1742961345), GetControlFont(this), labelBrush, new Point(leftMargin + lp, baseY + 10));
             lp += MeasureTextWidth(Module.eq<string>(-1205447669), GetControlFont(this));
 
-            Color textColor = labelColor;
+            Color textColor = rowHeaderColor;
             Font textFont = GetControlFont(this);
             int textY = baseY + 10;
-            // A level above 1 is drawn larger, bold and red, and raised 5px to make room for the
+            // A spacing above 1 is drawn larger, bold and red, and raised 5px to make room for the
             // bigger font.
-            if (currentLevel > 1)
+            if (pointSpacing > 1)
             {
                 textColor = Color.Red;
                 textFont = CreateFontFromFamily(GetFontFamily(textFont), GetFontSize(textFont) + 5f, FontStyle.Bold, GraphicsUnit.Pixel);
                 textY = baseY + 5;
             }
             using (SolidBrush levelBrush = CreateSolidBrush(textColor))
-                DrawStringAt(g, currentLevel.ToString(), textFont, levelBrush, new Point(leftMargin + lp, textY));
-            lp += MeasureTextWidth(currentLevel.ToString(), textFont);
-            if (currentLevel > 1)
+                DrawStringAt(g, pointSpacing.ToString(), textFont, levelBrush, new Point(leftMargin + lp, textY));
+            lp += MeasureTextWidth(pointSpacing.ToString(), textFont);
+            if (pointSpacing > 1)
                 textFont.Dispose();
 
             DrawStringAt(g, Module.eq<string>(1139897028), GetControlFont(this), labelBrush, new Point(leftMargin + lp, baseY + 10));
             lp += MeasureTextWidth(Module.eq<string>(-1337355035), GetControlFont(this));
             DrawStringAt(g, Module.er<string>(-829120510), GetControlFont(this), labelBrush, new Point(leftMargin + lp, baseY + 10));
 
-            textColor = labelColor;
+            textColor = rowHeaderColor;
             textFont = GetControlFont(this);
             textY = baseY + 10;
             if (groupSize > 1)
@@ -181,30 +181,30 @@ public partial class ChartControl : Control
 
     /// <summary>
     /// Draws each axis row's plot area and grid, the visible points of every visible series in its
-    /// row, the right-drag selection box, and last the hover ruler that BuildItems prepared.
+    /// row, the right-drag selection box, and last the hover ruler that BuildHoverRows prepared.
     /// </summary>
-    protected virtual void DrawBackground(Graphics g)
+    protected virtual void DrawPlot(Graphics g)
     {
         int width = GetWidth(this);
         int rowHeight = (GetHeight(this) - topMargin - bottomMargin - (Axes.Count - 1) * 8) / Axes.Count;
-        SplitIntoPages();
+        FindVisiblePoints();
 
         for (int i = 0; i < Axes.Count; i++)
         {
-            AnimationSettings axis = Axes[i];
+            ChartAxis axis = Axes[i];
             int rowTop = topMargin + i * rowHeight + i * 8;
             using (SolidBrush plotBrush = CreateSolidBrush(plotBackColor))
             {
                 FillRectangleArea(g, plotBrush, new Rectangle(leftMargin, rowTop, width - leftMargin, rowHeight));
             }
 
-            if (isInteractive && axis.Period != 0)
+            if (showGrid && axis.Period != 0)
             {
                 using (Pen gridPen = CreatePenFromColor(gridColor))
                 {
-                    // The values DrawContent labels: every multiple of Period from StartIndex down
-                    // to EndIndex.
-                    for (long value = axis.StartIndex - (axis.StartIndex % axis.Period + axis.Period) % axis.Period; value >= axis.EndIndex; value -= axis.Period)
+                    // The values DrawHeadsAndLabels labels: every multiple of Period from TopValue down
+                    // to BottomValue.
+                    for (long value = axis.TopValue - (axis.TopValue % axis.Period + axis.Period) % axis.Period; value >= axis.BottomValue; value -= axis.Period)
                     {
                         int y = ValueToY(axis, rowTop, rowHeight, value);
                         DrawLineCoords(g, gridPen, leftMargin, y, width, y);
@@ -218,12 +218,12 @@ public partial class ChartControl : Control
             if (!series.IsVisible)
                 continue;
 
-            AnimationSettings axis = Axes[series.Index];
-            int rowTop = topMargin + series.Index * rowHeight + series.Index * 8;
+            ChartAxis axis = Axes[series.AxisIndex];
+            int rowTop = topMargin + series.AxisIndex * rowHeight + series.AxisIndex * 8;
             List<Point> points = new List<Point>();
-            for (int i = anchorIndex; i <= headerBottom && i < series.YPositions.Count; i++)
+            for (int i = firstVisiblePoint; i <= lastVisiblePoint && i < series.Points.Count; i++)
             {
-                Point point = new Point(leftMargin + (i - anchorIndex) * currentLevel + dragStart, ValueToY(axis, rowTop, rowHeight, series.YPositions[i]));
+                Point point = new Point(leftMargin + (i - firstVisiblePoint) * pointSpacing + firstPointOffset, ValueToY(axis, rowTop, rowHeight, series.Points[i]));
                 // Stairs hold the previous value up to the next point, then step.
                 if (series.Style == RouteMode.Stairs && points.Count > 0)
                     points.Add(new Point(point.X, points[points.Count - 1].Y));
@@ -243,22 +243,22 @@ public partial class ChartControl : Control
 
         if (IsSelecting)
         {
-            int left = leftMargin + (Math.Min(dragStartX, dragStartY) - anchorIndex) * currentLevel + dragStart;
-            int right = leftMargin + (Math.Max(dragStartX, dragStartY) - anchorIndex) * currentLevel + dragStart;
+            int left = leftMargin + (Math.Min(selectionStart, selectionEnd) - firstVisiblePoint) * pointSpacing + firstPointOffset;
+            int right = leftMargin + (Math.Max(selectionStart, selectionEnd) - firstVisiblePoint) * pointSpacing + firstPointOffset;
             using (SolidBrush boxBrush = CreateSolidBrush(selectionBoxColor))
             {
                 FillRectangleArea(g, boxBrush, new Rectangle(left, topMargin, right - left + 1, GetHeight(this) - topMargin - bottomMargin));
             }
         }
 
-        PaintChart(g);
+        DrawHoverBox(g);
     }
 
     /// <summary>
-    /// Maps a value into its axis row as BuildItems does: UpperLimit at the row top, LowerLimit
+    /// Maps a value into its axis row as BuildHoverRows does: UpperLimit at the row top, LowerLimit
     /// at its last pixel.
     /// </summary>
-    private int ValueToY(AnimationSettings axis, int rowTop, int rowHeight, double value)
+    private int ValueToY(ChartAxis axis, int rowTop, int rowHeight, double value)
     {
         return rowTop + (int)CeilingValue((axis.UpperLimit - value) / (axis.UpperLimit - axis.LowerLimit) * (rowHeight - 1));
     }
@@ -266,45 +266,45 @@ public partial class ChartControl : Control
     protected virtual void DrawScrollThumb(Graphics g)
     {
         int overflow = 0;
-        using (SolidBrush drawBrush = CreateSolidBrush(backColor))
+        using (SolidBrush drawBrush = CreateSolidBrush(scrollBackColor))
         {
-            HandleBounds = new Rectangle(leftMargin, GetHeight(this) - bottomMargin, 0, ColumnGap);
+            ThumbBounds = new Rectangle(leftMargin, GetHeight(this) - bottomMargin, 0, ScrollBarHeight);
 
             // When the view runs past the last tick, the overshoot is added to the total so the
             // thumb shrinks.
-            if (baseOffset + availableHeight > lastTickX)
-                overflow = (int)(baseOffset + availableHeight - lastTickX);
+            if (scrollOffset + plotWidth > contentWidth)
+                overflow = (int)(scrollOffset + plotWidth - contentWidth);
 
-            if (lastTickX == 0L)
+            if (contentWidth == 0L)
             {
-                HandleBounds.Width = 0;
+                ThumbBounds.Width = 0;
             }
             else
             {
                 //define thumb size
-                HandleBounds.Width = (int)((double)availableHeight / (double)(lastTickX + overflow) * availableHeight);
+                ThumbBounds.Width = (int)((double)plotWidth / (double)(contentWidth + overflow) * plotWidth);
                 // A thumb that would fill the track is hidden, and otherwise it is never narrower
                 // than 40px.
-                if (HandleBounds.Width >= availableHeight)
-                    HandleBounds.Width = 0;
-                else if (HandleBounds.Width <= 40)
-                    HandleBounds.Width = 40;
+                if (ThumbBounds.Width >= plotWidth)
+                    ThumbBounds.Width = 0;
+                else if (ThumbBounds.Width <= 40)
+                    ThumbBounds.Width = 40;
             }
 
-            if (lastTickX - contentHeight == 0L)
+            if (contentWidth - visibleWidth == 0L)
             {
-                HandleBounds.X = 0;
+                ThumbBounds.X = 0;
             }
             else
             {
-                // Places the thumb in proportion to baseOffset over the scrollable range.
-                HandleBounds.X = (int)CeilingValue((double)baseOffset / (double)(lastTickX - contentHeight) * (availableHeight - HandleBounds.Width)) + leftMargin;
-                if (HandleBounds.X < 0)
-                    HandleBounds.X = 0;
+                // Places the thumb in proportion to scrollOffset over the scrollable range.
+                ThumbBounds.X = (int)CeilingValue((double)scrollOffset / (double)(contentWidth - visibleWidth) * (plotWidth - ThumbBounds.Width)) + leftMargin;
+                if (ThumbBounds.X < 0)
+                    ThumbBounds.X = 0;
             }
 
-            SetBrushColor(drawBrush, borderColor);
-            FillRectangleArea(g, drawBrush, HandleBounds);
+            SetBrushColor(drawBrush, scrollThumbColor);
+            FillRectangleArea(g, drawBrush, ThumbBounds);
         }
     }
 
@@ -313,38 +313,38 @@ public partial class ChartControl : Control
         int x;
         // A plain click centres the thumb on the pointer. While dragging, the original grab point
         // is kept.
-        if (!IsContextActive)
-            x = position - leftMargin - HandleBounds.Width / 2;
+        if (!IsThumbGrabbed)
+            x = position - leftMargin - ThumbBounds.Width / 2;
         else
             x = position - leftMargin - dragOffsetX;
 
-        // Example: 100 end ticks at level 2 gives 199.
-        lastTickX = (endTicks - 1L) * currentLevel + 1L;
+        // Example: 100 points at spacing 2 give 199.
+        contentWidth = (pointCount - 1L) * pointSpacing + 1L;
 
         // There is nothing to scroll when the thumb fills the track.
-        if (availableHeight == lastTickX || availableHeight <= HandleBounds.Width)
+        if (plotWidth == contentWidth || plotWidth <= ThumbBounds.Width)
         {
-            baseOffset = 0L;
+            scrollOffset = 0L;
         }
         else
         {
-            // Inverse of the thumb placement mapping, clamped to 0 through lastTickX -
-            // contentHeight.
-            baseOffset = (long)((double)x / (double)(availableHeight - HandleBounds.Width) * (lastTickX - contentHeight));
-            if (baseOffset < 0L)
-                baseOffset = 0L;
-            else if (baseOffset > lastTickX - contentHeight)
-                baseOffset = lastTickX - contentHeight;
+            // Inverse of the thumb placement mapping, clamped to 0 through contentWidth -
+            // visibleWidth.
+            scrollOffset = (long)((double)x / (double)(plotWidth - ThumbBounds.Width) * (contentWidth - visibleWidth));
+            if (scrollOffset < 0L)
+                scrollOffset = 0L;
+            else if (scrollOffset > contentWidth - visibleWidth)
+                scrollOffset = contentWidth - visibleWidth;
         }
 
         ArrangeRows(false);
     }
 
-    public event ItemChangedHandler MarkerAdded
+    public event ItemChangedHandler SeriesAdded
     {
         add
         {
-            ItemChangedHandler current = markerAddedHandler;
+            ItemChangedHandler current = seriesAddedHandler;
             ItemChangedHandler expected;
             // Lock-free update that retries if another thread changed the handler list between the
             // read and the swap.
@@ -352,78 +352,78 @@ public partial class ChartControl : Control
             {
                 expected = current;
                 ItemChangedHandler combined = (ItemChangedHandler)CombineDelegates(expected, value);
-                current = Interlocked.CompareExchange(ref markerAddedHandler, combined, expected);
+                current = Interlocked.CompareExchange(ref seriesAddedHandler, combined, expected);
             }
             while (!ReferenceEquals(current, expected));
         }
         remove
         {
-            ItemChangedHandler current = markerAddedHandler;
+            ItemChangedHandler current = seriesAddedHandler;
             ItemChangedHandler expected;
             do
             {
                 expected = current;
                 ItemChangedHandler remaining = (ItemChangedHandler)RemoveDelegate(expected, value);
-                current = Interlocked.CompareExchange(ref markerAddedHandler, remaining, expected);
+                current = Interlocked.CompareExchange(ref seriesAddedHandler, remaining, expected);
             }
             while (!ReferenceEquals(current, expected));
         }
     }
 
-    public void AddMarker(string b, Color e, RouteMode style = RouteMode.Line, bool visible = true, int axisIndex = 0)
+    public void AddSeries(string title, Color color, RouteMode style = RouteMode.Line, bool visible = true, int axisIndex = 0)
     {
         ChartSeries series = new ChartSeries();
         series.XPositions = new List<double>();
-        series.YPositions = new List<double>();
-        series.XOffsets = new List<double>();
-        series.YOffsets = new List<double>();
-        series.Title = b;
+        series.Points = new List<double>();
+        series.Samples = new List<double>();
+        series.PendingSamples = new List<double>();
+        series.Title = title;
 
         // If the title has nothing left once these substrings are removed, a generated title with
         // the series count is used instead.
-        string stripped = ReplaceText(ReplaceText(ReplaceText(ReplaceText(b, Module.eo<string>(1934208699), ""), Module.er<string>(-1155411168), ""), Module.en<string>(261225053), ""), Module.en<string>(481791391), "");
+        string stripped = ReplaceText(ReplaceText(ReplaceText(ReplaceText(title, Module.eo<string>(1934208699), ""), Module.er<string>(-1155411168), ""), Module.en<string>(261225053), ""), Module.en<string>(481791391), "");
         if (AreStringsEqual(stripped, ""))
             series.Title = ConcatTwo(Module.er<string>(-1972821857), Items.Count.ToString());
 
-        series.Tint = e;
+        series.Tint = color;
         series.Style = style;
         series.IsVisible = visible;
         // An axis index past the end falls back to the first axis.
         if (axisIndex >= Axes.Count)
             axisIndex = 0;
-        series.Index = axisIndex;
+        series.AxisIndex = axisIndex;
         Items.Add(series);
 
         int index = Items.Count - 1;
         // The event carries the caller's original title, not a generated one.
-        ItemChangedEventArgs args = new ItemChangedEventArgs(b, e, index);
-        if (markerAddedHandler != null)
-            markerAddedHandler.Invoke(this, args);
+        ItemChangedEventArgs args = new ItemChangedEventArgs(title, color, index);
+        if (seriesAddedHandler != null)
+            seriesAddedHandler.Invoke(this, args);
     }
 
-    public event ItemEventHandler RangeChanged
+    public event ItemEventHandler SeriesRemoved
     {
         add
         {
-            ItemEventHandler current = hitTester;
+            ItemEventHandler current = seriesRemovedHandler;
             ItemEventHandler expected;
             do
             {
                 expected = current;
                 ItemEventHandler combined = (ItemEventHandler)CombineDelegates(expected, value);
-                current = Interlocked.CompareExchange(ref hitTester, combined, expected);
+                current = Interlocked.CompareExchange(ref seriesRemovedHandler, combined, expected);
             }
             while (!ReferenceEquals(current, expected));
         }
         remove
         {
-            ItemEventHandler current = hitTester;
+            ItemEventHandler current = seriesRemovedHandler;
             ItemEventHandler expected;
             do
             {
                 expected = current;
                 ItemEventHandler remaining = (ItemEventHandler)RemoveDelegate(expected, value);
-                current = Interlocked.CompareExchange(ref hitTester, remaining, expected);
+                current = Interlocked.CompareExchange(ref seriesRemovedHandler, remaining, expected);
             }
             while (!ReferenceEquals(current, expected));
         }

@@ -27,7 +27,7 @@ public partial class ChartControl : System.Windows.Forms.Control
 
     public delegate void ItemEventHandler(object sender, ItemChangedEventArgs e);
 
-    public delegate void ItemsSwappedHandler(ChartControl sender, int index1, int index2);
+    public delegate void RangeChangedHandler(ChartControl sender, int start, int end);
 
     public enum AxisStatus
     {
@@ -38,50 +38,50 @@ public partial class ChartControl : System.Windows.Forms.Control
 
     /// <summary>
     /// Chooses how many items share one slot (groupSize) and how many slots one item spans
-    /// (currentLevel), from lastTickW against availableHeight. b grows the current group by a tenth
+    /// (pointSpacing), from sampleCount against plotWidth. grow grows the current group by a tenth
     /// (rounded up) in place of recomputing it.
     /// </summary>
-    private void LayoutItems(bool b = false)
+    private void FitPointsToWidth(bool grow = false)
     {
         // Items is the lock, so this must not run alongside other code that locks Items while it
         // is changed.
         lock (Items)
         {
-            if (lastTickW > availableHeight)
+            if (sampleCount > plotWidth)
             {
-                currentLevel = 1;
-                if (b)
+                pointSpacing = 1;
+                if (grow)
                 {
                     groupSize = (int)Math.Ceiling(groupSize * 1.1);
                 }
                 else
                 {
-                    // Example: lastTickW 250 and availableHeight 100 give groupSize 3. A later
-                    // call with b set gives ceil(3.3) = 4, and a group of 1 grows to 2.
-                    groupSize = (int)Math.Ceiling((double)lastTickW / (double)availableHeight);
+                    // Example: sampleCount 250 and plotWidth 100 give groupSize 3. A later
+                    // call with grow set gives ceil(3.3) = 4, and a group of 1 grows to 2.
+                    groupSize = (int)Math.Ceiling((double)sampleCount / (double)plotWidth);
                 }
             }
-            else if (lastTickW != availableHeight)
+            else if (sampleCount != plotWidth)
             {
                 groupSize = 1;
-                // Guard: lastTickW of 1 would make the divisor below zero.
-                if (availableHeight == 1 || lastTickW == 1L)
+                // Guard: sampleCount of 1 would make the divisor below zero.
+                if (plotWidth == 1 || sampleCount == 1L)
                 {
-                    currentLevel = 1;
+                    pointSpacing = 1;
                 }
                 else
                 {
-                    // Example: availableHeight 100 and lastTickW 10 give floor(99 / 9) = 11.
-                    currentLevel = (int)Math.Floor((availableHeight - 1d) / (lastTickW - 1L));
+                    // Example: plotWidth 100 and sampleCount 10 give floor(99 / 9) = 11.
+                    pointSpacing = (int)Math.Floor((plotWidth - 1d) / (sampleCount - 1L));
                 }
             }
             else
             {
-                currentLevel = 1;
+                pointSpacing = 1;
                 groupSize = 1;
             }
             // Scrolling restarts at the first item whenever the grouping is recomputed.
-            baseOffset = 0L;
+            scrollOffset = 0L;
             RebuildSeries();
         }
     }
@@ -90,7 +90,7 @@ public partial class ChartControl : System.Windows.Forms.Control
     /// Fits each axis's limits to its visible items. A window that already holds the data well is
     /// left as it is, so the view does not move on every update.
     /// </summary>
-    private void ArrangeSegments()
+    private void FitAxesToData()
     {
         for (int axis = 0; axis < Axes.Count; axis++)
         {
@@ -101,7 +101,7 @@ public partial class ChartControl : System.Windows.Forms.Control
             // MaxValue and lower as the smallest MinValue among them.
             for (int i = 0; i < Items.Count; i++)
             {
-                if (Items[i].Index != axis || !Items[i].IsVisible)
+                if (Items[i].AxisIndex != axis || !Items[i].IsVisible)
                 {
                     continue;
                 }
@@ -148,7 +148,7 @@ public partial class ChartControl : System.Windows.Forms.Control
                 }
             }
 
-            AnimationSettings settings = Axes[axis];
+            ChartAxis settings = Axes[axis];
             double span = settings.UpperLimit - settings.LowerLimit;
             double dataRange = upper - lower;
             // While the data fills no more than two thirds of the window, the width stays the

@@ -16,9 +16,9 @@ public partial class ChartControl : Control
 		// Assumes Axes is non-empty and leaves 8 px between rows. Uses the top and bottom margins
 		// from the previous call, since they are set further down.
 		int rowHeight = (GetHeight(this) - topMargin - bottomMargin - (Axes.Count - 1) * 8) / Axes.Count;
-		foreach (AnimationSettings item in Axes)
+		foreach (ChartAxis item in Axes)
 		{
-			AnimationSettings axis = item;
+			ChartAxis axis = item;
 			// Snaps limits within 1E-06 of a whole number, so float noise does not change the
 			// label length or the truncated Count.
 			if (AbsoluteDouble(axis.UpperLimit - FloorValue(axis.UpperLimit)) < 1E-06)
@@ -60,8 +60,8 @@ public partial class ChartControl : Control
 			}
 			// Uses the running maximum, so after the loop this fits the widest label of any axis.
 			labelWidth = maxLabelLength * ((int)GetFontSize(GetControlFont(this)) / 2);
-			axis.StartIndex = (int)FloorValue(axis.UpperLimit);
-			axis.EndIndex = (int)CeilingValue(axis.LowerLimit);
+			axis.TopValue = (int)FloorValue(axis.UpperLimit);
+			axis.BottomValue = (int)CeilingValue(axis.LowerLimit);
 			axis.Count = (uint)axis.Amplitude;
 			period = 1u;
 			remaining = axis.Count;
@@ -127,9 +127,9 @@ public partial class ChartControl : Control
 			}
 			axis.Period = period;
 			// Overwritten on every axis, so the last axis decides it.
-			offsetX = (int)CeilingValue((double)((double)period * (double)(rowHeight - 1) / (axis.UpperLimit - axis.LowerLimit)));
+			tickSpacing = (int)CeilingValue((double)((double)period * (double)(rowHeight - 1) / (axis.UpperLimit - axis.LowerLimit)));
 		}
-		if (isPaginated)
+		if (showLeftHead)
 		{
 			leftMargin = labelWidth + 8 + 5;
 		}
@@ -137,7 +137,7 @@ public partial class ChartControl : Control
 		{
 			leftMargin = 0;
 		}
-		if (isMeasured)
+		if (showTopHead)
 		{
 			topMargin = 40;
 		}
@@ -145,74 +145,74 @@ public partial class ChartControl : Control
 		{
 			topMargin = 5;
 		}
-		if (hasOverflow && isCollapsed)
+		if (showBottomHead && showScrollBar)
 		{
 			bottomMargin = 60;
-			ColumnGap = 25;
+			ScrollBarHeight = 25;
 		}
-		else if (hasOverflow && !isCollapsed)
+		else if (showBottomHead && !showScrollBar)
 		{
 			bottomMargin = 35;
-			ColumnGap = 0;
+			ScrollBarHeight = 0;
 		}
-		else if (!hasOverflow && isCollapsed)
+		else if (!showBottomHead && showScrollBar)
 		{
 			bottomMargin = 30;
-			ColumnGap = 25;
+			ScrollBarHeight = 25;
 		}
-		else if (!hasOverflow && !isCollapsed)
+		else if (!showBottomHead && !showScrollBar)
 		{
 			bottomMargin = 5;
-			ColumnGap = 25;
+			ScrollBarHeight = 25;
 		}
-		fontSize = maxLabelLength;
-		ContentOffset = GetWidth(this) - leftMargin;
-		RemainingHeight = GetHeight(this) - topMargin - bottomMargin;
-		if (ContentOffset < 0)
+		labelChars = maxLabelLength;
+		PlotAreaWidth = GetWidth(this) - leftMargin;
+		PlotAreaHeight = GetHeight(this) - topMargin - bottomMargin;
+		if (PlotAreaWidth < 0)
 		{
-			ContentOffset = 0;
+			PlotAreaWidth = 0;
 		}
-		if (RemainingHeight < 0)
+		if (PlotAreaHeight < 0)
 		{
-			RemainingHeight = 0;
+			PlotAreaHeight = 0;
 		}
-		availableHeight = GetWidth(this) - leftMargin;
-		lastTickX = (endTicks - 1) * currentLevel + 1;
-		contentHeight = (int)(lastTickX - baseOffset);
-		if (contentHeight > availableHeight)
+		plotWidth = GetWidth(this) - leftMargin;
+		contentWidth = (pointCount - 1) * pointSpacing + 1;
+		visibleWidth = (int)(contentWidth - scrollOffset);
+		if (visibleWidth > plotWidth)
 		{
-			contentHeight = availableHeight;
+			visibleWidth = plotWidth;
 		}
 		InvalidateControl(this);
 	}
 
-	public void SplitIntoPages()
+	public void FindVisiblePoints()
 	{
 		long tickPosition = 0;
 		// Starts from the first tick at or after the scroll offset.
-		int firstTick = (int)FloorValue((baseOffset - 1.0) / (double)currentLevel) + 1;
-		anchorIndex = firstTick;
-		dragStart = (int)((long)(firstTick + 1 - 1) * (long)currentLevel + 1 - baseOffset) - 1;
+		int firstTick = (int)FloorValue((scrollOffset - 1.0) / (double)pointSpacing) + 1;
+		firstVisiblePoint = firstTick;
+		firstPointOffset = (int)((long)(firstTick + 1 - 1) * (long)pointSpacing + 1 - scrollOffset) - 1;
 		// Steps back one tick so a partly hidden tick before the view is included.
-		if (dragStart > 0)
+		if (firstPointOffset > 0)
 		{
-			anchorIndex--;
-			dragStart -= currentLevel;
+			firstVisiblePoint--;
+			firstPointOffset -= pointSpacing;
 		}
-		int lastTick = (int)FloorValue(((double)baseOffset + (double)availableHeight - 1.0) / (double)currentLevel) + 1;
-		headerBottom = lastTick - 1;
-		tickPosition = headerBottom * currentLevel + 1;
-		firstVisible = (int)((long)availableHeight - (tickPosition - baseOffset));
+		int lastTick = (int)FloorValue(((double)scrollOffset + (double)plotWidth - 1.0) / (double)pointSpacing) + 1;
+		lastVisiblePoint = lastTick - 1;
+		tickPosition = lastVisiblePoint * pointSpacing + 1;
+		trailingWidth = (int)((long)plotWidth - (tickPosition - scrollOffset));
 		// Takes one more tick when space is left after the last whole one.
-		if (firstVisible > 0)
+		if (trailingWidth > 0)
 		{
-			headerBottom++;
+			lastVisiblePoint++;
 		}
 		// Never goes past the final tick.
-		if (headerBottom > endTicks - 1)
+		if (lastVisiblePoint > pointCount - 1)
 		{
-			headerBottom = (int)endTicks - 1;
-			firstVisible = 0;
+			lastVisiblePoint = (int)pointCount - 1;
+			trailingWidth = 0;
 		}
 	}
 

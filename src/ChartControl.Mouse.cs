@@ -20,23 +20,23 @@ public partial class ChartControl : Control
             }
             else
             {
-                area = new Rectangle(leftMargin, GetHeight(this) - bottomMargin, GetWidth(this) - leftMargin, ColumnGap);
+                area = new Rectangle(leftMargin, GetHeight(this) - bottomMargin, GetWidth(this) - leftMargin, ScrollBarHeight);
                 if (area.Contains(LastMouseLocation))
                 {
-                    if (IsHotTrack)
+                    if (IsOverThumb)
                     {
-                        IsContextActive = true;
+                        IsThumbGrabbed = true;
                         // Keep the press offset within the handle, so dragging moves the handle
                         // without jumping.
-                        dragOffsetX = LastMouseLocation.X - HandleBounds.X;
+                        dragOffsetX = LastMouseLocation.X - ThumbBounds.X;
                     }
                     else
                     {
-                        IsContextActive = false;
+                        IsThumbGrabbed = false;
                     }
 
                     SetScrollPosition(LastMouseLocation.X);
-                    IsPressed = true;
+                    IsScrollBarPressed = true;
                 }
                 else
                 {
@@ -46,7 +46,7 @@ public partial class ChartControl : Control
                         // Rows share the plot height after 8 px gaps between them. For example,
                         // height 400 with margins 20 and 40 and three axes gives (340 - 16) / 3 =
                         // 108, so rows start at 20, 136 and 252. A click in a gap matches no row
-                        // and leaves ActiveIndex as it was.
+                        // and leaves ActiveAxis as it was.
                         int rowHeight = (GetHeight(this) - topMargin - bottomMargin - (Axes.Count - 1) * 8) / Axes.Count;
                         for (int i = 0; i < Axes.Count; i++)
                         {
@@ -54,7 +54,7 @@ public partial class ChartControl : Control
                             Rectangle row = new Rectangle(leftMargin, rowTop, GetWidth(this) - leftMargin, rowHeight);
                             if (row.Contains(LastMouseLocation))
                             {
-                                ActiveIndex = i;
+                                ActiveAxis = i;
                                 break;
                             }
                         }
@@ -66,11 +66,11 @@ public partial class ChartControl : Control
         if (GetMouseButton(e) == MouseButtons.Right)
         {
             Rectangle plotArea = new Rectangle(leftMargin, topMargin, GetWidth(this) - leftMargin, GetHeight(this) - topMargin - bottomMargin);
-            // A capture starts only when there are ticks, since lastTickW is the upper bound
+            // A capture starts only when there are ticks, since sampleCount is the upper bound
             // later.
-            if (plotArea.Contains(LastMouseLocation) && allowRightClickCapture && lastTickW != 0L)
+            if (plotArea.Contains(LastMouseLocation) && allowRightClickCapture && sampleCount != 0L)
             {
-                IsDragging = true;
+                IsCapturing = true;
                 ArrangeRows(false);
             }
         }
@@ -83,54 +83,54 @@ public partial class ChartControl : Control
         if (GetMouseButton(e) == MouseButtons.Left)
         {
             IsTracking = false;
-            IsPressed = false;
-            ActiveIndex = -1;
-            IsHotTrack = false;
+            IsScrollBarPressed = false;
+            ActiveAxis = -1;
+            IsOverThumb = false;
             IsHandleGrabbed = false;
             IsActive = false;
             ArrangeRows(false);
         }
         else if (GetMouseButton(e) == MouseButtons.Right && allowRightClickCapture)
         {
-            lock (dataSource)
+            lock (dataLock)
             {
                 // Equal ends mean a right click without a drag, so nothing is reported.
-                if (dragStartY != dragStartX && IsDragging)
+                if (selectionEnd != selectionStart && IsCapturing)
                 {
                     // Put the ends in order, so a drag in either direction gives X as the lower
                     // bound.
-                    if (dragStartY < dragStartX)
+                    if (selectionEnd < selectionStart)
                     {
-                        int swap = dragStartY;
-                        dragStartY = dragStartX;
-                        dragStartX = swap;
+                        int swap = selectionEnd;
+                        selectionEnd = selectionStart;
+                        selectionStart = swap;
                     }
 
                     if (groupSize > 1)
                     {
                         int step = 2 * groupSize;
-                        dragStartX = step * (dragStartX / 2);
+                        selectionStart = step * (selectionStart / 2);
                     }
 
                     if (groupSize > 1)
                     {
                         int step = 2 * groupSize;
-                        dragStartY = step * (dragStartY / 2) + step - 1;
+                        selectionEnd = step * (selectionEnd / 2) + step - 1;
                     }
 
-                    // Only a strictly increasing range inside [0, lastTickW) is reported. If
+                    // Only a strictly increasing range inside [0, sampleCount) is reported. If
                     // rounding pushes the end past the last tick, the range is dropped.
-                    if (dragStartY > dragStartX && dragStartX >= 0 && dragStartY < lastTickW)
+                    if (selectionEnd > selectionStart && selectionStart >= 0 && selectionEnd < sampleCount)
                     {
-                        OnRangeChanged(dragStartX, dragStartY);
+                        OnRangeChanged(selectionStart, selectionEnd);
                     }
                 }
             }
 
-            IsDragging = false;
+            IsCapturing = false;
             IsSelecting = false;
-            dragStartX = 0;
-            dragStartY = 0;
+            selectionStart = 0;
+            selectionEnd = 0;
         }
 
         base.OnMouseUp(e);
@@ -140,22 +140,22 @@ public partial class ChartControl : Control
     {
         Point previous = LastMouseLocation;
         LastMouseLocation = GetMouseLocation(e);
-        IsHotTrack = HandleBounds.Contains(LastMouseLocation);
+        IsOverThumb = ThumbBounds.Contains(LastMouseLocation);
 
-        if (IsPressed)
+        if (IsScrollBarPressed)
         {
             SetScrollPosition(LastMouseLocation.X);
         }
-        else if (ActiveIndex >= 0 && GetMouseButton(e) == MouseButtons.Left)
+        else if (ActiveAxis >= 0 && GetMouseButton(e) == MouseButtons.Left)
         {
             if (allowHorizontalPan)
             {
                 // Dragging right brings earlier frames into view, within the scrollable range.
-                baseOffset -= LastMouseLocation.X - previous.X;
-                if (baseOffset > lastTickX - availableHeight)
-                    baseOffset = lastTickX - availableHeight;
-                if (baseOffset < 0L)
-                    baseOffset = 0L;
+                scrollOffset -= LastMouseLocation.X - previous.X;
+                if (scrollOffset > contentWidth - plotWidth)
+                    scrollOffset = contentWidth - plotWidth;
+                if (scrollOffset < 0L)
+                    scrollOffset = 0L;
             }
 
             if (allowVerticalPan)
@@ -163,25 +163,25 @@ public partial class ChartControl : Control
                 // The limits move by the dragged share of the row, so the curve follows the
                 // pointer.
                 int rowHeight = (GetHeight(this) - topMargin - bottomMargin - (Axes.Count - 1) * 8) / Axes.Count;
-                AnimationSettings axis = Axes[ActiveIndex];
+                ChartAxis axis = Axes[ActiveAxis];
                 double shift = (double)(LastMouseLocation.Y - previous.Y) / rowHeight * (axis.UpperLimit - axis.LowerLimit);
                 axis.UpperLimit += shift;
                 axis.LowerLimit += shift;
             }
         }
 
-        if (IsDragging)
+        if (IsCapturing)
         {
-            dragStartX = FrameAt(MouseDownLocation.X);
-            dragStartY = FrameAt(LastMouseLocation.X);
+            selectionStart = FrameAt(MouseDownLocation.X);
+            selectionEnd = FrameAt(LastMouseLocation.X);
             IsSelecting = true;
         }
 
         Rectangle plotArea = new Rectangle(leftMargin, topMargin, GetWidth(this) - leftMargin, GetHeight(this) - topMargin - bottomMargin);
-        IsDraggingBar = isLocked && plotArea.Contains(LastMouseLocation);
-        if (IsDraggingBar)
+        IsHoverShown = showChannelValues && plotArea.Contains(LastMouseLocation);
+        if (IsHoverShown)
         {
-            BuildItems();
+            BuildHoverRows();
         }
 
         ArrangeRows(false);
@@ -189,22 +189,22 @@ public partial class ChartControl : Control
     }
 
     /// <summary>
-    /// The plotted point under x, found as BuildItems finds it and kept inside the stored points.
+    /// The plotted point under x, found as BuildHoverRows finds it and kept inside the stored points.
     /// </summary>
     private int FrameAt(int x)
     {
-        long frame = (long)RoundValue(((double)baseOffset + x - leftMargin) / currentLevel);
-        if (frame > endTicks - 1L)
-            frame = endTicks - 1L;
+        long frame = (long)RoundValue(((double)scrollOffset + x - leftMargin) / pointSpacing);
+        if (frame > pointCount - 1L)
+            frame = pointCount - 1L;
         return frame < 0L ? 0 : (int)frame;
     }
 
     protected override void OnMouseLeave(EventArgs e)
     {
-        IsHotTrack = false;
+        IsOverThumb = false;
         IsHandleGrabbed = false;
         IsActive = false;
-        IsDraggingBar = false;
+        IsHoverShown = false;
         ArrangeRows(false);
         base.OnMouseLeave(e);
     }

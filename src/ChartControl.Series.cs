@@ -10,62 +10,62 @@ public partial class ChartControl : Control
 	/// Lock-free add: the loop combines with the handler last read and retries if another thread
 	/// replaced it before CompareExchange stored the result.
 	/// </summary>
-	public event NotifyHandler Refreshed
+	public event NotifyHandler Cleared
 	{
 		add
 		{
-			NotifyHandler val = refreshHandler;
-			NotifyHandler val2;
+			NotifyHandler current = clearedHandler;
+			NotifyHandler previous;
 			do
 			{
-				val2 = val;
-				NotifyHandler value2 = (NotifyHandler)Delegate.Combine((Delegate)val2, (Delegate)value);
-				val = Interlocked.CompareExchange(ref refreshHandler, value2, val2);
+				previous = current;
+				NotifyHandler combined = (NotifyHandler)Delegate.Combine(previous, value);
+				current = Interlocked.CompareExchange(ref clearedHandler, combined, previous);
 			}
-			while (val != val2);
+			while (current != previous);
 		}
 		remove
 		{
 			// Same retry loop as add, so concurrent removals and additions are not lost.
-			NotifyHandler val = refreshHandler;
-			NotifyHandler val2;
+			NotifyHandler current = clearedHandler;
+			NotifyHandler previous;
 			do
 			{
-				val2 = val;
-				NotifyHandler value2 = (NotifyHandler)Delegate.Remove((Delegate)val2, (Delegate)value);
-				val = Interlocked.CompareExchange(ref refreshHandler, value2, val2);
+				previous = current;
+				NotifyHandler combined = (NotifyHandler)Delegate.Remove(previous, value);
+				current = Interlocked.CompareExchange(ref clearedHandler, combined, previous);
 			}
-			while (val != val2);
+			while (current != previous);
 		}
 	}
 
-	public void RemoveItem(int b)
+	public void RemoveItem(int index)
 	{
-		ChartSeries removed = Items[b];
-		Items.RemoveAt(b);
+		ChartSeries removed = Items[index];
+		Items.RemoveAt(index);
 		// Removing the last series resets scrolling and label state the same way Reset does.
 		if (Items.Count == 0)
 		{
-			headerBottom = -1;
+			lastVisiblePoint = -1;
 			groupSize = 1;
-			currentLevel = 1;
+			pointSpacing = 1;
 			firstTick = 0L;
-			lastTickX = 0L;
-			baseOffset = 0L;
-			lastTickW = 0L;
-			endTicks = 0L;
-			anchorIndex = 0;
-			firstVisible = 0;
-			dragStart = 0;
-			contentHeight = 0;
+			contentWidth = 0L;
+			scrollOffset = 0L;
+			sampleCount = 0L;
+			pointCount = 0L;
+			firstVisiblePoint = 0;
+			trailingWidth = 0;
+			firstPointOffset = 0;
+			visibleWidth = 0;
 			Labels.Clear();
 		}
-		if (hitTester != null)
+		if (seriesRemovedHandler != null)
 		{
-			ItemEventHandler eventHandler = hitTester;
+			ItemEventHandler eventHandler = seriesRemovedHandler;
 			// The event carries the removed series' title, tint and the index it had before
 			// removal.
-			ItemChangedEventArgs e = new ItemChangedEventArgs(removed.Title, removed.Tint, b);
+			ItemChangedEventArgs e = new ItemChangedEventArgs(removed.Title, removed.Tint, index);
 			eventHandler(this, e);
 		}
 	}
@@ -73,36 +73,36 @@ public partial class ChartControl : Control
 	public void Reset()
 	{
 		Items.Clear();
-		if (refreshHandler != null)
+		if (clearedHandler != null)
 		{
-			refreshHandler(this);
+			clearedHandler(this);
 		}
-		headerBottom = -1;
+		lastVisiblePoint = -1;
 		groupSize = 1;
-		currentLevel = 1;
+		pointSpacing = 1;
 		firstTick = 0L;
-		lastTickX = 0L;
-		baseOffset = 0L;
-		lastTickW = 0L;
-		endTicks = 0L;
-		anchorIndex = 0;
-		firstVisible = 0;
-		dragStart = 0;
-		contentHeight = 0;
+		contentWidth = 0L;
+		scrollOffset = 0L;
+		sampleCount = 0L;
+		pointCount = 0L;
+		firstVisiblePoint = 0;
+		trailingWidth = 0;
+		firstPointOffset = 0;
+		visibleWidth = 0;
 		Labels.Clear();
 	}
 
 	/// <summary>
 	/// Clears point data but keeps the series, their styles and the axis limits; groupSize and
-	/// currentLevel are left as they are.
+	/// pointSpacing are left as they are.
 	/// </summary>
 	public void ResetSeries()
 	{
-		object obj = dataSource;
+		object obj = dataLock;
 		bool lockTaken = false;
 		try
 		{
-			// Locks are taken as dataSource, then this control; the other layout methods use the
+			// Locks are taken as dataLock, then this control; the other layout methods use the
 			// same order.
 			Monitor.Enter(obj, ref lockTaken);
 			ChartControl obj2 = this;
@@ -112,20 +112,20 @@ public partial class ChartControl : Control
 				Monitor.Enter(obj2, ref lockTaken2);
 				foreach (ChartSeries item in Items)
 				{
-					item.XOffsets.Clear();
-					item.YPositions.Clear();
-					item.YOffsets.Clear();
+					item.Samples.Clear();
+					item.Points.Clear();
+					item.PendingSamples.Clear();
 				}
 				firstTick = 0L;
-				lastTickX = 0L;
-				baseOffset = 0L;
-				lastTickW = 0L;
-				endTicks = 0L;
-				headerBottom = -1;
-				anchorIndex = 0;
-				firstVisible = 0;
-				dragStart = 0;
-				contentHeight = 0;
+				contentWidth = 0L;
+				scrollOffset = 0L;
+				sampleCount = 0L;
+				pointCount = 0L;
+				lastVisiblePoint = -1;
+				firstVisiblePoint = 0;
+				trailingWidth = 0;
+				firstPointOffset = 0;
+				visibleWidth = 0;
 				Labels.Clear();
 			}
 			finally
@@ -145,9 +145,9 @@ public partial class ChartControl : Control
 		}
 	}
 
-	public void ApplyLayout()
+	public void ResetView()
 	{
-		object obj = dataSource;
+		object obj = dataLock;
 		bool lockTaken = false;
 		try
 		{
@@ -157,15 +157,15 @@ public partial class ChartControl : Control
 			try
 			{
 				Monitor.Enter(obj2, ref lockTaken2);
-				// Resets zoom level and grouping before the series are rebuilt.
-				currentLevel = 1;
+				// Resets point spacing and grouping before the series are rebuilt.
+				pointSpacing = 1;
 				groupSize = 1;
 				RebuildSeries();
-				foreach (AnimationSettings item in Axes)
+				foreach (ChartAxis item in Axes)
 				{
 					// Every axis goes back to the fixed range -10 to 10.
-					item.UpperLimit = 10.0;
-					item.LowerLimit = -10.0;
+					item.UpperLimit = Limits.UpperBound;
+					item.LowerLimit = Limits.LowerBound;
 				}
 				ArrangeRows(false);
 			}
@@ -186,9 +186,9 @@ public partial class ChartControl : Control
 		}
 	}
 
-	public void ResetLayers()
+	public void ResetAxisLimits()
 	{
-		object obj = dataSource;
+		object obj = dataLock;
 		bool lockTaken = false;
 		try
 		{
@@ -198,10 +198,10 @@ public partial class ChartControl : Control
 			try
 			{
 				Monitor.Enter(obj2, ref lockTaken2);
-				foreach (AnimationSettings item in Axes)
+				foreach (ChartAxis item in Axes)
 				{
-					item.UpperLimit = 10.0;
-					item.LowerLimit = -10.0;
+					item.UpperLimit = Limits.UpperBound;
+					item.LowerLimit = Limits.LowerBound;
 				}
 				ArrangeRows(false);
 			}
@@ -222,9 +222,9 @@ public partial class ChartControl : Control
 		}
 	}
 
-	public void RefreshLayout()
+	public void ResetZoom()
 	{
-		object obj = dataSource;
+		object obj = dataLock;
 		bool lockTaken = false;
 		try
 		{
@@ -234,7 +234,7 @@ public partial class ChartControl : Control
 			try
 			{
 				Monitor.Enter(obj2, ref lockTaken2);
-				currentLevel = 1;
+				pointSpacing = 1;
 				groupSize = 1;
 				RebuildSeries();
 				ArrangeRows(false);
@@ -256,17 +256,17 @@ public partial class ChartControl : Control
 		}
 	}
 
-	public void CommitPending()
+	public void RefitAxes()
 	{
-		// Does nothing while lastTickW is zero; the check is made before the lock is taken.
-		if (lastTickW != 0L)
+		// Does nothing while sampleCount is zero; the check is made before the lock is taken.
+		if (sampleCount != 0L)
 		{
 			object obj = this;
 			bool lockTaken = false;
 			try
 			{
 				Monitor.Enter(obj, ref lockTaken);
-				ArrangeSegments();
+				FitAxesToData();
 				ArrangeRows(false);
 			}
 			finally
@@ -279,16 +279,16 @@ public partial class ChartControl : Control
 		}
 	}
 
-	public void CommitPendingWithFlag()
+	public void RefitPoints()
 	{
-		if (lastTickW != 0L)
+		if (sampleCount != 0L)
 		{
 			object obj = this;
 			bool lockTaken = false;
 			try
 			{
 				Monitor.Enter(obj, ref lockTaken);
-				LayoutItems(false);
+				FitPointsToWidth(false);
 				ArrangeRows(false);
 			}
 			finally
@@ -301,50 +301,50 @@ public partial class ChartControl : Control
 		}
 	}
 
-	public void SetItemColor(int b, Color e)
+	public void SetItemColor(int index, Color color)
 	{
-		if (b < Items.Count)
+		if (index < Items.Count)
 		{
-			Items[b].Tint = e;
+			Items[index].Tint = color;
 			ArrangeRows(false);
 		}
 	}
 
-	public void SetItemMarker(int b, RouteMode e)
+	public void SetItemStyle(int index, RouteMode style)
 	{
-		if (b < Items.Count)
+		if (index < Items.Count)
 		{
-			Items[b].Style = e;
+			Items[index].Style = style;
 			ArrangeRows(false);
 		}
 	}
 
-	public void SetItemVisible(int b, bool e)
+	public void SetItemVisible(int index, bool visible)
 	{
-		if (b < Items.Count)
+		if (index < Items.Count)
 		{
-			Items[b].IsVisible = e;
+			Items[index].IsVisible = visible;
 			ArrangeRows(false);
 		}
 	}
 
-	public void SetItemLayer(int b, int e)
+	public void SetItemAxis(int index, int axis)
 	{
-		if (b < Items.Count)
+		if (index < Items.Count)
 		{
 			// An out-of-range axis index is ignored and the series keeps its axis.
-			if (e < 0 || e >= Axes.Count)
+			if (axis < 0 || axis >= Axes.Count)
 			{
 				return;
 			}
-			Items[b].Index = e;
+			Items[index].AxisIndex = axis;
 			ArrangeRows(false);
 		}
 	}
 
-	public void SetLayerOffsets(int b, double e, double a)
+	public void SetAxisLimits(int axis, double upper, double lower)
 	{
-		if (b < 0 || b >= Axes.Count)
+		if (axis < 0 || axis >= Axes.Count)
 		{
 			return;
 		}
@@ -353,8 +353,8 @@ public partial class ChartControl : Control
 		try
 		{
 			Monitor.Enter(obj, ref lockTaken);
-			Axes[b].UpperLimit = e;
-			Axes[b].LowerLimit = a;
+			Axes[axis].UpperLimit = upper;
+			Axes[axis].LowerLimit = lower;
 		}
 		finally
 		{
@@ -367,27 +367,27 @@ public partial class ChartControl : Control
 		ArrangeRows(false);
 	}
 
-	public void UpdateScrollRange(int b)
+	public void UpdateScrollRange(int addedPoints)
 	{
 		// When all data fits, scrolling is pinned to the start.
-		if (availableHeight >= lastTickX)
+		if (plotWidth >= contentWidth)
 		{
-			baseOffset = 0L;
+			scrollOffset = 0L;
 			return;
 		}
 		if (autoFitX)
 		{
-			baseOffset = 0L;
+			scrollOffset = 0L;
 			return;
 		}
 		if (autoScrollToEnd)
 		{
-			// Keeps the newest data in view, e.g. lastTickX 500 and availableHeight 200 give an
+			// Keeps the newest data in view, e.g. contentWidth 500 and plotWidth 200 give an
 			// offset of 300.
-			baseOffset = lastTickX - availableHeight;
+			scrollOffset = contentWidth - plotWidth;
 			return;
 		}
-		// Example: b 2, level 3, heights 200 and 180 move the offset by 6 - 20 = -14.
-		baseOffset += b * currentLevel - (availableHeight - contentHeight);
+		// Example: addedPoints 2, spacing 3, widths 200 and 180 move the offset by 6 - 20 = -14.
+		scrollOffset += addedPoints * pointSpacing - (plotWidth - visibleWidth);
 	}
 }

@@ -30,7 +30,7 @@ public partial class ChartControl : Control
 					{
 						continue;
 					}
-					AnimationSettings axis = Axes[i];
+					ChartAxis axis = Axes[i];
 					if (GetWheelDelta(e) > 0)
 					{
 						// Zooming in shrinks the range by 1.2 around its midpoint: 0..12 becomes
@@ -41,13 +41,13 @@ public partial class ChartControl : Control
 						{
 							axis.UpperLimit = center + half;
 							axis.LowerLimit = center - half;
-							if (axis.UpperLimit >= 2147483647.0)
+							if (axis.UpperLimit >= Limits.MaxValue)
 							{
-								axis.UpperLimit = 2147483647.0;
+								axis.UpperLimit = Limits.MaxValue;
 							}
-							if (axis.LowerLimit <= -2147483647.0)
+							if (axis.LowerLimit <= Limits.MinValue)
 							{
-								axis.LowerLimit = -2147483647.0;
+								axis.LowerLimit = Limits.MinValue;
 							}
 						}
 					}
@@ -57,13 +57,13 @@ public partial class ChartControl : Control
 						double half = 1.2 * (axis.UpperLimit - axis.LowerLimit) / 2.0;
 						axis.UpperLimit = center + half;
 						axis.LowerLimit = center - half;
-						if (axis.UpperLimit >= 2147483647.0)
+						if (axis.UpperLimit >= Limits.MaxValue)
 						{
-							axis.UpperLimit = 2147483647.0;
+							axis.UpperLimit = Limits.MaxValue;
 						}
-						if (axis.LowerLimit <= -2147483647.0)
+						if (axis.LowerLimit <= Limits.MinValue)
 						{
-							axis.LowerLimit = -2147483647.0;
+							axis.LowerLimit = Limits.MinValue;
 						}
 					}
 					break;
@@ -71,7 +71,7 @@ public partial class ChartControl : Control
 				ArrangeRows(false);
 			}
 		}
-		if (!allowHorizontalZoom || Items.Count == 0 || Items[0].XOffsets.Count == 0)
+		if (!allowHorizontalZoom || Items.Count == 0 || Items[0].Samples.Count == 0)
 		{
 			base.OnMouseWheel(e);
 			return;
@@ -85,14 +85,14 @@ public partial class ChartControl : Control
 		if (!overZoomArea)
 		{
 			// Without Ctrl, only the time-axis strip under the plot zooms time.
-			Rectangle axisArea = new Rectangle(leftMargin, GetHeight(this) - bottomMargin, GetWidth(this) - leftMargin, ColumnGap);
+			Rectangle axisArea = new Rectangle(leftMargin, GetHeight(this) - bottomMargin, GetWidth(this) - leftMargin, ScrollBarHeight);
 			overZoomArea = axisArea.Contains(LastMouseLocation);
 		}
-		if (overZoomArea && !(IsDragging && allowRightClickCapture))
+		if (overZoomArea && !(IsCapturing && allowRightClickCapture))
 		{
-			// Takes dataSource before this; any other path that holds both should take them in the
+			// Takes dataLock before this; any other path that holds both should take them in the
 			// same order.
-			object obj = dataSource;
+			object obj = dataLock;
 			bool lockTaken = false;
 			try
 			{
@@ -102,87 +102,87 @@ public partial class ChartControl : Control
 				try
 				{
 					EnterMonitor(chart, ref lockTaken2);
-					long previousWidth = lastTickX;
+					long previousWidth = contentWidth;
 					if (GetWheelDelta(e) > 0)
 					{
 						// Wheel up first undoes grouping and widens point spacing only once
 						// groupSize is 1.
 						if (groupSize > 1)
 						{
-							if (IsWholeRatio(groupSize))
+							if (IsPowerOfTwo(groupSize))
 							{
 								groupSize /= 2;
 							}
 							else
 							{
-								groupSize = CeilLog2(groupSize);
+								groupSize = PreviousPowerOfTwo(groupSize);
 							}
 							RebuildSeries();
 						}
 						else
 						{
-							if (IsWholeRatio(currentLevel))
+							if (IsPowerOfTwo(pointSpacing))
 							{
 								// Spacing doubles only while it is at most half the plot width.
-								if (currentLevel <= (GetWidth(this) - leftMargin) / 2)
+								if (pointSpacing <= (GetWidth(this) - leftMargin) / 2)
 								{
-									currentLevel *= 2;
+									pointSpacing *= 2;
 								}
 							}
 							else
 							{
-								currentLevel = FloorLog2(currentLevel);
+								pointSpacing = NextPowerOfTwo(pointSpacing);
 							}
 							// With 101 ticks at spacing 4 the content is 100 × 4 + 1 = 401 px
 							// wide.
-							lastTickX = (endTicks - 1L) * currentLevel + 1L;
+							contentWidth = (pointCount - 1L) * pointSpacing + 1L;
 						}
 					}
 					if (GetWheelDelta(e) < 0)
 					{
-						if (currentLevel > 1)
+						if (pointSpacing > 1)
 						{
-							if (IsWholeRatio(currentLevel))
+							if (IsPowerOfTwo(pointSpacing))
 							{
-								currentLevel /= 2;
+								pointSpacing /= 2;
 							}
 							else
 							{
-								currentLevel = CeilLog2(currentLevel);
+								pointSpacing = PreviousPowerOfTwo(pointSpacing);
 							}
-							lastTickX = (endTicks - 1L) * currentLevel + 1L;
+							contentWidth = (pointCount - 1L) * pointSpacing + 1L;
 						}
-						else if (groupSize < Items[0].XOffsets.Count / 4)
+						else if (groupSize < Items[0].Samples.Count / 4)
 						{
-							if (IsWholeRatio(groupSize))
+							if (IsPowerOfTwo(groupSize))
 							{
 								groupSize *= 2;
 							}
 							else
 							{
-								groupSize = FloorLog2(groupSize);
+								groupSize = NextPowerOfTwo(groupSize);
 							}
 							RebuildSeries();
 						}
 					}
-					double ratio = (double)lastTickX / (double)previousWidth;
+					double ratio = (double)contentWidth / (double)previousWidth;
 					int anchor = LastMouseLocation.X - leftMargin;
 					// While everything fits and nothing is scrolled, the zoom anchors at the left
 					// edge instead of at the cursor.
-					if (lastTickX > baseOffset + availableHeight || baseOffset != 0L)
+					if (contentWidth > scrollOffset + plotWidth || scrollOffset != 0L)
 					{
 						// Scaling the offset plus the cursor distance, then removing that
 						// distance, keeps the sample under the cursor in place: offset 100, anchor
 						// 50, ratio 2 gives 2 × 150 − 50 = 250.
-						baseOffset = (long)RoundValue(ratio * (baseOffset + anchor)) - anchor;
+						scrollOffset = (long)RoundValue(ratio * (scrollOffset + anchor)) - anchor;
 					}
 					else
 					{
-						baseOffset = (long)RoundValue(ratio * baseOffset);
+						scrollOffset = (long)RoundValue(ratio * scrollOffset);
 					}
-					if (baseOffset < 0L)
+					if (scrollOffset < 0L)
 					{
-						baseOffset = 0L;
+						scrollOffset = 0L;
 					}
 					ArrangeRows(false);
 				}
@@ -207,15 +207,15 @@ public partial class ChartControl : Control
 
 	protected override void OnKeyDown(KeyEventArgs e)
 	{
-		if (allowCtrlAFit && GetKeyData(e) == (Keys.A | Keys.Control) && lastTickW != 0L)
+		if (allowCtrlAFit && GetKeyData(e) == (Keys.A | Keys.Control) && sampleCount != 0L)
 		{
 			ChartControl chart = this;
 			bool lockTaken = false;
 			try
 			{
 				EnterMonitor(chart, ref lockTaken);
-				LayoutItems(false);
-				ArrangeSegments();
+				FitPointsToWidth(false);
+				FitAxesToData();
 				ArrangeRows(false);
 				SetKeyHandled(e, true);
 			}
@@ -244,18 +244,18 @@ public partial class ChartControl : Control
 			{
 				foreach (ChartSeries item in Items)
 				{
-					item.Index = 0;
+					item.AxisIndex = 0;
 				}
 				AxisCount = 1;
-				ArrangeSegments();
+				FitAxesToData();
 				ArrangeRows(false);
 				if (axisTooMuchHandler != null)
 				{
 					StartThread(CreateThread(new ThreadStart(RaiseAxisTooMuch)));
 				}
 			}
-			DrawBackground(graphics);
-			DrawContent(graphics);
+			DrawPlot(graphics);
+			DrawHeadsAndLabels(graphics);
 			DrawScrollThumb(graphics);
 			base.OnPaint(e);
 		}

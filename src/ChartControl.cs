@@ -15,7 +15,7 @@ public partial class ChartControl : Control
 	/// Delegates are immutable, so each change builds a new delegate and publishes it with a
 	/// compare-and-swap.
 	/// </summary>
-	public event AxisEventHandler SelectionChanged
+	public event AxisEventHandler AxisTooMuch
 	{
 		add
 		{
@@ -58,7 +58,7 @@ public partial class ChartControl : Control
 	/// Copies frameStamp into renderedStamp under the same lock on this that OnResize takes. The
 	/// object argument is not used.
 	/// </summary>
-	private void SyncFrameStamp(object b)
+	private void SyncFrameStamp(object state)
 	{
 		bool lockTaken = false;
 		try
@@ -75,7 +75,7 @@ public partial class ChartControl : Control
 		}
 	}
 
-	public List<AnimationSettings> Axes;
+	public List<ChartAxis> Axes;
 
 	[Category("Customs")]
 	[DefaultValue(1)]
@@ -104,12 +104,12 @@ public partial class ChartControl : Control
 				Monitor.Enter(obj, ref lockTaken);
 				if (value > Axes.Count)
 				{
-					// Example: with 3 axes and a value of 5, two new default AnimationSettings are
+					// Example: with 3 axes and a value of 5, two new default ChartAxis are
 					// appended.
 					int num = value - Axes.Count;
 					for (int i = 0; i < num; i++)
 					{
-						Axes.Add(new AnimationSettings());
+						Axes.Add(new ChartAxis());
 					}
 				}
 				else if (value < Axes.Count)
@@ -133,7 +133,7 @@ public partial class ChartControl : Control
 		}
 	}
 
-	private bool autoFit;
+	private bool isOpen;
 
 	[Category("Customs")]
 	[DefaultValue(false)]
@@ -142,14 +142,14 @@ public partial class ChartControl : Control
 	{
 		get
 		{
-			return autoFit;
+			return isOpen;
 		}
 		set
 		{
-			autoFit = value;
+			isOpen = value;
 			// Layout is rebuilt only when this is switched on. Switching it off leaves the current
 			// arrangement in place.
-			if (autoFit)
+			if (isOpen)
 			{
 				ArrangeRows(false);
 			}
@@ -193,11 +193,11 @@ public partial class ChartControl : Control
 	{
 		get
 		{
-			return isLocked;
+			return showChannelValues;
 		}
 		set
 		{
-			isLocked = value;
+			showChannelValues = value;
 		}
 	}
 
@@ -205,7 +205,7 @@ public partial class ChartControl : Control
 
 	private bool autoScrollToEnd;
 
-	private bool isLocked;
+	private bool showChannelValues;
 
 	[Category("Customs")]
 	[DefaultValue(true)]
@@ -223,19 +223,19 @@ public partial class ChartControl : Control
 			// mouse event does not continue a half-finished capture.
 			if (!allowRightClickCapture)
 			{
-				dragStartX = 0;
-				dragStartY = 0;
-				IsDragging = false;
+				selectionStart = 0;
+				selectionEnd = 0;
+				IsCapturing = false;
 				IsSelecting = false;
 			}
 		}
 	}
 
-	protected int dragStartX;
+	protected int selectionStart;
 
-	protected int dragStartY;
+	protected int selectionEnd;
 
-	protected bool IsDragging;
+	protected bool IsCapturing;
 
 	protected bool IsSelecting;
 
@@ -282,15 +282,15 @@ public partial class ChartControl : Control
 	{
 		get
 		{
-			return isFiltered;
+			return limitDataCache;
 		}
 		set
 		{
-			isFiltered = value;
+			limitDataCache = value;
 		}
 	}
 
-	private bool isFiltered;
+	private bool limitDataCache;
 
 	[Category("Customs")]
 	[DefaultValue(int.MaxValue)]
@@ -333,18 +333,18 @@ public partial class ChartControl : Control
 	{
 		get
 		{
-			return isMeasured;
+			return showTopHead;
 		}
 		set
 		{
-			isMeasured = value;
+			showTopHead = value;
 			// Showing or hiding a header area changes the space left for the plot, so the rows are
 			// arranged again.
 			ArrangeRows(false);
 		}
 	}
 
-	private bool isMeasured;
+	private bool showTopHead;
 
 	[Category("Customs")]
 	[Description("是否显示左边Head区域")]
@@ -353,16 +353,16 @@ public partial class ChartControl : Control
 	{
 		get
 		{
-			return isPaginated;
+			return showLeftHead;
 		}
 		set
 		{
-			isPaginated = value;
+			showLeftHead = value;
 			ArrangeRows(false);
 		}
 	}
 
-	private bool isPaginated;
+	private bool showLeftHead;
 
 	[Category("Customs")]
 	[DefaultValue(true)]
@@ -371,16 +371,16 @@ public partial class ChartControl : Control
 	{
 		get
 		{
-			return hasOverflow;
+			return showBottomHead;
 		}
 		set
 		{
-			hasOverflow = value;
+			showBottomHead = value;
 			ArrangeRows(false);
 		}
 	}
 
-	private bool hasOverflow;
+	private bool showBottomHead;
 
 	[DefaultValue(true)]
 	[Category("Customs")]
@@ -389,16 +389,16 @@ public partial class ChartControl : Control
 	{
 		get
 		{
-			return isCollapsed;
+			return showScrollBar;
 		}
 		set
 		{
-			isCollapsed = value;
+			showScrollBar = value;
 			ArrangeRows(false);
 		}
 	}
 
-	private bool isCollapsed;
+	private bool showScrollBar;
 
 	[DefaultValue(true)]
 	[Category("Customs")]
@@ -407,16 +407,16 @@ public partial class ChartControl : Control
 	{
 		get
 		{
-			return showGrid;
+			return showYLabels;
 		}
 		set
 		{
-			showGrid = value;
+			showYLabels = value;
 			ArrangeRows(false);
 		}
 	}
 
-	private bool showGrid;
+	private bool showYLabels;
 
 	[Category("Customs")]
 	[Description("是否显示横坐标数字段")]
@@ -425,16 +425,16 @@ public partial class ChartControl : Control
 	{
 		get
 		{
-			return showLabels;
+			return showXLabels;
 		}
 		set
 		{
-			showLabels = value;
+			showXLabels = value;
 			ArrangeRows(false);
 		}
 	}
 
-	private bool showLabels;
+	private bool showXLabels;
 
 	[Category("Customs")]
 	[DefaultValue(true)]
@@ -545,15 +545,15 @@ public partial class ChartControl : Control
 	{
 		get
 		{
-			return borderColor;
+			return scrollThumbColor;
 		}
 		set
 		{
-			borderColor = value;
+			scrollThumbColor = value;
 		}
 	}
 
-	private Color borderColor;
+	private Color scrollThumbColor;
 
 	[Category("Customs")]
 	[Description("滚动条背景颜色")]
@@ -562,15 +562,15 @@ public partial class ChartControl : Control
 	{
 		get
 		{
-			return backColor;
+			return scrollBackColor;
 		}
 		set
 		{
-			backColor = value;
+			scrollBackColor = value;
 		}
 	}
 
-	private Color backColor;
+	private Color scrollBackColor;
 
 	[Category("Customs")]
 	[DefaultValue(typeof(Color), "Black")]
@@ -596,15 +596,15 @@ public partial class ChartControl : Control
 	{
 		get
 		{
-			return labelColor;
+			return rowHeaderColor;
 		}
 		set
 		{
-			labelColor = value;
+			rowHeaderColor = value;
 		}
 	}
 
-	private Color labelColor;
+	private Color rowHeaderColor;
 
 	[Description("行头线条颜色")]
 	[Category("Customs")]
@@ -613,15 +613,15 @@ public partial class ChartControl : Control
 	{
 		get
 		{
-			return barColor;
+			return rowHeaderLineColor;
 		}
 		set
 		{
-			barColor = value;
+			rowHeaderLineColor = value;
 		}
 	}
 
-	private Color barColor;
+	private Color rowHeaderLineColor;
 
 	[Category("Customs")]
 	[DefaultValue(typeof(Color), "115,191,250")]
@@ -630,15 +630,15 @@ public partial class ChartControl : Control
 	{
 		get
 		{
-			return axisColor;
+			return rowHeaderSegmentColor;
 		}
 		set
 		{
-			axisColor = value;
+			rowHeaderSegmentColor = value;
 		}
 	}
 
-	private Color axisColor;
+	private Color rowHeaderSegmentColor;
 
 	[Description("标尺框背景色")]
 	[Category("Customs")]
@@ -646,15 +646,15 @@ public partial class ChartControl : Control
 	{
 		get
 		{
-			return backBrushColor;
+			return rulerBoxBackColor;
 		}
 		set
 		{
-			backBrushColor = value;
+			rulerBoxBackColor = value;
 		}
 	}
 
-	private Color backBrushColor;
+	private Color rulerBoxBackColor;
 
 	[Category("Customs")]
 	[Description("标尺框前景色")]
@@ -678,15 +678,15 @@ public partial class ChartControl : Control
 	{
 		get
 		{
-			return lineColor;
+			return rulerLineColor;
 		}
 		set
 		{
-			lineColor = value;
+			rulerLineColor = value;
 		}
 	}
 
-	private Color lineColor;
+	private Color rulerLineColor;
 
 	[Category("Customs")]
 	[Description("截取框颜色")]
@@ -761,18 +761,18 @@ public partial class ChartControl : Control
 	{
 		get
 		{
-			return isInteractive;
+			return showGrid;
 		}
 		set
 		{
-			isInteractive = value;
+			showGrid = value;
 			// Grid visibility also goes through a full re-layout, unlike the colour properties,
 			// which only store the value.
 			ArrangeRows(false);
 		}
 	}
 
-	private bool isInteractive;
+	private bool showGrid;
 
 	[DefaultValue(typeof(Color), "126, 126, 126")]
 	[Category("Customs")]
@@ -791,9 +791,9 @@ public partial class ChartControl : Control
 
 	private Color gridColor;
 
-	protected int ContentOffset;
+	protected int PlotAreaWidth;
 
-	protected int RemainingHeight;
+	protected int PlotAreaHeight;
 
 	protected int topMargin;
 
@@ -801,41 +801,41 @@ public partial class ChartControl : Control
 
 	protected int bottomMargin;
 
-	protected int ColumnGap;
+	protected int ScrollBarHeight;
 
-	private int offsetX;
+	private int tickSpacing;
 
-	private int currentLevel;
+	private int pointSpacing;
 
 	private int groupSize;
 
-	protected int anchorIndex;
+	protected int firstVisiblePoint;
 
-	protected int headerBottom;
+	protected int lastVisiblePoint;
 
-	protected int dragStart;
+	protected int firstPointOffset;
 
-	protected int firstVisible;
+	protected int trailingWidth;
 
-	protected int fontSize;
+	protected int labelChars;
 
 	protected int dragOffsetX;
 
 	protected bool IsActive;
 
-	protected bool IsHotTrack;
+	protected bool IsOverThumb;
 
 	protected bool IsHandleGrabbed;
 
-	protected bool IsContextActive;
+	protected bool IsThumbGrabbed;
 
 	protected bool IsTracking;
 
-	protected bool IsPressed;
+	protected bool IsScrollBarPressed;
 
-	protected int ActiveIndex;
+	protected int ActiveAxis;
 
-	protected bool IsDraggingBar;
+	protected bool IsHoverShown;
 
 	protected Point MouseDownLocation;
 
@@ -843,39 +843,39 @@ public partial class ChartControl : Control
 
 	private long firstTick;
 
-	private int availableHeight;
+	private int plotWidth;
 
-	private int contentHeight;
+	private int visibleWidth;
 
-	private long lastTickX;
+	private long contentWidth;
 
-	private long baseOffset;
+	private long scrollOffset;
 
-	private long endTicks;
+	private long pointCount;
 
-	private long lastTickW;
+	private long sampleCount;
 
 	public List<ChartSeries> Items;
 
 	public List<string> Labels;
 
-	private Rectangle HandleBounds;
+	private Rectangle ThumbBounds;
 
-	private int itemIndex;
+	private int seriesRows;
 
 	private int originX;
 
-	private int firstIndex;
+	private int hoverPoint;
 
-	private int plotHeight;
+	private int rulerX;
 
-	private List<Marker> annotations;
+	private List<HoverRow> hoverRows;
 
-	private int hoverIndex;
+	private int longestLabel;
 
-	private int hoverChannel;
+	private int hoverBoxWidth;
 
-	private int hoverSample;
+	private int hoverBoxHeight;
 
 	private const int RulerHeight = 20;
 
@@ -887,61 +887,61 @@ public partial class ChartControl : Control
 
 	private byte[] renderBuffer;
 
-	private object dataSource;
+	private object dataLock;
 
 	private bool isLoaded;
 
-	private ItemChangedHandler markerAddedHandler;
+	private ItemChangedHandler seriesAddedHandler;
 
-	private ItemEventHandler hitTester;
+	private ItemEventHandler seriesRemovedHandler;
 
-	private NotifyHandler refreshHandler;
+	private NotifyHandler clearedHandler;
 
 	private ulong frameStamp;
 
-	private ItemsSwappedHandler cursorState;
+	private RangeChangedHandler rangeChangedHandler;
 
 	private IContainer components;
 
 	public ChartControl()
 	{
-		Axes = new List<AnimationSettings> { new AnimationSettings() };
+		Axes = new List<ChartAxis> { new ChartAxis() };
 		Items = new List<ChartSeries>();
 		Labels = new List<string>();
-		annotations = new List<Marker>();
-		dataSource = new object();
+		hoverRows = new List<HoverRow>();
+		dataLock = new object();
 		// The [DefaultValue] of each property, set on its field so no layout runs before the
 		// control is sized.
 		autoScrollToEnd = true;
-		isLocked = true;
+		showChannelValues = true;
 		allowRightClickCapture = true;
 		maxCacheSize = int.MaxValue;
-		isMeasured = true;
-		isPaginated = true;
-		hasOverflow = true;
-		isCollapsed = true;
-		showGrid = true;
-		showLabels = true;
+		showTopHead = true;
+		showLeftHead = true;
+		showBottomHead = true;
+		showScrollBar = true;
+		showYLabels = true;
+		showXLabels = true;
 		allowHorizontalPan = true;
 		allowVerticalPan = true;
 		allowHorizontalZoom = true;
 		allowVerticalZoom = true;
 		allowCtrlAFit = true;
 		scrollThumbHighlightColor = Color.LightGray;
-		borderColor = Color.Gray;
-		backColor = Color.Transparent;
+		scrollThumbColor = Color.Gray;
+		scrollBackColor = Color.Transparent;
 		headBackColor = Color.Black;
-		labelColor = Color.White;
-		barColor = Color.FromArgb(163, 72, 165);
-		axisColor = Color.FromArgb(115, 191, 250);
+		rowHeaderColor = Color.White;
+		rowHeaderLineColor = Color.FromArgb(163, 72, 165);
+		rowHeaderSegmentColor = Color.FromArgb(115, 191, 250);
 		plotBackColor = Color.Black;
 		plotForeColor = Color.White;
-		isInteractive = true;
+		showGrid = true;
 		gridColor = Color.FromArgb(126, 126, 126);
 		groupSize = 1;
-		currentLevel = 1;
-		headerBottom = -1;
-		ActiveIndex = -1;
+		pointSpacing = 1;
+		lastVisiblePoint = -1;
+		ActiveAxis = -1;
 		SetStyle(ControlStyles.UserPaint | ControlStyles.AllPaintingInWmPaint | ControlStyles.OptimizedDoubleBuffer, true);
 		InitializeLayout();
 		refreshTimer = new System.Threading.Timer(SyncFrameStamp, null, 0, 1000);
@@ -966,13 +966,13 @@ public partial class ChartControl : Control
 	/// Width minus the left margin is stored under the lock on this. For example, a width of 800
 	/// and leftMargin of 60 give 740.
 	/// </summary>
-	protected override void OnResize(EventArgs b)
+	protected override void OnResize(EventArgs e)
 	{
 		bool lockTaken = false;
 		try
 		{
 			Monitor.Enter(this, ref lockTaken);
-			availableHeight = base.Width - leftMargin;
+			plotWidth = base.Width - leftMargin;
 		}
 		finally
 		{
@@ -984,6 +984,6 @@ public partial class ChartControl : Control
 		// Rows are arranged before base.OnResize raises Resize, so handlers of that event see the
 		// updated layout.
 		ArrangeRows(false);
-		base.OnResize(b);
+		base.OnResize(e);
 	}
 }

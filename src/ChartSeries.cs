@@ -6,26 +6,26 @@ using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using System.Windows.Media.Animation;
 
-public class AnimationSettings
+public class ChartAxis
 {
     /// <summary>
     /// The limits default to a symmetric band of plus and minus 10; the other fields start at zero.
     /// </summary>
-    public double UpperLimit = 10;
-    public double LowerLimit = -10;
+    public double UpperLimit = Limits.UpperBound;
+    public double LowerLimit = Limits.LowerBound;
     public uint Period;
     public double Amplitude;
-    public int StartIndex;
-    public int EndIndex;
+    public int TopValue;
+    public int BottomValue;
     public uint Count;
 }
 
 public class ChartSeries
 {
     public List<double> XPositions;
-    public List<double> YPositions;
-    public List<double> XOffsets;
-    public List<double> YOffsets;
+    public List<double> Points;
+    public List<double> Samples;
+    public List<double> PendingSamples;
 
     public string Title;
     public Color Tint;
@@ -33,28 +33,28 @@ public class ChartSeries
     public RouteMode Style;
 
     public bool IsVisible;
-    public int Index;
+    public int AxisIndex;
 
     public double MinValue;
     public double MaxValue;
 }
 
 
-public class SelectionState
+public class HoverBox
 {
     public bool IsActive;
     /// <summary>
     /// All points and the bounds start as Empty, which is zero.
     /// </summary>
-    public System.Drawing.Point AnchorPoint = System.Drawing.Point.Empty;
-    public System.Drawing.Point StartPoint = System.Drawing.Point.Empty;
-    public System.Drawing.Point EndPoint = System.Drawing.Point.Empty;
+    public System.Drawing.Point LineTop = System.Drawing.Point.Empty;
+    public System.Drawing.Point LineBottom = System.Drawing.Point.Empty;
+    public System.Drawing.Point Origin = System.Drawing.Point.Empty;
     public System.Drawing.Point CursorPoint = System.Drawing.Point.Empty;
     public Rectangle Bounds = System.Drawing.Rectangle.Empty;
 
     /// <summary>
     /// Starts as an empty list, so markers can be added without a null check.
     /// </summary>
-    public List<Marker> Markers = new List<Marker>();
+    public List<HoverRow> Rows = new List<HoverRow>();
     public Color BackColor = Color.White;
 }

@@ -292,7 +292,7 @@ public partial class MainWindow : Window
             }
 
             if (dutyPin != null)
-                charts[DutyChartKey].BuildLabelText(dutyValues, labels);
+                charts[DutyChartKey].AddReadings(dutyValues, labels);
 
             // The input and ADC charts carry one series per shown pin; when those pins change, the
             // series are built again, each ADC series on its own axis as SingleAxis_Unchecked does.
@@ -314,10 +314,10 @@ public partial class MainWindow : Window
                         chart.AxisCount = pins.Count;
 
                     for (int i = 0; i < pins.Count; i++)
-                        chart.AddMarker(pins[i].Name, colors[param.PinList.IndexOf(pins[i])], adc ? RouteMode.Line : RouteMode.Stairs, true, adc ? i : 0);
+                        chart.AddSeries(pins[i].Name, colors[param.PinList.IndexOf(pins[i])], adc ? RouteMode.Line : RouteMode.Stairs, true, adc ? i : 0);
                 }
 
-                chart.BuildLabelText(curveValues[k], labels);
+                chart.AddReadings(curveValues[k], labels);
             }
 
             if (param.RTLogSave)
@@ -370,7 +370,7 @@ public partial class MainWindow : Window
                 RowDutyChart.Height = new GridLength(0, GridUnitType.Star);
                 DutyChartGrid.Visibility = Visibility.Collapsed;
                 charts[DutyChartKey].ResetSeries();
-                charts[DutyChartKey].ResetLayers();
+                charts[DutyChartKey].ResetAxisLimits();
                 charts[DutyChartKey].Visible = false;
             }
 
@@ -733,8 +733,8 @@ public partial class MainWindow : Window
             chart.RowHeaderSegmentColor = System.Drawing.Color.FromArgb(255, 50, 50, 50);
             chart.AllowVerticalPan = true;
             chart.AllowVerticalZoom = true;
-            chart.RangeChanged2 += new ChartControl.ItemsSwappedHandler(Chart_RangeChanged);
-            chart.SelectionChanged += new ChartControl.AxisEventHandler(Chart_SelectionChanged);
+            chart.RangeChanged += new ChartControl.RangeChangedHandler(Chart_RangeChanged);
+            chart.AxisTooMuch += new ChartControl.AxisEventHandler(Chart_AxisTooMuch);
             chart.ShowTopHead = false;
             chart.ShowBottomHead = false;
             chart.ShowXLabels = false;
@@ -748,8 +748,8 @@ public partial class MainWindow : Window
 
         // Frequency is drawn on axis 0 and duty on axis 1.
         charts[DutyChartKey].AxisCount = 2;
-        charts[DutyChartKey].AddMarker("Frequency", System.Drawing.Color.FromArgb(255, 208, 84, 84), RouteMode.Line, true, 0);
-        charts[DutyChartKey].AddMarker("Duty", System.Drawing.Color.FromArgb(255, 84, 158, 84), RouteMode.Line, true, 1);
+        charts[DutyChartKey].AddSeries("Frequency", System.Drawing.Color.FromArgb(255, 208, 84, 84), RouteMode.Line, true, 0);
+        charts[DutyChartKey].AddSeries("Duty", System.Drawing.Color.FromArgb(255, 84, 158, 84), RouteMode.Line, true, 1);
 
         DutyChartHost.Child = charts[DutyChartKey];
         InputChartHost.Child = charts[InputChartKey];
@@ -831,13 +831,13 @@ public partial class MainWindow : Window
         window.Content = host;
         window.Closed += new EventHandler(SubWindow_Closed);
 
-        chart.RangeChanged2 += new ChartControl.ItemsSwappedHandler(Chart_RangeChanged);
+        chart.RangeChanged += new ChartControl.RangeChangedHandler(Chart_RangeChanged);
 
         List<List<double>> values = new List<List<double>>();
         foreach (ChartSeries series in source.Items)
         {
-            chart.AddMarker(series.Title, series.Tint, series.Style, series.IsVisible, series.Index);
-            values.Add(series.XOffsets.GetRange(start, end - start + 1));
+            chart.AddSeries(series.Title, series.Tint, series.Style, series.IsVisible, series.AxisIndex);
+            values.Add(series.Samples.GetRange(start, end - start + 1));
         }
 
         List<string> labels = source.Labels.GetRange(start, end - start + 1);
@@ -855,11 +855,11 @@ public partial class MainWindow : Window
             return;
         }
 
-        chart.BuildLabelText(values, labels);
+        chart.AddReadings(values, labels);
         window.Show();
     }
 
-    private void Chart_SelectionChanged(object sender, ChartControl.AxisStatus e)
+    private void Chart_AxisTooMuch(object sender, ChartControl.AxisStatus e)
     {
     }
 
@@ -897,7 +897,7 @@ public partial class MainWindow : Window
         charts[key].Refresh();
 
         if (key != InputChartKey)
-            charts[key].ApplyLayout();
+            charts[key].ResetView();
     }
 
     // 导出曲线为CSV
@@ -939,7 +939,7 @@ public partial class MainWindow : Window
 
         // The row count comes from the first series, and every series is read at the same row
         // index.
-        for (int row = 0; chart.Items.Count > 0 && row < chart.Items[0].XOffsets.Count; row++)
+        for (int row = 0; chart.Items.Count > 0 && row < chart.Items[0].Samples.Count; row++)
         {
             line = "";
 
@@ -948,7 +948,7 @@ public partial class MainWindow : Window
 
             for (int col = 0; col < chart.Items.Count; col++)
             {
-                double value = chart.Items[col].XOffsets[row];
+                double value = chart.Items[col].Samples[row];
                 line = line + value.ToString() + ",";
             }
 
@@ -966,12 +966,12 @@ public partial class MainWindow : Window
         // All ADC series move to axis 0 before AxisCount drops to 1.
         for (int i = 0; i < charts[AdcChartKey].Items.Count; i++)
         {
-            charts[AdcChartKey].Items[i].Index = 0;
+            charts[AdcChartKey].Items[i].AxisIndex = 0;
         }
 
         charts[AdcChartKey].AxisCount = 1;
-        charts[AdcChartKey].ResetLayers();
-        charts[AdcChartKey].CommitPending();
+        charts[AdcChartKey].ResetAxisLimits();
+        charts[AdcChartKey].RefitAxes();
     }
 
     // ADC曲线各自一个坐标轴
@@ -986,11 +986,11 @@ public partial class MainWindow : Window
 
         for (int i = 0; i < charts[AdcChartKey].Items.Count; i++)
         {
-            charts[AdcChartKey].Items[i].Index = i;
+            charts[AdcChartKey].Items[i].AxisIndex = i;
         }
 
-        charts[AdcChartKey].ResetLayers();
-        charts[AdcChartKey].CommitPending();
+        charts[AdcChartKey].ResetAxisLimits();
+        charts[AdcChartKey].RefitAxes();
     }
 
     private void ResetPins_Click(object sender, RoutedEventArgs e)

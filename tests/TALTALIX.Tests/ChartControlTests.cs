@@ -61,7 +61,7 @@ public class ChartControlTests
         chart.RealTimeX = true;
         chart.AxisCount = axes;
         for (int i = 0; i < series; i++)
-            chart.AddMarker("P" + (i + 1), i == 0 ? Color.Red : Color.Blue, RouteMode.Line, true, i % axes);
+            chart.AddSeries("P" + (i + 1), i == 0 ? Color.Red : Color.Blue, RouteMode.Line, true, i % axes);
         return chart;
     }
 
@@ -79,24 +79,24 @@ public class ChartControlTests
     public void DataFillsSeriesAndLabelsOnlyWhileOpenAndInShape()
     {
         TestChart chart = NewChart(2);
-        Assert.Equal("", chart.BuildLabelText(Rows(3, i => i, 2), Labels(3)));
-        Assert.Equal("", chart.ExportRows(new List<double> { 7, 8 }, "t3"));
-        Assert.Equal(new double[] { 0, 1, 2, 7 }, chart.Items[0].XOffsets);
-        Assert.Equal(new double[] { 0, 1, 2, 8 }, chart.Items[1].YPositions);
+        Assert.Equal("", chart.AddReadings(Rows(3, i => i, 2), Labels(3)));
+        Assert.Equal("", chart.AddReading(new List<double> { 7, 8 }, "t3"));
+        Assert.Equal(new double[] { 0, 1, 2, 7 }, chart.Items[0].Samples);
+        Assert.Equal(new double[] { 0, 1, 2, 8 }, chart.Items[1].Points);
         Assert.Equal(new[] { "t0", "t1", "t2", "t3" }, chart.Labels);
 
-        Assert.Equal("[unreadable string 1]", chart.BuildLabelText(new List<List<double>>()));
-        Assert.Equal("[unreadable string 2]", chart.BuildLabelText(Rows(3, i => i, 1)));
-        Assert.Equal("[unreadable string 3]", chart.BuildLabelText(new List<List<double>> { new List<double> { 1 }, new List<double> { 1, 2 } }));
-        Assert.Equal("[unreadable string 5]", chart.BuildLabelText(Rows(3, i => i, 2), Labels(2)));
-        Assert.NotEqual("", chart.ExportRows(new List<double> { 1 }));
+        Assert.Equal("[unreadable string 1]", chart.AddReadings(new List<List<double>>()));
+        Assert.Equal("[unreadable string 2]", chart.AddReadings(Rows(3, i => i, 1)));
+        Assert.Equal("[unreadable string 3]", chart.AddReadings(new List<List<double>> { new List<double> { 1 }, new List<double> { 1, 2 } }));
+        Assert.Equal("[unreadable string 5]", chart.AddReadings(Rows(3, i => i, 2), Labels(2)));
+        Assert.NotEqual("", chart.AddReading(new List<double> { 1 }));
         Assert.Equal(4, chart.Labels.Count);
 
         // Paused (the pause button), a batch is checked but not stored.
         chart.IsOpen = false;
-        Assert.Equal("", chart.BuildLabelText(Rows(3, i => i, 2), Labels(3)));
-        Assert.Equal("", chart.ExportRows(new List<double> { 1, 2 }));
-        Assert.Equal(4, chart.Items[0].XOffsets.Count);
+        Assert.Equal("", chart.AddReadings(Rows(3, i => i, 2), Labels(3)));
+        Assert.Equal("", chart.AddReading(new List<double> { 1, 2 }));
+        Assert.Equal(4, chart.Items[0].Samples.Count);
     }
 
     [Fact]
@@ -104,11 +104,11 @@ public class ChartControlTests
     {
         TestChart chart = NewChart();
         chart.AutoFitX = true;
-        chart.BuildLabelText(Rows(2000, i => i % 10 == 3 ? 50 : i % 10), Labels(2000));
+        chart.AddReadings(Rows(2000, i => i % 10 == 3 ? 50 : i % 10), Labels(2000));
 
-        List<double> plotted = chart.Items[0].YPositions;
+        List<double> plotted = chart.Items[0].Points;
         Assert.True(plotted.Count <= chart.Width - chart.Left0);
-        Assert.Equal(2000, chart.Items[0].XOffsets.Count);
+        Assert.Equal(2000, chart.Items[0].Samples.Count);
         // Every group of ten readings holds the spike 50 and the low 0, in the order they came.
         Assert.Equal(0, plotted[0]);
         Assert.Equal(50, plotted[1]);
@@ -119,12 +119,12 @@ public class ChartControlTests
     public void AutoFitYWidensTheAxisAroundTheData()
     {
         TestChart chart = NewChart();
-        chart.BuildLabelText(Rows(5, i => 100 + 25 * i), Labels(5));
+        chart.AddReadings(Rows(5, i => 100 + 25 * i), Labels(5));
         Assert.Equal(225, chart.Axes[0].UpperLimit);
         Assert.Equal(75, chart.Axes[0].LowerLimit);
 
         // Data that still sits inside the middle of the window leaves it alone.
-        chart.BuildLabelText(Rows(2, i => 150), Labels(2));
+        chart.AddReadings(Rows(2, i => 150), Labels(2));
         Assert.Equal(225, chart.Axes[0].UpperLimit);
     }
 
@@ -133,7 +133,7 @@ public class ChartControlTests
     {
         TestChart chart = NewChart(1, 2);
         chart.AutoFitY = false;
-        chart.BuildLabelText(Rows(100, i => i % 7), Labels(100));
+        chart.AddReadings(Rows(100, i => i % 7), Labels(100));
 
         // Wheel up in the second row narrows only its axis by 1.2 around the middle.
         chart.Mouse("wheel", MouseButtons.None, chart.Left0 + 50, chart.PlotTop + chart.RowHeight + 8 + 10, 120);
@@ -143,9 +143,9 @@ public class ChartControlTests
 
         // Wheel down over the time strip below the plot groups pairs of readings.
         chart.Mouse("wheel", MouseButtons.None, chart.Left0 + 50, chart.PlotBottom + 5, -120);
-        Assert.Equal(50, chart.Items[0].YPositions.Count);
+        Assert.Equal(50, chart.Items[0].Points.Count);
         chart.Mouse("wheel", MouseButtons.None, chart.Left0 + 50, chart.PlotBottom + 5, 120);
-        Assert.Equal(100, chart.Items[0].YPositions.Count);
+        Assert.Equal(100, chart.Items[0].Points.Count);
 
         // With no axis rows the wheel over the plot zooms nothing and does not throw.
         chart.Axes.Clear();
@@ -157,11 +157,11 @@ public class ChartControlTests
     {
         TestChart chart = NewChart();
         chart.AutoFitY = false;
-        chart.BuildLabelText(Rows(3000, i => i), Labels(3000));
-        Assert.Equal(3000, chart.Items[0].YPositions.Count);
+        chart.AddReadings(Rows(3000, i => i), Labels(3000));
+        Assert.Equal(3000, chart.Items[0].Points.Count);
 
         Assert.True(chart.Key(Keys.A | Keys.Control));
-        Assert.True(chart.Items[0].YPositions.Count <= chart.Width - chart.Left0);
+        Assert.True(chart.Items[0].Points.Count <= chart.Width - chart.Left0);
         Assert.True(chart.Axes[0].UpperLimit >= 2999 && chart.Axes[0].LowerLimit <= 0);
 
         Assert.False(chart.Key(Keys.A));
@@ -171,9 +171,9 @@ public class ChartControlTests
     public void RightDragSelectsTheFrameRange()
     {
         TestChart chart = NewChart();
-        chart.BuildLabelText(Rows(100, i => i % 5), Labels(100));
+        chart.AddReadings(Rows(100, i => i % 5), Labels(100));
         List<Tuple<int, int>> ranges = new List<Tuple<int, int>>();
-        chart.RangeChanged2 += (sender, start, end) => ranges.Add(Tuple.Create(start, end));
+        chart.RangeChanged += (sender, start, end) => ranges.Add(Tuple.Create(start, end));
         int y = chart.PlotTop + 20;
 
         // Dragged right to left: the range still runs from the lower frame.
@@ -193,7 +193,7 @@ public class ChartControlTests
     {
         TestChart chart = NewChart();
         chart.AutoFitY = false;
-        chart.BuildLabelText(Rows(10, i => i), Labels(10));
+        chart.AddReadings(Rows(10, i => i), Labels(10));
         int x = chart.Left0 + 100;
 
         chart.Mouse("down", MouseButtons.Left, x, chart.PlotTop + 10);
@@ -210,7 +210,7 @@ public class ChartControlTests
     {
         TestChart chart = NewChart(2, 2);
         chart.AutoFitY = false;
-        chart.BuildLabelText(Rows(200, i => 0, 2), Labels(200));
+        chart.AddReadings(Rows(200, i => 0, 2), Labels(200));
         int x = chart.Left0 + 100;
         // The value 0 sits in the middle of each row between -10 and 10.
         int row0 = chart.PlotTop + (int)Math.Ceiling((chart.RowHeight - 1) / 2.0);
@@ -237,12 +237,12 @@ public class ChartControlTests
         TestChart chart = NewChart(2);
         chart.AutoFitY = false;
         chart.Height = 100;
-        chart.BuildLabelText(new List<List<double>> { Enumerable.Repeat(10d, 50).ToList(), Enumerable.Repeat(-10d, 50).ToList() }, Labels(50));
+        chart.AddReadings(new List<List<double>> { Enumerable.Repeat(10d, 50).ToList(), Enumerable.Repeat(-10d, 50).ToList() }, Labels(50));
 
         // P1 sits at the top of the row, far from the pointer; P2 at the bottom, under it.
         chart.Mouse("move", MouseButtons.None, chart.Left0 + 20, chart.PlotTop + chart.RowHeight - 3);
-        List<Marker> rows = (List<Marker>)typeof(ChartControl).GetField("annotations", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(chart);
-        Assert.Contains(rows, r => r.Label.Contains("P2") && r.IsLocked);
+        List<HoverRow> rows = (List<HoverRow>)typeof(ChartControl).GetField("hoverRows", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(chart);
+        Assert.Contains(rows, r => r.Label.Contains("P2") && r.IsNearPointer);
         Assert.DoesNotContain(rows, r => r.Label.Contains("P1"));
     }
 }
