@@ -19,7 +19,7 @@ public partial class ExpressionEditorWindow : Window
     }
 
     publicType.IOPIN IOContent;
-    ShellWindow dialog;
+    ExpressionHelpWindow dialog;
     public ExpressionEditorWindow(publicType.IOPIN ioin)
     {
         InitializeComponent();
@@ -149,7 +149,7 @@ public partial class ExpressionEditorWindow : Window
         // opening a second.
         foreach (Window win in Application.Current.Windows)
         {
-            if (win.GetType() == typeof(ShellWindow))
+            if (win.GetType() == typeof(ExpressionHelpWindow))
             {
                 win.WindowState = WindowState.Normal;
                 found = true;
@@ -159,7 +159,7 @@ public partial class ExpressionEditorWindow : Window
         }
         if (!found)
         {
-            dialog = new ShellWindow();
+            dialog = new ExpressionHelpWindow();
             // As an owned window it closes along with this dialog.
             dialog.Owner = this;
             dialog.Show();

@@ -262,9 +262,9 @@ public partial class MainWindow
 
         if (name == "ComboBoxOptionA")
         {
-            // The value is copied little-endian into Limit bytes, zero-filled beyond 4 and cut
-            // short below: Limit 2 and value 300 send {0x2C, 0x01}.
-            byte[] data = new byte[(int)firstOption.ParamDesc.Limit];
+            // The value is copied little-endian into ContentLength bytes, zero-filled beyond 4 and cut
+            // short below: ContentLength 2 and value 300 send {0x2C, 0x01}.
+            byte[] data = new byte[(int)firstOption.ParamDesc.ContentLength];
             byte[] value = BitConverter.GetBytes((uint)ComboBoxOptionA.SelectedValue);
 
             for (int i = 0; i < data.Length; i++)
@@ -282,7 +282,7 @@ public partial class MainWindow
         }
         else if (name == "ComboBoxOptionB")
         {
-            byte[] data = new byte[(int)secondOption.ParamDesc.Limit];
+            byte[] data = new byte[(int)secondOption.ParamDesc.ContentLength];
             byte[] value = BitConverter.GetBytes((uint)ComboBoxOptionB.SelectedValue);
 
             for (int i = 0; i < data.Length; i++)

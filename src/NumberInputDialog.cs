@@ -10,14 +10,14 @@ public partial class NumberInputDialog : Window
     /// </summary>
     public ushort ParsedValue;
 
-    public NumberInputDialog(int b)
+    public NumberInputDialog(int value)
     {
         InitializeComponent();
-        inputBox.Text = b.ToString();
+        inputBox.Text = value.ToString();
     }
 
     [MethodImpl(MethodImplOptions.NoInlining)]
-    private void OnOkClick(object b, RoutedEventArgs e)
+    private void OnOkClick(object sender, RoutedEventArgs e)
     {
         // Accepts only 0 to 65535, so an initial value like 70000 is rejected until edited.
         if (!ushort.TryParse(inputBox.Text, out ParsedValue))
@@ -29,13 +29,13 @@ public partial class NumberInputDialog : Window
         Close();
     }
 
-    private void OnCancelClick(object b, RoutedEventArgs e)
+    private void OnCancelClick(object sender, RoutedEventArgs e)
     {
         // Leaves DialogResult unset, which the caller reads as not confirmed.
         Close();
     }
 
-    private void OnClosed(object b, EventArgs e)
+    private void OnClosed(object sender, EventArgs e)
     {
         Window owner = base.Owner;
         if (owner != null)

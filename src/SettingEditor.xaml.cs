@@ -25,11 +25,11 @@ public partial class SettingEditor : UserControl
             if (value.ErrorType != 0)
                 return;
 
-            SettingType = (ParamType)value.ParamDesc.Group;
+            SettingType = (ParamType)value.ParamDesc.Type;
 
-            // The guard avoids a division by zero. For example, Limit 16 and Scale 4 give 4 items.
-            if (value.ParamDesc.Scale != 0)
-                Length = (int)(value.ParamDesc.Limit / value.ParamDesc.Scale);
+            // The guard avoids a division by zero. For example, ContentLength 16 and ItemSize 4 give 4 items.
+            if (value.ParamDesc.ItemSize != 0)
+                Length = (int)(value.ParamDesc.ContentLength / value.ParamDesc.ItemSize);
 
             nameLabel.Content = setting.ParamName.Replace(Module.er<string>(-919780250), Module.en<string>(-1499812574));
 
@@ -38,11 +38,11 @@ public partial class SettingEditor : UserControl
             // mode, so the whole control is disabled instead, and enabled again for the byte editor.
             if (viewModel.Visibility == Visibility.Visible)
             {
-                viewModel.Editor.IsReadOnly = Convert.ToBoolean(value.ParamDesc.Index);
+                viewModel.Editor.IsReadOnly = Convert.ToBoolean(value.ParamDesc.ReadOnly);
                 IsEnabled = true;
             }
             else
-                IsEnabled = !Convert.ToBoolean(value.ParamDesc.Index);
+                IsEnabled = !Convert.ToBoolean(value.ParamDesc.ReadOnly);
 
             // Detach first so that assigning Setting again never attaches a handler twice, and so
             // that loading the new value raises no change.
@@ -71,7 +71,7 @@ public partial class SettingEditor : UserControl
                     break;
 
                 default:
-                    viewModel.ItemSize = value.ParamDesc.Scale;
+                    viewModel.ItemSize = value.ParamDesc.ItemSize;
                     viewModel.Data = value.ParamContent;
                     viewModel.Editor.LostFocus += StringText_LostFocus;
                     break;
@@ -83,9 +83,9 @@ public partial class SettingEditor : UserControl
     {
         if (SettingChanged != null)
         {
-            // The result is always Limit bytes long. The low bytes of the value come first, bytes
+            // The result is always ContentLength bytes long. The low bytes of the value come first, bytes
             // past the fourth stay zero, and no selection sends all zeros.
-            byte[] array = new byte[setting.ParamDesc.Limit];
+            byte[] array = new byte[setting.ParamDesc.ContentLength];
             byte[] bytes = System.BitConverter.GetBytes(Convert.ToUInt32(valueComboBox.SelectedValue));
             for (int i = 0; i < array.Length; i++)
             {
@@ -116,7 +116,7 @@ public partial class SettingEditor : UserControl
         {
             // Only the first byte carries the flag. An unchecked or indeterminate box sends all
             // zeros.
-            byte[] array = new byte[setting.ParamDesc.Limit];
+            byte[] array = new byte[setting.ParamDesc.ContentLength];
             bool? tmpValue = valueCheckBox.IsChecked;
             if (tmpValue == true)
                 array[0] = 0x01;

@@ -408,7 +408,7 @@ internal static class UsbDeviceHelper
 			int state = 0;
 			int length = 0;
 			// This walks the GET_PARAM reply as a state machine. It runs a status byte, the fixed
-			// descriptor, Limit content bytes, a Mask-byte name, an optional range, then an
+			// descriptor, ContentLength content bytes, a NameLength-byte name, an optional range, then an
 			// optional enum block. The loop ends when the data runs out or an ErrorType is set, so
 			// ErrorType must start at its default.
 			while (data.Count != 0)
@@ -442,7 +442,7 @@ internal static class UsbDeviceHelper
 					}
 					break;
 				case 2:
-					length = parameter.ParamDesc.Limit;
+					length = parameter.ParamDesc.ContentLength;
 					if (data.Count > length && length != 0)
 					{
 						parameter.ParamContent = data.Take(length).ToArray<byte>();
@@ -455,7 +455,7 @@ internal static class UsbDeviceHelper
 					}
 					break;
 				case 3:
-					length = parameter.ParamDesc.Mask;
+					length = parameter.ParamDesc.NameLength;
 					if (data.Count < length)
 					{
 						parameter.ErrorType = ParamError.ParamNameLenErr;
@@ -468,9 +468,9 @@ internal static class UsbDeviceHelper
 					}
 					break;
 				case 4:
-					// A zero MinValue means no range block follows; a nonzero one means a Point2D
+					// A zero RangeFlag means no range block follows; a nonzero one means a Point2D
 					// does.
-					if (parameter.ParamDesc.MinValue == 0u)
+					if (parameter.ParamDesc.RangeFlag == 0u)
 					{
 						state = 5;
 					}
@@ -491,7 +491,7 @@ internal static class UsbDeviceHelper
 					}
 					break;
 				case 5:
-					if (parameter.ParamDesc.MaxValue == 0u)
+					if (parameter.ParamDesc.EnumFlag == 0u)
 					{
 						state = 6;
 					}
@@ -503,12 +503,12 @@ internal static class UsbDeviceHelper
 						{
 							parameter.EnumDesc = (ShortPair)StructMarshal.BytesToStruct(data.Take(length).ToArray<byte>(), typeof(ShortPair));
 							data.RemoveRange(0, length);
-							// The enum header's High must equal the bytes left. Low entries
+							// The enum header's Length must equal the bytes left. Count entries
 							// follow, each a 4-byte little-endian value and a NUL-terminated text.
-							if (parameter.EnumDesc.High == data.Count)
+							if (parameter.EnumDesc.Length == data.Count)
 							{
 								parameter.EnumValues.Clear();
-								for (int index = 0; index < parameter.EnumDesc.Low; index++)
+								for (int index = 0; index < parameter.EnumDesc.Count; index++)
 								{
 									length = 4;
 									uint enumValue = BitConverter.ToUInt32(data.Take(length).ToArray<byte>(), 0);

@@ -14,21 +14,21 @@ public partial class VersionNoticeWindow : Window
     private MainWindow mainWindow;
 
     /// <summary>
-    /// Passing true for e hides the mute checkbox, so closing this instance cannot mute further
+    /// Passing true for fromCode hides the mute checkbox, so closing this instance cannot mute further
     /// notices.
     /// </summary>
-    public VersionNoticeWindow(MainWindow b, bool e = false)
+    public VersionNoticeWindow(MainWindow owner, bool fromCode = false)
     {
         InitializeComponent();
-        mainWindow = b;
-        if (e)
+        mainWindow = owner;
+        if (fromCode)
         {
             noticeCheckBox.Visibility = Visibility.Hidden;
         }
     }
 
     [MethodImpl(MethodImplOptions.NoInlining)]
-    private void OnLoaded(object b, RoutedEventArgs e)
+    private void OnLoaded(object sender, RoutedEventArgs e)
     {
         softwareVersionLabel.Content = mainWindow.param.SoftVersion;
         // The upgrade link is shown only when an upgrade version is set and is newer than the
@@ -64,7 +64,7 @@ public partial class VersionNoticeWindow : Window
     }
 
     [MethodImpl(MethodImplOptions.NoInlining)]
-    private void OnHelpLinkMouseUp(object b, MouseButtonEventArgs e)
+    private void OnHelpLinkMouseUp(object sender, MouseButtonEventArgs e)
     {
         try
         {
@@ -76,7 +76,7 @@ public partial class VersionNoticeWindow : Window
     }
 
     [MethodImpl(MethodImplOptions.NoInlining)]
-    private void OnConfirmClick(object b, RoutedEventArgs e)
+    private void OnConfirmClick(object sender, RoutedEventArgs e)
     {
         ConfirmWindow confirmWindow = new ConfirmWindow();
         confirmWindow.Owner = this;
@@ -120,7 +120,7 @@ public partial class VersionNoticeWindow : Window
     /// <summary>
     /// Returns focus to the owner once this window is gone.
     /// </summary>
-    private void OnClosed(object b, EventArgs e)
+    private void OnClosed(object sender, EventArgs e)
     {
         Window owner = base.Owner;
         if (owner != null)
@@ -130,7 +130,7 @@ public partial class VersionNoticeWindow : Window
     }
 
     [MethodImpl(MethodImplOptions.NoInlining)]
-    private void OnFirmStatusMouseUp(object b, MouseButtonEventArgs e)
+    private void OnFirmStatusMouseUp(object sender, MouseButtonEventArgs e)
     {
         if (mainWindow.param.FirmNewVersionShow)
         {
@@ -148,7 +148,7 @@ public partial class VersionNoticeWindow : Window
     /// Runs on every close path. Only a checked box stores the current upgrade versions as muted,
     /// even empty ones. Unchecked or indeterminate keeps the previous values.
     /// </summary>
-    private void OnClosing(object b, System.ComponentModel.CancelEventArgs e)
+    private void OnClosing(object sender, System.ComponentModel.CancelEventArgs e)
     {
         bool? isChecked = noticeCheckBox.IsChecked;
         bool flag = true;

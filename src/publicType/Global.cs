@@ -59,8 +59,8 @@ public enum CommonInMessage
 [StructLayout(LayoutKind.Sequential, Pack = 1)]
 public struct ShortPair
 {
-    public ushort Low;
-    public ushort High;
+    public ushort Count;
+    public ushort Length;
 }
 
 [StructLayout(LayoutKind.Sequential, Pack = 1)]
@@ -83,20 +83,20 @@ public enum ParamType
 };
 
 /// <summary>
-/// With Pack = 1 the fields sit at offsets 0, 1, 2, 3, 4 (Limit), 6 (Mask), 7 (MinValue) and 11
-/// (MaxValue), 15 bytes in total, so the uints are unaligned.
+/// With Pack = 1 the fields sit at offsets 0, 1, 2, 3, 4 (ContentLength), 6 (NameLength),
+/// 7 (RangeFlag) and 11 (EnumFlag), 15 bytes in total, so the uints are unaligned.
 /// </summary>
 [StructLayout(LayoutKind.Sequential, Pack = 1)]
 public struct ParamDescriptor
 {
     public byte Kind;
-    public byte Index;
-    public byte Group;
-    public byte Scale;
-    public ushort Limit;
-    public byte Mask;
-    public uint MinValue;
-    public uint MaxValue;
+    public byte ReadOnly;
+    public byte Type;
+    public byte ItemSize;
+    public ushort ContentLength;
+    public byte NameLength;
+    public uint RangeFlag;
+    public uint EnumFlag;
 }
 public enum UsbEndpoint
 {

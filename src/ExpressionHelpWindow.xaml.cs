@@ -3,9 +3,9 @@ using System.Windows;
 /// <summary>
 /// The expression editor's help: the variable X and the operators and functions NCalc accepts.
 /// </summary>
-public partial class ShellWindow : Window
+public partial class ExpressionHelpWindow : Window
 {
-    public ShellWindow()
+    public ExpressionHelpWindow()
     {
         InitializeComponent();
     }
