@@ -152,26 +152,26 @@ public struct PacketHeader
 /// 枚举类型定义
 /// </summary>
 [StructLayout(LayoutKind.Sequential, Pack = 1)]
-public struct DetailRecord
+public struct PwmConfig
 {
-    public byte Kind;       // 枚举类型
+    public byte Open;       // 枚举类型
     /// <summary>
-    /// With Pack = 1, Offset sits at byte 1 right after Kind, making the struct 5 bytes.
+    /// With Pack = 1, Duty sits at byte 1 right after Open, making the struct 5 bytes.
     /// </summary>
-    public UInt32 Offset;       // 数值
+    public UInt32 Duty;       // 数值
 }
 /// <summary>
 /// 数值类型定义
 /// </summary>
 [StructLayout(LayoutKind.Sequential, Pack = 1)]
-public struct ExtraRecord
+public struct PulseConfig
 {
     /// <summary>
     /// 14 bytes: two single bytes, then three UInt32 values starting at offset 2.
     /// </summary>
-    public byte Alpha;       // 数值标志
+    public byte Open;       // 数值标志
     public byte Beta;
-    public UInt32 Gamma;       // 最小值
+    public UInt32 Freq;       // 最小值
     public UInt32 Delta;       // 最大值
     public UInt32 Epsilon;       // 步进值
 }
@@ -196,16 +196,16 @@ public struct ConfigRecord
 /// 固件参数描述类型定义
 /// </summary>
 [StructLayout(LayoutKind.Sequential, Pack = 1)]
-public struct Frame
+public struct PinConfig
 {
     /// <summary>
-    /// 42 bytes: three bytes, then Detail at offset 3, Extra at 8 and Config at 22.
+    /// 42 bytes: three bytes, then Pwm at offset 3, Pulse at 8 and Config at 22.
     /// </summary>
     public byte Tag;  // 下个Pack块所需包数
-    public byte Version;  // 下个Pack块第一包的pck_num的值
-    public byte Mode;  // 固件参数结构的编号
-    public DetailRecord Detail;  // 枚举结构体信息
-    public ExtraRecord Extra;  // 该数值的范围和步进
+    public byte PinType;  // 下个Pack块第一包的pck_num的值
+    public byte SetHigh;  // 固件参数结构的编号
+    public PwmConfig Pwm;  // 枚举结构体信息
+    public PulseConfig Pulse;  // 该数值的范围和步进
     public ConfigRecord Config;  // 描述固件参数的结构体
 }
 

@@ -159,30 +159,30 @@ public partial class MainWindow
         // 引脚配置
         if (UsbDeviceHelper.ExecuteCommand(desc, DeviceKind.DEVICE_COMMON, (byte)CommonMessage.MSG_COMMON_OUT_GET_PARAM, Encoding.UTF8.GetBytes("GetPinConfig")) == ResultFlags.RetOK)
         {
-            int frameSize = Marshal.SizeOf(typeof(Frame));
+            int configSize = Marshal.SizeOf(typeof(PinConfig));
             int length = desc.ParamContent.Length;
 
-            // Applied only when the payload is a whole number of frames and the frame count equals
+            // Applied only when the payload is a whole number of configs and their count equals
             // PinCnt; otherwise the pins stay as they are.
-            if (length >= frameSize && length % frameSize == 0)
+            if (length >= configSize && length % configSize == 0)
             {
-                int count = length / frameSize;
+                int count = length / configSize;
 
                 if (count == param.PinCnt)
                 {
                     for (int i = 0; i < count; i++)
                     {
-                        Frame frame = (Frame)StructMarshal.BytesToStruct(desc.ParamContent.Skip(i * frameSize).Take(frameSize).ToArray(), typeof(Frame));
+                        PinConfig config = (PinConfig)StructMarshal.BytesToStruct(desc.ParamContent.Skip(i * configSize).Take(configSize).ToArray(), typeof(PinConfig));
 
-                        // The frame byte is cast straight to PinTypeDef, so that enum's numbering
+                        // The PinType byte is cast straight to PinTypeDef, so that enum's numbering
                         // must match the device.
-                        param.PinList[i].PinType = (PinTypeDef)frame.Version;
-                        param.PinList[i].SetHigh = frame.Mode != 0;
-                        param.PinList[i].PWMOpen = frame.Detail.Kind != 0;
+                        param.PinList[i].PinType = (PinTypeDef)config.PinType;
+                        param.PinList[i].SetHigh = config.SetHigh != 0;
+                        param.PinList[i].PWMOpen = config.Pwm.Open != 0;
                         // The device sends duty in tenths: 505 becomes 50.5.
-                        param.PinList[i].Duty = frame.Detail.Offset / 10d;
-                        param.PinList[i].PulseOpen = frame.Extra.Alpha != 0;
-                        param.PinList[i].PulseFreq = frame.Extra.Gamma;
+                        param.PinList[i].Duty = config.Pwm.Duty / 10d;
+                        param.PinList[i].PulseOpen = config.Pulse.Open != 0;
+                        param.PinList[i].PulseFreq = config.Pulse.Freq;
                     }
                 }
             }
