@@ -8,15 +8,11 @@ public partial class ChartControl : Control
 	[MethodImpl(MethodImplOptions.NoInlining)]
 	public string AddReading(List<double> values, string label = null)
 	{
-		// Each monitor is released in finally only if it was actually entered. dataLock is
-		// taken before this, the order that ResetSeries and the layout methods use.
-		bool sourceTaken = false;
-		bool lockTaken = false;
+		// dataLock is taken before this, the order that ResetSeries and the layout methods use.
 		string result;
-		try
+		lock (this.dataLock)
+		lock (this)
 		{
-			EnterMonitor(this.dataLock, ref sourceTaken);
-			EnterMonitor(this, ref lockTaken);
 			if (values.Count == 0)
 			{
 				return Module.ep<string>(1053062102);
@@ -168,17 +164,6 @@ public partial class ChartControl : Control
 				this.ArrangeRows(true);
 			}
 			result = "";
-		}
-		finally
-		{
-			if (lockTaken)
-			{
-				ExitMonitor(this);
-			}
-			if (sourceTaken)
-			{
-				ExitMonitor(this.dataLock);
-			}
 		}
 		return result;
 	}

@@ -263,20 +263,6 @@ public partial class ChartControl : System.Windows.Forms.Control
         control.BackColor = color;
     }
 
-    /// <summary>
-    /// lockTaken is set true only if the lock was acquired. Call ExitMonitor only in that case,
-    /// because exiting a lock that is not held throws SynchronizationLockException.
-    /// </summary>
-    internal static void EnterMonitor(object lockObject, ref bool lockTaken)
-    {
-        Monitor.Enter(lockObject, ref lockTaken);
-    }
-
-    internal static void ExitMonitor(object lockObject)
-    {
-        Monitor.Exit(lockObject);
-    }
-
     internal Font GetFont()
     {
         return base.Font;

@@ -98,18 +98,12 @@ public partial class ChartControl : Control
 	/// </summary>
 	public void ResetSeries()
 	{
-		object obj = dataLock;
-		bool lockTaken = false;
-		try
+		lock (dataLock)
 		{
 			// Locks are taken as dataLock, then this control; the other layout methods use the
 			// same order.
-			Monitor.Enter(obj, ref lockTaken);
-			ChartControl obj2 = this;
-			bool lockTaken2 = false;
-			try
+			lock (this)
 			{
-				Monitor.Enter(obj2, ref lockTaken2);
 				foreach (ChartSeries item in Items)
 				{
 					item.Samples.Clear();
@@ -128,35 +122,15 @@ public partial class ChartControl : Control
 				visibleWidth = 0;
 				Labels.Clear();
 			}
-			finally
-			{
-				if (lockTaken2)
-				{
-					Monitor.Exit(obj2);
-				}
-			}
-		}
-		finally
-		{
-			if (lockTaken)
-			{
-				Monitor.Exit(obj);
-			}
 		}
 	}
 
 	public void ResetView()
 	{
-		object obj = dataLock;
-		bool lockTaken = false;
-		try
+		lock (dataLock)
 		{
-			Monitor.Enter(obj, ref lockTaken);
-			ChartControl obj2 = this;
-			bool lockTaken2 = false;
-			try
+			lock (this)
 			{
-				Monitor.Enter(obj2, ref lockTaken2);
 				// Resets point spacing and grouping before the series are rebuilt.
 				pointSpacing = 1;
 				groupSize = 1;
@@ -169,35 +143,15 @@ public partial class ChartControl : Control
 				}
 				ArrangeRows(false);
 			}
-			finally
-			{
-				if (lockTaken2)
-				{
-					Monitor.Exit(obj2);
-				}
-			}
-		}
-		finally
-		{
-			if (lockTaken)
-			{
-				Monitor.Exit(obj);
-			}
 		}
 	}
 
 	public void ResetAxisLimits()
 	{
-		object obj = dataLock;
-		bool lockTaken = false;
-		try
+		lock (dataLock)
 		{
-			Monitor.Enter(obj, ref lockTaken);
-			ChartControl obj2 = this;
-			bool lockTaken2 = false;
-			try
+			lock (this)
 			{
-				Monitor.Enter(obj2, ref lockTaken2);
 				foreach (ChartAxis item in Axes)
 				{
 					item.UpperLimit = Limits.UpperBound;
@@ -205,53 +159,19 @@ public partial class ChartControl : Control
 				}
 				ArrangeRows(false);
 			}
-			finally
-			{
-				if (lockTaken2)
-				{
-					Monitor.Exit(obj2);
-				}
-			}
-		}
-		finally
-		{
-			if (lockTaken)
-			{
-				Monitor.Exit(obj);
-			}
 		}
 	}
 
 	public void ResetZoom()
 	{
-		object obj = dataLock;
-		bool lockTaken = false;
-		try
+		lock (dataLock)
 		{
-			Monitor.Enter(obj, ref lockTaken);
-			ChartControl obj2 = this;
-			bool lockTaken2 = false;
-			try
+			lock (this)
 			{
-				Monitor.Enter(obj2, ref lockTaken2);
 				pointSpacing = 1;
 				groupSize = 1;
 				RebuildSeries();
 				ArrangeRows(false);
-			}
-			finally
-			{
-				if (lockTaken2)
-				{
-					Monitor.Exit(obj2);
-				}
-			}
-		}
-		finally
-		{
-			if (lockTaken)
-			{
-				Monitor.Exit(obj);
 			}
 		}
 	}
@@ -261,20 +181,10 @@ public partial class ChartControl : Control
 		// Does nothing while sampleCount is zero; the check is made before the lock is taken.
 		if (sampleCount != 0L)
 		{
-			object obj = this;
-			bool lockTaken = false;
-			try
+			lock (this)
 			{
-				Monitor.Enter(obj, ref lockTaken);
 				FitAxesToData();
 				ArrangeRows(false);
-			}
-			finally
-			{
-				if (lockTaken)
-				{
-					Monitor.Exit(obj);
-				}
 			}
 		}
 	}
@@ -283,20 +193,10 @@ public partial class ChartControl : Control
 	{
 		if (sampleCount != 0L)
 		{
-			object obj = this;
-			bool lockTaken = false;
-			try
+			lock (this)
 			{
-				Monitor.Enter(obj, ref lockTaken);
 				FitPointsToWidth(false);
 				ArrangeRows(false);
-			}
-			finally
-			{
-				if (lockTaken)
-				{
-					Monitor.Exit(obj);
-				}
 			}
 		}
 	}
@@ -348,20 +248,10 @@ public partial class ChartControl : Control
 		{
 			return;
 		}
-		object obj = this;
-		bool lockTaken = false;
-		try
+		lock (this)
 		{
-			Monitor.Enter(obj, ref lockTaken);
 			Axes[axis].UpperLimit = upper;
 			Axes[axis].LowerLimit = lower;
-		}
-		finally
-		{
-			if (lockTaken)
-			{
-				Monitor.Exit(obj);
-			}
 		}
 		// Runs after the lock is released.
 		ArrangeRows(false);

@@ -92,16 +92,10 @@ public partial class ChartControl : Control
 		{
 			// Takes dataLock before this; any other path that holds both should take them in the
 			// same order.
-			object obj = dataLock;
-			bool lockTaken = false;
-			try
+			lock (dataLock)
 			{
-				EnterMonitor(obj, ref lockTaken);
-				ChartControl chart = this;
-				bool lockTaken2 = false;
-				try
+				lock (this)
 				{
-					EnterMonitor(chart, ref lockTaken2);
 					long previousWidth = contentWidth;
 					if (GetWheelDelta(e) > 0)
 					{
@@ -186,20 +180,6 @@ public partial class ChartControl : Control
 					}
 					ArrangeRows(false);
 				}
-				finally
-				{
-					if (lockTaken2)
-					{
-						ExitMonitor(chart);
-					}
-				}
-			}
-			finally
-			{
-				if (lockTaken)
-				{
-					ExitMonitor(obj);
-				}
 			}
 		}
 		base.OnMouseWheel(e);
@@ -209,22 +189,12 @@ public partial class ChartControl : Control
 	{
 		if (allowCtrlAFit && GetKeyData(e) == (Keys.A | Keys.Control) && sampleCount != 0L)
 		{
-			ChartControl chart = this;
-			bool lockTaken = false;
-			try
+			lock (this)
 			{
-				EnterMonitor(chart, ref lockTaken);
 				FitPointsToWidth(false);
 				FitAxesToData();
 				ArrangeRows(false);
 				SetKeyHandled(e, true);
-			}
-			finally
-			{
-				if (lockTaken)
-				{
-					ExitMonitor(chart);
-				}
 			}
 		}
 		base.OnKeyDown(e);
@@ -233,11 +203,8 @@ public partial class ChartControl : Control
 	protected override void OnPaint(PaintEventArgs e)
 	{
 		Graphics graphics = GetGraphics(e);
-		List<ChartSeries> items = Items;
-		bool lockTaken = false;
-		try
+		lock (Items)
 		{
-			EnterMonitor(items, ref lockTaken);
 			// Each row needs at least 10 px plus 8 px gaps; 3 axes with margins 20 and 30 need 96
 			// px.
 			if (GetHeight(this) < Axes.Count * 10 + (Axes.Count - 1) * 8 + topMargin + bottomMargin)
@@ -258,13 +225,6 @@ public partial class ChartControl : Control
 			DrawHeadsAndLabels(graphics);
 			DrawScrollThumb(graphics);
 			base.OnPaint(e);
-		}
-		finally
-		{
-			if (lockTaken)
-			{
-				ExitMonitor(items);
-			}
 		}
 	}
 }

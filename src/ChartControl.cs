@@ -60,18 +60,9 @@ public partial class ChartControl : Control
 	/// </summary>
 	private void SyncFrameStamp(object state)
 	{
-		bool lockTaken = false;
-		try
+		lock (this)
 		{
-			Monitor.Enter(this, ref lockTaken);
 			renderedStamp = frameStamp;
-		}
-		finally
-		{
-			if (lockTaken)
-			{
-				Monitor.Exit(this);
-			}
 		}
 	}
 
@@ -97,11 +88,8 @@ public partial class ChartControl : Control
 			}
 			// Holds the Items lock so the axis list does not change while other code holding that
 			// lock works on the series.
-			List<ChartSeries> obj = Items;
-			bool lockTaken = false;
-			try
+			lock (Items)
 			{
-				Monitor.Enter(obj, ref lockTaken);
 				if (value > Axes.Count)
 				{
 					// Example: with 3 axes and a value of 5, two new default ChartAxis are
@@ -118,13 +106,6 @@ public partial class ChartControl : Control
 					// reference to the old list held elsewhere still sees every axis. For example,
 					// 4 axes set to 2 keeps indices 0 and 1.
 					Axes = Axes.GetRange(0, value);
-				}
-			}
-			finally
-			{
-				if (lockTaken)
-				{
-					Monitor.Exit(obj);
 				}
 			}
 			// Layout is rebuilt after the lock is released so ArrangeRows does not run while Items
@@ -968,18 +949,9 @@ public partial class ChartControl : Control
 	/// </summary>
 	protected override void OnResize(EventArgs e)
 	{
-		bool lockTaken = false;
-		try
+		lock (this)
 		{
-			Monitor.Enter(this, ref lockTaken);
 			plotWidth = base.Width - leftMargin;
-		}
-		finally
-		{
-			if (lockTaken)
-			{
-				Monitor.Exit(this);
-			}
 		}
 		// Rows are arranged before base.OnResize raises Resize, so handlers of that event see the
 		// updated layout.

@@ -673,23 +673,13 @@ public partial class MainWindow : Window
     {
         if (Rtlogfile != null)
         {
-            object tmpobj = Rtlogtxtlck;
-
-            bool t = false;
-            try
+            lock (Rtlogtxtlck)
             {
-                // Enter with the ref flag ensures Exit runs only if the lock was actually taken.
-                Monitor.Enter(tmpobj, ref t);
                 if (Rtlogfile != null)
                 {
                     Rtlogfile.Write(Rtlogtxt);
                     Rtlogtxt = "";
                 }
-            }
-            finally
-            {
-                if (t)
-                    Monitor.Exit(tmpobj);
             }
         }
 

@@ -310,13 +310,10 @@ internal static class UsbDeviceHelper
 	{
 		bool completed = true;
 		ResultFlags result = ResultFlags.RetNone;
-		object obj = UsbDeviceHelper.lockObject;
-		bool lockTaken = false;
-		try
+		lock (UsbDeviceHelper.lockObject)
 		{
 			// The lock is held through the whole send-and-wait, so only one command is in flight.
 			// ParseResponse accepts a reply only while isCommandPending is set.
-			Monitor.Enter(obj, ref lockTaken);
 			if (UsbDeviceHelper.isCommandPending)
 			{
 				result = ResultFlags.RetWaiting;
@@ -346,13 +343,6 @@ internal static class UsbDeviceHelper
 				completed &= eventWaitHandle.WaitOne(1500, false);
 			}
 			UsbDeviceHelper.isCommandPending = false;
-		}
-		finally
-		{
-			if (lockTaken)
-			{
-				Monitor.Exit(obj);
-			}
 		}
 		if (!completed)
 		{
