@@ -23,35 +23,7 @@ public partial class ChartControl : Control
 
 	private const string GroupFailedMessage = "[unreadable string 8]";
 
-	public event ChartControl.RangeChangedHandler RangeChanged
-	{
-		add
-		{
-			ChartControl.RangeChangedHandler current = this.rangeChangedHandler;
-			ChartControl.RangeChangedHandler previous;
-			do
-			{
-				previous = current;
-				ChartControl.RangeChangedHandler combined = (ChartControl.RangeChangedHandler)Delegate.Combine(previous, value);
-				// Lock-free subscribe. The loop retries whenever another thread changed the
-				// handler between the read and the exchange, so no subscription is lost.
-				current = Interlocked.CompareExchange<ChartControl.RangeChangedHandler>(ref this.rangeChangedHandler, combined, previous);
-			}
-			while (current != previous);
-		}
-		remove
-		{
-			ChartControl.RangeChangedHandler current = this.rangeChangedHandler;
-			ChartControl.RangeChangedHandler previous;
-			do
-			{
-				previous = current;
-				ChartControl.RangeChangedHandler combined = (ChartControl.RangeChangedHandler)Delegate.Remove(previous, value);
-				current = Interlocked.CompareExchange<ChartControl.RangeChangedHandler>(ref this.rangeChangedHandler, combined, previous);
-			}
-			while (current != previous);
-		}
-	}
+	public event ChartControl.RangeChangedHandler RangeChanged;
 
 	[MethodImpl(MethodImplOptions.NoInlining)]
 	public string AddReadings(List<List<double>> readings, List<string> labels = null)
@@ -347,9 +319,9 @@ public partial class ChartControl : Control
 
 	public void OnRangeChanged(int start, int end)
 	{
-		if (this.rangeChangedHandler != null)
+		if (this.RangeChanged != null)
 		{
-			this.rangeChangedHandler(this, start, end);
+			this.RangeChanged(this, start, end);
 		}
 	}
 

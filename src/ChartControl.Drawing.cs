@@ -340,35 +340,7 @@ public partial class ChartControl : Control
         ArrangeRows(false);
     }
 
-    public event ItemChangedHandler SeriesAdded
-    {
-        add
-        {
-            ItemChangedHandler current = seriesAddedHandler;
-            ItemChangedHandler expected;
-            // Lock-free update that retries if another thread changed the handler list between the
-            // read and the swap.
-            do
-            {
-                expected = current;
-                ItemChangedHandler combined = (ItemChangedHandler)CombineDelegates(expected, value);
-                current = Interlocked.CompareExchange(ref seriesAddedHandler, combined, expected);
-            }
-            while (!ReferenceEquals(current, expected));
-        }
-        remove
-        {
-            ItemChangedHandler current = seriesAddedHandler;
-            ItemChangedHandler expected;
-            do
-            {
-                expected = current;
-                ItemChangedHandler remaining = (ItemChangedHandler)RemoveDelegate(expected, value);
-                current = Interlocked.CompareExchange(ref seriesAddedHandler, remaining, expected);
-            }
-            while (!ReferenceEquals(current, expected));
-        }
-    }
+    public event ItemChangedHandler SeriesAdded;
 
     public void AddSeries(string title, Color color, RouteMode style = RouteMode.Line, bool visible = true, int axisIndex = 0)
     {
@@ -397,35 +369,9 @@ public partial class ChartControl : Control
         int index = Items.Count - 1;
         // The event carries the caller's original title, not a generated one.
         ItemChangedEventArgs args = new ItemChangedEventArgs(title, color, index);
-        if (seriesAddedHandler != null)
-            seriesAddedHandler.Invoke(this, args);
+        if (SeriesAdded != null)
+            SeriesAdded.Invoke(this, args);
     }
 
-    public event ItemEventHandler SeriesRemoved
-    {
-        add
-        {
-            ItemEventHandler current = seriesRemovedHandler;
-            ItemEventHandler expected;
-            do
-            {
-                expected = current;
-                ItemEventHandler combined = (ItemEventHandler)CombineDelegates(expected, value);
-                current = Interlocked.CompareExchange(ref seriesRemovedHandler, combined, expected);
-            }
-            while (!ReferenceEquals(current, expected));
-        }
-        remove
-        {
-            ItemEventHandler current = seriesRemovedHandler;
-            ItemEventHandler expected;
-            do
-            {
-                expected = current;
-                ItemEventHandler remaining = (ItemEventHandler)RemoveDelegate(expected, value);
-                current = Interlocked.CompareExchange(ref seriesRemovedHandler, remaining, expected);
-            }
-            while (!ReferenceEquals(current, expected));
-        }
-    }
+    public event ItemEventHandler SeriesRemoved;
 }

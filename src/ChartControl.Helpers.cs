@@ -225,17 +225,7 @@ public partial class ChartControl : System.Windows.Forms.Control
     {
         // Called without a null check, so a handler must be attached first. Otherwise this throws
         // NullReferenceException.
-        axisTooMuchHandler.Invoke(this, AxisStatus.AxisTooMuch);
-    }
-
-    internal static Delegate CombineDelegates(Delegate first, Delegate second)
-    {
-        return Delegate.Combine(first, second);
-    }
-
-    internal static Delegate RemoveDelegate(Delegate source, Delegate value)
-    {
-        return Delegate.Remove(source, value);
+        AxisTooMuch.Invoke(this, AxisStatus.AxisTooMuch);
     }
 
     internal static void InitializeArrayFromHandle(Array array, RuntimeFieldHandle fieldHandle)

@@ -6,38 +6,7 @@ using System.Windows.Forms;
 
 public partial class ChartControl : Control
 {
-	/// <summary>
-	/// Lock-free add: the loop combines with the handler last read and retries if another thread
-	/// replaced it before CompareExchange stored the result.
-	/// </summary>
-	public event NotifyHandler Cleared
-	{
-		add
-		{
-			NotifyHandler current = clearedHandler;
-			NotifyHandler previous;
-			do
-			{
-				previous = current;
-				NotifyHandler combined = (NotifyHandler)Delegate.Combine(previous, value);
-				current = Interlocked.CompareExchange(ref clearedHandler, combined, previous);
-			}
-			while (current != previous);
-		}
-		remove
-		{
-			// Same retry loop as add, so concurrent removals and additions are not lost.
-			NotifyHandler current = clearedHandler;
-			NotifyHandler previous;
-			do
-			{
-				previous = current;
-				NotifyHandler combined = (NotifyHandler)Delegate.Remove(previous, value);
-				current = Interlocked.CompareExchange(ref clearedHandler, combined, previous);
-			}
-			while (current != previous);
-		}
-	}
+	public event NotifyHandler Cleared;
 
 	public void RemoveItem(int index)
 	{
@@ -60,9 +29,9 @@ public partial class ChartControl : Control
 			visibleWidth = 0;
 			Labels.Clear();
 		}
-		if (seriesRemovedHandler != null)
+		if (SeriesRemoved != null)
 		{
-			ItemEventHandler eventHandler = seriesRemovedHandler;
+			ItemEventHandler eventHandler = SeriesRemoved;
 			// The event carries the removed series' title, tint and the index it had before
 			// removal.
 			ItemChangedEventArgs e = new ItemChangedEventArgs(removed.Title, removed.Tint, index);
@@ -73,9 +42,9 @@ public partial class ChartControl : Control
 	public void Reset()
 	{
 		Items.Clear();
-		if (clearedHandler != null)
+		if (Cleared != null)
 		{
-			clearedHandler(this);
+			Cleared(this);
 		}
 		lastVisiblePoint = -1;
 		groupSize = 1;

@@ -216,7 +216,7 @@ public partial class ChartControl : Control
 				AxisCount = 1;
 				FitAxesToData();
 				ArrangeRows(false);
-				if (axisTooMuchHandler != null)
+				if (AxisTooMuch != null)
 				{
 					StartThread(CreateThread(new ThreadStart(RaiseAxisTooMuch)));
 				}

@@ -10,47 +10,9 @@ using System.Windows.Forms;
 [Designer("System.Windows.Forms.Design.ParentControlDesigner,   System.Design ")]
 public partial class ChartControl : Control
 {
-	/// <summary>
-	/// Custom accessors make subscribing and unsubscribing work from any thread without a lock.
-	/// Delegates are immutable, so each change builds a new delegate and publishes it with a
-	/// compare-and-swap.
-	/// </summary>
-	public event AxisEventHandler AxisTooMuch
-	{
-		add
-		{
-			AxisEventHandler current = axisTooMuchHandler;
-			AxisEventHandler previous;
-			do
-			{
-				// If another thread replaced the handler after it was read, CompareExchange
-				// returns that newer value and the loop runs again against it. This way no
-				// concurrent subscription is lost.
-				previous = current;
-				AxisEventHandler combined = (AxisEventHandler)Delegate.Combine(previous, value);
-				current = Interlocked.CompareExchange(ref axisTooMuchHandler, combined, previous);
-			}
-			while ((object)current != previous);
-		}
-		remove
-		{
-			AxisEventHandler current = axisTooMuchHandler;
-			AxisEventHandler previous;
-			do
-			{
-				previous = current;
-				// Removing a handler that was never added gives back the same delegate, so the
-				// swap still succeeds and nothing changes.
-				AxisEventHandler reduced = (AxisEventHandler)Delegate.Remove(previous, value);
-				current = Interlocked.CompareExchange(ref axisTooMuchHandler, reduced, previous);
-			}
-			while ((object)current != previous);
-		}
-	}
+	public event AxisEventHandler AxisTooMuch;
 
 	private System.Threading.Timer refreshTimer;
-
-	private AxisEventHandler axisTooMuchHandler;
 
 	private ulong renderedStamp;
 
@@ -872,15 +834,7 @@ public partial class ChartControl : Control
 
 	private bool isLoaded;
 
-	private ItemChangedHandler seriesAddedHandler;
-
-	private ItemEventHandler seriesRemovedHandler;
-
-	private NotifyHandler clearedHandler;
-
 	private ulong frameStamp;
-
-	private RangeChangedHandler rangeChangedHandler;
 
 	private IContainer components;
 
