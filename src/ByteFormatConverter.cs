@@ -14,8 +14,7 @@ public class ByteFormatConverter : IValueConverter
 	public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
 	{
 		string result = "";
-		bool flag = value != null;
-		if (flag)
+		if (value != null)
 		{
 			// The unboxing cast needs a boxed byte, and a boxed int here throws
 			// InvalidCastException.
@@ -29,22 +28,19 @@ public class ByteFormatConverter : IValueConverter
 	[MethodImpl(MethodImplOptions.NoInlining)]
 	public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
 	{
-		bool flag = value != null;
 		object result;
-		if (flag)
+		if (value != null)
 		{
 			// Every "0x" or "0X" is removed, then only the first two remaining characters are
 			// parsed, so "0x1234" becomes 0x12.
 			string text = Regex.Replace((string)value, "0x|0X", "");
-			bool flag2 = text.Length > 2;
-			if (flag2)
+			if (text.Length > 2)
 			{
 				text = text.Substring(0, 2);
 			}
 			// The empty check is on the raw text, so clearing the field stores 0 rather than
 			// failing.
-			bool flag3 = !(((string)value) == "");
-			if (flag3)
+			if (!(((string)value) == ""))
 			{
 				try
 				{

@@ -12,9 +12,8 @@ public class EmptyStringConverter : IValueConverter
 	[MethodImpl(MethodImplOptions.NoInlining)]
 	public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
 	{
-		bool flag = value == null;
 		object result;
-		if (flag)
+		if (value == null)
 		{
 			// A null value shows as blank.
 			result = "";
@@ -23,8 +22,7 @@ public class EmptyStringConverter : IValueConverter
 		{
 			// A lone "-" is the error marker and shows as "ERRR". Any other string passes through
 			// unchanged. The value must be a string.
-			bool flag2 = !(((string)value) == "-");
-			if (flag2)
+			if (!(((string)value) == "-"))
 			{
 				result = (string)value;
 			}

@@ -20,9 +20,8 @@ public class EnumDescriptionConverter : IValueConverter
 		// Only the first attribute on the field is read. Combined flag values and undefined
 		// numbers have no field of that name, so this throws and Convert returns null.
 		object[] customAttributes = value.GetType().GetField(value.ToString()).GetCustomAttributes(false);
-		bool flag = customAttributes.Length == 0;
 		string result;
-		if (flag)
+		if (customAttributes.Length == 0)
 		{
 			result = value.ToString();
 		}
@@ -37,9 +36,8 @@ public class EnumDescriptionConverter : IValueConverter
 
 	object IValueConverter.Convert(object value, Type targetType, object parameter, CultureInfo culture)
 	{
-		bool flag = !value.GetType().IsEnum;
 		object result;
-		if (flag)
+		if (!value.GetType().IsEnum)
 		{
 			result = null;
 		}

@@ -20,8 +20,7 @@ public class HexStringByteConverter : IValueConverter
 	public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
 	{
 		string result = "";
-		bool flag = value != null;
-		if (flag)
+		if (value != null)
 		{
 			// BitConverter gives "0A-1B", and removing the hyphens shows "0A1B". An empty array
 			// shows an empty string.
@@ -33,17 +32,15 @@ public class HexStringByteConverter : IValueConverter
 	[MethodImpl(MethodImplOptions.NoInlining)]
 	public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
 	{
-		bool flag = value != null;
 		object result;
-		if (flag)
+		if (value != null)
 		{
 			// Hyphens typed by the user are dropped, so "0A-1B" and "0A1B" both parse to 0x0A,
 			// 0x1B.
 			string text = RegexReplaceText((string)value, "-", "");
 			// Odd-length text is padded with a space so that the last Substring(i, 2) stays in
 			// range.
-			bool flag2 = text.Length % 2 == 1;
-			if (flag2)
+			if (text.Length % 2 == 1)
 			{
 				text = text + " ";
 			}

@@ -13,23 +13,20 @@ public class IntegerParseConverter : IValueConverter
 	public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
 	{
 		int num = 0;
-		bool flag = value != null;
 		object result;
-		if (flag)
+		if (value != null)
 		{
 			// A failed parse leaves num at 0. That falls through to an empty label like any code
 			// other than 1 or 4.
 			int.TryParse(value.ToString(), out num);
 			// Only codes 1 and 4 have labels: 1 shows "Rx" and 4 shows "1000".
-			bool flag2 = num == 1;
-			if (flag2)
+			if (num == 1)
 			{
 				result = "Rx";
 			}
 			else
 			{
-				bool flag3 = num == 4;
-				if (flag3)
+				if (num == 4)
 				{
 					result = "1000";
 				}

@@ -19,11 +19,9 @@ public class PinTypeVisibilityConverter : IValueConverter
 		int num = 0;
 		PinTypeDef pinTypeDef;
 		ADCShowTypeDef adcshowTypeDef;
-		bool flag = value != null;
-		if (flag)
+		if (value != null)
 		{
-			bool flag2 = parameter != null;
-			if (flag2)
+			if (parameter != null)
 			{
 				num = 0;
 				// The parameter must be an integer. Text that fails to parse leaves 0, which
@@ -34,8 +32,7 @@ public class PinTypeVisibilityConverter : IValueConverter
 					// Groups 1 to 5, 7, 8 and 11 cast the value to PinTypeDef, and groups 9 and 10
 					// cast it to ADCShowTypeDef. Nothing here catches a failed cast.
 					pinTypeDef = (PinTypeDef)value;
-					bool flag3 = pinTypeDef == PinTypeDef.OUTPP || pinTypeDef == PinTypeDef.OUTOD;
-					if (flag3)
+					if (pinTypeDef == PinTypeDef.OUTPP || pinTypeDef == PinTypeDef.OUTOD)
 					{
 						return Visibility.Visible;
 					}
@@ -43,32 +40,28 @@ public class PinTypeVisibilityConverter : IValueConverter
 				else if (num == 2)
 				{
 					pinTypeDef = (PinTypeDef)value;
-					bool flag4 = pinTypeDef == PinTypeDef.INUP || pinTypeDef == PinTypeDef.INDOWN || pinTypeDef == PinTypeDef.INFL;
-					if (flag4)
+					if (pinTypeDef == PinTypeDef.INUP || pinTypeDef == PinTypeDef.INDOWN || pinTypeDef == PinTypeDef.INFL)
 					{
 						return Visibility.Visible;
 					}
 				}
 				else if (num == 3)
 				{
-					bool flag5 = (PinTypeDef)value == PinTypeDef.PWMOUT;
-					if (flag5)
+					if ((PinTypeDef)value == PinTypeDef.PWMOUT)
 					{
 						return Visibility.Visible;
 					}
 				}
 				else if (num == 4)
 				{
-					bool flag6 = (PinTypeDef)value == PinTypeDef.DUTYCAPTURE;
-					if (flag6)
+					if ((PinTypeDef)value == PinTypeDef.DUTYCAPTURE)
 					{
 						return Visibility.Visible;
 					}
 				}
 				else if (num == 5)
 				{
-					bool flag7 = (PinTypeDef)value == PinTypeDef.PULSEOUTCNT;
-					if (flag7)
+					if ((PinTypeDef)value == PinTypeDef.PULSEOUTCNT)
 					{
 						return Visibility.Visible;
 					}
@@ -77,16 +70,14 @@ public class PinTypeVisibilityConverter : IValueConverter
 				{
 					pinTypeDef = (PinTypeDef)value;
 					// Group 7 covers both ADC modes, while group 8 is only for differential.
-					bool flag8 = pinTypeDef == PinTypeDef.ADCSINGLE || pinTypeDef == PinTypeDef.ADCDIFF;
-					if (flag8)
+					if (pinTypeDef == PinTypeDef.ADCSINGLE || pinTypeDef == PinTypeDef.ADCDIFF)
 					{
 						return Visibility.Visible;
 					}
 				}
 				else if (num == 8)
 				{
-					bool flag9 = (PinTypeDef)value == PinTypeDef.ADCDIFF;
-					if (flag9)
+					if ((PinTypeDef)value == PinTypeDef.ADCDIFF)
 					{
 						return Visibility.Visible;
 					}
@@ -95,16 +86,14 @@ public class PinTypeVisibilityConverter : IValueConverter
 				{
 					// Groups 9 and 10 are driven by the ADC display setting, not the pin mode.
 					adcshowTypeDef = (ADCShowTypeDef)value;
-					bool flag10 = adcshowTypeDef == ADCShowTypeDef.ShowVoltage || adcshowTypeDef == ADCShowTypeDef.ShowADExp;
-					if (flag10)
+					if (adcshowTypeDef == ADCShowTypeDef.ShowVoltage || adcshowTypeDef == ADCShowTypeDef.ShowADExp)
 					{
 						return Visibility.Visible;
 					}
 				}
 				else if (num == 10)
 				{
-					bool flag11 = (ADCShowTypeDef)value == ADCShowTypeDef.ShowADExp;
-					if (flag11)
+					if ((ADCShowTypeDef)value == ADCShowTypeDef.ShowADExp)
 					{
 						return Visibility.Visible;
 					}
@@ -113,8 +102,7 @@ public class PinTypeVisibilityConverter : IValueConverter
 				{
 					pinTypeDef = (PinTypeDef)value;
 					// Group 11 matches the three input modes, duty capture and both ADC modes.
-					bool flag12 = pinTypeDef == PinTypeDef.INUP || pinTypeDef == PinTypeDef.INFL || pinTypeDef == PinTypeDef.INDOWN || pinTypeDef == PinTypeDef.DUTYCAPTURE || pinTypeDef == PinTypeDef.ADCSINGLE || pinTypeDef == PinTypeDef.ADCDIFF;
-					if (flag12)
+					if (pinTypeDef == PinTypeDef.INUP || pinTypeDef == PinTypeDef.INFL || pinTypeDef == PinTypeDef.INDOWN || pinTypeDef == PinTypeDef.DUTYCAPTURE || pinTypeDef == PinTypeDef.ADCSINGLE || pinTypeDef == PinTypeDef.ADCDIFF)
 					{
 						return Visibility.Visible;
 					}

@@ -21,11 +21,9 @@ public class RegexCodeConverter : IValueConverter
 		object result = null;
 		try
 		{
-			bool flag = value != null;
-			if (flag)
+			if (value != null)
 			{
-				bool flag2 = NotEquals((string)value, "");
-				if (flag2)
+				if (NotEquals((string)value, ""))
 				{
 					// Only the first hyphen followed by digits is taken. With no match, the
 					// captured text is empty.

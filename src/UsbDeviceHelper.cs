@@ -176,8 +176,7 @@ internal static class UsbDeviceHelper
 		// A transfer that ends on a full packet needs a zero-length packet to mark its end.
 		// Example: with a 64-byte maximum packet size, a 128-byte write is followed by an empty
 		// write. A zero-byte transfer needs none.
-		bool flag = usbasyncResult.BytesTransfered % UsbDeviceHelper.Device.Interfaces[0].Pipes[1].MaximumPacketSize == 0 && usbasyncResult.BytesTransfered != 0;
-		if (flag)
+		if (usbasyncResult.BytesTransfered % UsbDeviceHelper.Device.Interfaces[0].Pipes[1].MaximumPacketSize == 0 && usbasyncResult.BytesTransfered != 0)
 		{
 			try
 			{
@@ -251,8 +250,7 @@ internal static class UsbDeviceHelper
 		{
 			return;
 		}
-		bool flag = usbasyncResult.BytesTransfered % UsbDeviceHelper.Device.Interfaces[0].Pipes[2].MaximumPacketSize == 0 && usbasyncResult.BytesTransfered != 0;
-		if (flag)
+		if (usbasyncResult.BytesTransfered % UsbDeviceHelper.Device.Interfaces[0].Pipes[2].MaximumPacketSize == 0 && usbasyncResult.BytesTransfered != 0)
 		{
 			try
 			{
@@ -296,8 +294,7 @@ internal static class UsbDeviceHelper
 		// bytes read, and the channel and command id of the command now pending. Example: 10 bytes
 		// read need Length 4, and the payload is bytes 6 to 9. Anything else is dropped, so
 		// ExecuteCommand's wait times out.
-		bool flag = header.Head != HeadByte || header.Direction != (byte)TransferDirection.TRANSC_IN || header.Length + 6 != bytesRead || !UsbDeviceHelper.isCommandPending || (int)UsbDeviceHelper.currentChannel != header.Device || UsbDeviceHelper.currentCommandId != header.Command;
-		if (flag)
+		if (header.Head != HeadByte || header.Direction != (byte)TransferDirection.TRANSC_IN || header.Length + 6 != bytesRead || !UsbDeviceHelper.isCommandPending || (int)UsbDeviceHelper.currentChannel != header.Device || UsbDeviceHelper.currentCommandId != header.Command)
 		{
 			return;
 		}
@@ -643,8 +640,7 @@ internal static class UsbDeviceHelper
 		header = (UsbFrameHeader)StructMarshal.BytesToStruct(buffer, typeof(UsbFrameHeader));
 		// Stream frames are told apart from command replies by Device 4 and Command 255, on a
 		// separate endpoint.
-		bool flag = header.Head != HeadByte || header.Device != (byte)DeviceKind.DEVICE_IO || header.Direction != (byte)TransferDirection.TRANSC_IN || header.Command != (byte)IoInMessage.MSG_IO_IN_LEVEL_IN || header.Length + 6 != bytesRead;
-		if (flag)
+		if (header.Head != HeadByte || header.Device != (byte)DeviceKind.DEVICE_IO || header.Direction != (byte)TransferDirection.TRANSC_IN || header.Command != (byte)IoInMessage.MSG_IO_IN_LEVEL_IN || header.Length + 6 != bytesRead)
 		{
 			return;
 		}

@@ -151,8 +151,7 @@ public partial class VersionNoticeWindow : Window
     private void OnClosing(object sender, System.ComponentModel.CancelEventArgs e)
     {
         bool? isChecked = noticeCheckBox.IsChecked;
-        bool flag = true;
-        if (isChecked.GetValueOrDefault() == flag && isChecked.HasValue)
+        if (isChecked.GetValueOrDefault() == true && isChecked.HasValue)
         {
             mainWindow.param.SoftVersionNotNotice = mainWindow.param.SoftVersionUpgrade;
             mainWindow.param.FirmVersionNotNotice = mainWindow.param.FirmVersionUpgrade;
