@@ -11,8 +11,6 @@ using System.Collections.ObjectModel;
 public class TrackingObservableCollection<T> : ObservableCollection<T> where T : INotifyPropertyChanged
 {
    public delegate void ItemPropertyChangedHandler(Object sender, PropertyChangedEventArgs e);
-   private ItemPropertyChangedHandler itemPropertyChanged;
-
    /// <summary>
    /// Add, Remove and Replace change subscriptions here; clearing is handled in ClearItems.
    /// </summary>
@@ -62,46 +60,16 @@ public class TrackingObservableCollection<T> : ObservableCollection<T> where T :
       }
    }
 
-   public event ItemPropertyChangedHandler ItemPropertyChanged
-   {
-      add
-      {
-         ItemPropertyChangedHandler expected;
-         ItemPropertyChangedHandler current = itemPropertyChanged;
-
-         // Lock-free add: if another thread swapped the field between the read and the
-         // compare-exchange, retry with the new value so no handler is lost.
-         do
-         {
-            expected = current;
-            ItemPropertyChangedHandler combined = (ItemPropertyChangedHandler)Delegate.Combine(expected, value);
-            current = System.Threading.Interlocked.CompareExchange(ref itemPropertyChanged, combined, expected);
-         }
-         while (current != expected);
-      }
-      remove
-      {
-         ItemPropertyChangedHandler expected;
-         ItemPropertyChangedHandler current = itemPropertyChanged;
-
-         do
-         {
-            expected = current;
-            ItemPropertyChangedHandler remaining = (ItemPropertyChangedHandler)Delegate.Remove(expected, value);
-            current = System.Threading.Interlocked.CompareExchange(ref itemPropertyChanged, remaining, expected);
-         }
-         while (current != expected);
-      }
-   }
+   public event ItemPropertyChangedHandler ItemPropertyChanged;
 
    /// <summary>
    /// Each item's change is passed on with that item as sender.
    /// </summary>
    private void OnItemPropertyChanged(Object sender, PropertyChangedEventArgs e)
    {
-      if (itemPropertyChanged != null)
+      if (ItemPropertyChanged != null)
       {
-         itemPropertyChanged(sender, e);
+         ItemPropertyChanged(sender, e);
       }
    }
 }
