@@ -15,7 +15,7 @@ public class NumberedItem : ObservableObject
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		set
 		{
-			NotifyPropertyExtensions.SetProperty<string>(this, ref name, value, GetRaisePropertyChanged(), Module.er<string>(430712252));
+			NotifyPropertyExtensions.SetProperty(this, ref name, value, GetRaisePropertyChanged(), Module.er<string>(430712252));
 		}
 	}
 
@@ -28,7 +28,7 @@ public class NumberedItem : ObservableObject
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		set
 		{
-			NotifyPropertyExtensions.SetProperty<uint>(this, ref this.number, value, GetRaisePropertyChanged(), Module.eo<string>(1344221651));
+			NotifyPropertyExtensions.SetProperty(this, ref this.number, value, GetRaisePropertyChanged(), Module.eo<string>(1344221651));
 		}
 	}
 

@@ -15,7 +15,7 @@ public class UsbDeviceEntry : ObservableObject
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		set
 		{
-			NotifyPropertyExtensions.SetProperty<string>(this, ref name, value, GetRaisePropertyChanged(), Module.en<string>(-1984389174));
+			NotifyPropertyExtensions.SetProperty(this, ref name, value, GetRaisePropertyChanged(), Module.en<string>(-1984389174));
 		}
 	}
 
@@ -32,7 +32,7 @@ public class UsbDeviceEntry : ObservableObject
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		set
 		{
-			NotifyPropertyExtensions.SetProperty<MadWizard.WinUSBNet.USBDeviceInfo>(this, ref this.info, value, GetRaisePropertyChanged(), Module.er<string>(1690545014));
+			NotifyPropertyExtensions.SetProperty(this, ref this.info, value, GetRaisePropertyChanged(), Module.er<string>(1690545014));
 			// Value must be non-null. A failed match gives an empty capture, and the substring
 			// below then throws.
 			string text = GetCaptureValue(MatchText(CreateRegex(Module.eo<string>(2051203398), RegexOptions.Singleline), GetDevicePath(value)));

@@ -205,7 +205,7 @@ internal static class UsbDeviceHelper
 		}
 		if (Utilities.IsActive)
 		{
-			Console.Write(Encoding.GetEncoding(Module.en<string>(-1913146993)).GetString(UsbDeviceHelper.receiveBuffer.Take(usbasyncResult.BytesTransfered).ToArray<byte>()));
+			Console.Write(Encoding.GetEncoding(Module.en<string>(-1913146993)).GetString(UsbDeviceHelper.receiveBuffer.Take(usbasyncResult.BytesTransfered).ToArray()));
 		}
 		try
 		{
@@ -298,7 +298,7 @@ internal static class UsbDeviceHelper
 		{
 			return;
 		}
-		UsbDeviceHelper.responseData = buffer.Skip(6).Take((int)header.Length).ToArray<byte>();
+		UsbDeviceHelper.responseData = buffer.Skip(6).Take((int)header.Length).ToArray();
 		UsbDeviceHelper.syncEvents[0].Set();
 	}
 
@@ -331,12 +331,10 @@ internal static class UsbDeviceHelper
 				UsbDeviceHelper.isCommandPending = false;
 				return result;
 			}
-			EventWaitHandle[] events = UsbDeviceHelper.syncEvents;
 			// Each event is waited on for up to 1500 ms in turn, so the worst case is about 3 s.
 			// The command fails as a timeout if either event stays unset.
-			for (int i = 0; i < events.Length; i++)
+			foreach (EventWaitHandle eventWaitHandle in UsbDeviceHelper.syncEvents)
 			{
-				EventWaitHandle eventWaitHandle = events[i];
 				completed &= eventWaitHandle.WaitOne(1500, false);
 			}
 			UsbDeviceHelper.isCommandPending = false;
@@ -373,7 +371,7 @@ internal static class UsbDeviceHelper
 			{
 				if (UsbDeviceHelper.responseData[i] == 0)
 				{
-					list.Add(Encoding.UTF8.GetString(UsbDeviceHelper.responseData.Skip(start).Take(i - start).ToArray<byte>()));
+					list.Add(Encoding.UTF8.GetString(UsbDeviceHelper.responseData.Skip(start).Take(i - start).ToArray()));
 					start = i + 1;
 				}
 			}
@@ -391,7 +389,7 @@ internal static class UsbDeviceHelper
 				break;
 			}
 			ParameterDescriptor parameter = (ParameterDescriptor)target;
-			List<byte> data = UsbDeviceHelper.responseData.ToList<byte>();
+			List<byte> data = UsbDeviceHelper.responseData.ToList();
 			int state = 0;
 			int length = 0;
 			// This walks the GET_PARAM reply as a state machine. It runs a status byte, the fixed
@@ -419,7 +417,7 @@ internal static class UsbDeviceHelper
 					// more byte, because content always comes next.
 					if (data.Count > length)
 					{
-						parameter.ParamDesc = (ParamDescriptor)StructMarshal.BytesToStruct(data.Take(length).ToArray<byte>(), typeof(ParamDescriptor));
+						parameter.ParamDesc = (ParamDescriptor)StructMarshal.BytesToStruct(data.Take(length).ToArray(), typeof(ParamDescriptor));
 						data.RemoveRange(0, length);
 						state = 2;
 					}
@@ -432,7 +430,7 @@ internal static class UsbDeviceHelper
 					length = parameter.ParamDesc.ContentLength;
 					if (data.Count > length && length != 0)
 					{
-						parameter.ParamContent = data.Take(length).ToArray<byte>();
+						parameter.ParamContent = data.Take(length).ToArray();
 						data.RemoveRange(0, length);
 						state = 3;
 					}
@@ -449,7 +447,7 @@ internal static class UsbDeviceHelper
 					}
 					else
 					{
-						parameter.ParamName = Encoding.UTF8.GetString(data.Take(length).ToArray<byte>()).Replace(Module.eq<string>(152722258), "");
+						parameter.ParamName = Encoding.UTF8.GetString(data.Take(length).ToArray()).Replace(Module.eq<string>(152722258), "");
 						data.RemoveRange(0, length);
 						state = 4;
 					}
@@ -471,7 +469,7 @@ internal static class UsbDeviceHelper
 						}
 						else
 						{
-							parameter.Range = (Point2D)StructMarshal.BytesToStruct(data.Take(length).ToArray<byte>(), typeof(Point2D));
+							parameter.Range = (Point2D)StructMarshal.BytesToStruct(data.Take(length).ToArray(), typeof(Point2D));
 							data.RemoveRange(0, length);
 							state = 5;
 						}
@@ -488,7 +486,7 @@ internal static class UsbDeviceHelper
 						length = Marshal.SizeOf(typeof(ShortPair));
 						if (data.Count > length)
 						{
-							parameter.EnumDesc = (ShortPair)StructMarshal.BytesToStruct(data.Take(length).ToArray<byte>(), typeof(ShortPair));
+							parameter.EnumDesc = (ShortPair)StructMarshal.BytesToStruct(data.Take(length).ToArray(), typeof(ShortPair));
 							data.RemoveRange(0, length);
 							// The enum header's Length must equal the bytes left. Count entries
 							// follow, each a 4-byte little-endian value and a NUL-terminated text.
@@ -498,7 +496,7 @@ internal static class UsbDeviceHelper
 								for (int index = 0; index < parameter.EnumDesc.Count; index++)
 								{
 									length = 4;
-									uint enumValue = BitConverter.ToUInt32(data.Take(length).ToArray<byte>(), 0);
+									uint enumValue = BitConverter.ToUInt32(data.Take(length).ToArray(), 0);
 									data.RemoveRange(0, length);
 									length = data.IndexOf(0) + 1;
 									string enumText = Encoding.UTF8.GetString(data.ToArray(), 0, length).Replace(Module.eq<string>(152722258), "");
@@ -644,7 +642,7 @@ internal static class UsbDeviceHelper
 		{
 			return;
 		}
-		byte[] data = buffer.Skip(6).Take((int)header.Length).ToArray<byte>();
+		byte[] data = buffer.Skip(6).Take((int)header.Length).ToArray();
 		if (UsbDeviceHelper.DataReceived != null)
 		{
 			UsbDeviceHelper.DataReceived(data);

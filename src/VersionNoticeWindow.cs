@@ -89,7 +89,7 @@ public partial class VersionNoticeWindow : Window
         }
         // The payload is the UTF-8 name followed by one byte of 1. A 5-byte name gives a 6-byte
         // payload.
-        byte[] array = Enumerable.ToArray(Enumerable.Concat(Encoding.UTF8.GetBytes(Module.er<string>(1016982807)), new byte[] { 1 }));
+        byte[] array = Encoding.UTF8.GetBytes(Module.er<string>(1016982807)).Concat(new byte[] { 1 }).ToArray();
         // Order is write, read back, then reboot. Each failure shows a message and returns
         // without closing, so the user can retry.
         if (UsbDeviceHelper.ExecuteCommand(null, DeviceKind.DEVICE_COMMON, (byte)CommonMessage.MSG_COMMON_OUT_SET_PARAM, array) != ResultFlags.RetOK)

@@ -23,7 +23,7 @@ namespace publicType
         public string Name
         {
             get => this._Name;
-            set => this.SetProperty<string>(ref this._Name, value, this.GetRaisePropertyChanged());
+            set => this.SetProperty(ref this._Name, value, this.GetRaisePropertyChanged());
         }
 
         /// <summary>
@@ -35,14 +35,14 @@ namespace publicType
         public bool ShowPopup
         {
             get => this._ShowPopup;
-            set => this.SetProperty<bool>(ref this._ShowPopup, value, this.GetRaisePropertyChanged());
+            set => this.SetProperty(ref this._ShowPopup, value, this.GetRaisePropertyChanged());
         }
 
         private uint _Index = 0;
         public uint Index
         {
             get => this._Index;
-            set => this.SetProperty<uint>(ref this._Index, value, this.GetRaisePropertyChanged());
+            set => this.SetProperty(ref this._Index, value, this.GetRaisePropertyChanged());
         }
 
         /// <summary>
@@ -109,7 +109,7 @@ namespace publicType
                         }
                         // PWMOUT is stored before Duty and PWMOpen are set, because both setters
                         // send a request only while PinType is already PWMOUT.
-                        this.SetProperty<PinTypeDef>(ref this._PinType, value, this.GetRaisePropertyChanged());
+                        this.SetProperty(ref this._PinType, value, this.GetRaisePropertyChanged());
                         this.Duty = this.MinLimit;
                         this.PWMOpen = true;
                     }
@@ -172,7 +172,7 @@ namespace publicType
                     this.Expression = "";
                     this.Dot = 2;
                 }
-                this.SetProperty<PinTypeDef>(ref this._PinType, value, this.GetRaisePropertyChanged());
+                this.SetProperty(ref this._PinType, value, this.GetRaisePropertyChanged());
                 // After any type change the curve is hidden, and the main window recomputes which
                 // pin panels show.
                 this.ShowCurve = false;
@@ -204,7 +204,7 @@ namespace publicType
                         }
                     }
                 }
-                this.SetProperty<bool>(ref this._SetHigh, value, this.GetRaisePropertyChanged());
+                this.SetProperty(ref this._SetHigh, value, this.GetRaisePropertyChanged());
             }
         }
 
@@ -246,7 +246,7 @@ namespace publicType
                     }
                 }
 
-                this.SetProperty<bool>(ref this._PulseOpen, value, this.GetRaisePropertyChanged());
+                this.SetProperty(ref this._PulseOpen, value, this.GetRaisePropertyChanged());
             }
         }
 
@@ -258,7 +258,7 @@ namespace publicType
         public uint PulseCntSend
         {
             get => this._PulseCntSend;
-            set => this.SetProperty<uint>(ref this._PulseCntSend, value, this.GetRaisePropertyChanged());
+            set => this.SetProperty(ref this._PulseCntSend, value, this.GetRaisePropertyChanged());
         }
 
         private uint _PulseCntRemain = 0;
@@ -266,7 +266,7 @@ namespace publicType
         public uint PulseCntRemain
         {
             get => this._PulseCntRemain;
-            set => this.SetProperty<uint>(ref this._PulseCntRemain, value, this.GetRaisePropertyChanged());
+            set => this.SetProperty(ref this._PulseCntRemain, value, this.GetRaisePropertyChanged());
         }
 
         private uint _PulseFreq = 1000;
@@ -297,7 +297,7 @@ namespace publicType
                     }
                 }
 
-                this.SetProperty<uint>(ref this._PulseFreq, value, this.GetRaisePropertyChanged());
+                this.SetProperty(ref this._PulseFreq, value, this.GetRaisePropertyChanged());
             }
         }
 
@@ -397,7 +397,7 @@ namespace publicType
                         }
                     }
                 }
-                this.SetProperty<bool>(ref this._PWMOpen, value, this.GetRaisePropertyChanged());
+                this.SetProperty(ref this._PWMOpen, value, this.GetRaisePropertyChanged());
             }
         }
 
@@ -449,7 +449,7 @@ namespace publicType
                         return;
                     }
                 }
-                this.SetProperty<double>(ref this._Duty, value, this.GetRaisePropertyChanged());
+                this.SetProperty(ref this._Duty, value, this.GetRaisePropertyChanged());
             }
         }
 
@@ -469,7 +469,7 @@ namespace publicType
                 {
                     value = 100;
                 }
-                this.SetProperty<double>(ref this._StepTick, value, this.GetRaisePropertyChanged());
+                this.SetProperty(ref this._StepTick, value, this.GetRaisePropertyChanged());
             }
         }
         private double _MaxLimit = 100;
@@ -488,7 +488,7 @@ namespace publicType
                 {
                     value = 100;
                 }
-                this.SetProperty<double>(ref this._MaxLimit, value, this.GetRaisePropertyChanged());
+                this.SetProperty(ref this._MaxLimit, value, this.GetRaisePropertyChanged());
                 // Duty is pulled down only after the new limit is stored. If that Duty request
                 // fails, Duty keeps its old value.
                 if (this.Duty > value)
@@ -513,7 +513,7 @@ namespace publicType
                 {
                     value = 0;
                 }
-                this.SetProperty<double>(ref this._MinLimit, value, this.GetRaisePropertyChanged());
+                this.SetProperty(ref this._MinLimit, value, this.GetRaisePropertyChanged());
                 if (this.Duty < value)
                 {
                     this.Duty = value;
@@ -526,7 +526,7 @@ namespace publicType
         public uint FreqCap
         {
             get => this._FreqCap;
-            set => this.SetProperty<uint>(ref this._FreqCap, value, this.GetRaisePropertyChanged());
+            set => this.SetProperty(ref this._FreqCap, value, this.GetRaisePropertyChanged());
         }
 
         private double _DutyCap = 0;
@@ -534,7 +534,7 @@ namespace publicType
         public double DutyCap
         {
             get => this._DutyCap;
-            set => this.SetProperty<double>(ref this._DutyCap, value, this.GetRaisePropertyChanged());
+            set => this.SetProperty(ref this._DutyCap, value, this.GetRaisePropertyChanged());
         }
 
         private uint _PulseCnt = 0;
@@ -542,7 +542,7 @@ namespace publicType
         public uint PulseCnt
         {
             get => this._PulseCnt;
-            set => this.SetProperty<uint>(ref this._PulseCnt, value, this.GetRaisePropertyChanged());
+            set => this.SetProperty(ref this._PulseCnt, value, this.GetRaisePropertyChanged());
         }
 
         [JsonIgnore]
@@ -574,7 +574,7 @@ namespace publicType
         public ADCShowTypeDef ShowType
         {
             get => this._ShowType;
-            set => this.SetProperty<ADCShowTypeDef>(ref this._ShowType, value, this.GetRaisePropertyChanged());
+            set => this.SetProperty(ref this._ShowType, value, this.GetRaisePropertyChanged());
         }
 
         private string _Expression = "";
