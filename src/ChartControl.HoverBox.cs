@@ -38,14 +38,11 @@ public partial class ChartControl : Control
         this.longestLabel = this.EncodeString(this.GetDefaultEncoding(), this.hoverRows[0].Label).Length;
         this.seriesRows = 0;
         int visibleCount = 0;
-        using (List<ChartSeries>.Enumerator enumerator = this.Items.GetEnumerator())
+        foreach (ChartSeries series in this.Items)
         {
-            while (enumerator.MoveNext())
+            if (series.IsVisible)
             {
-                if (enumerator.Current.IsVisible)
-                {
-                    visibleCount++;
-                }
+                visibleCount++;
             }
         }
         // Estimated box height if every visible series were listed, plus five extra rows and 10 px
@@ -53,36 +50,32 @@ public partial class ChartControl : Control
         this.hoverBoxHeight = (visibleCount + 5) * this.GetFontHeight(this.GetControlFont(this));
         this.hoverBoxHeight += 10;
         bool fits = this.hoverBoxHeight <= this.GetHeight(this) - this.bottomMargin;
-        using (List<ChartSeries>.Enumerator enumerator = this.Items.GetEnumerator())
+        foreach (ChartSeries current in this.Items)
         {
-            while (enumerator.MoveNext())
+            if (current.IsVisible)
             {
-                ChartSeries current = enumerator.Current;
-                if (current.IsVisible)
+                ChartAxis item = this.Axes[current.AxisIndex];
+                // Each axis gets an equal-height lane, with 8 px gaps between lanes.
+                int laneHeight = (this.GetHeight(this) - this.topMargin - this.bottomMargin - (this.Axes.Count - 1) * 8) / this.Axes.Count;
+                // Screen Y of this series' value inside its lane. For example, limits 0..100,
+                // value 25 and a 200 px lane give ceil(0.75 * 199) = 150 px below the lane
+                // top.
+                long pointY = this.topMargin + (long)current.AxisIndex * laneHeight + (long)current.AxisIndex * 8 + (long)this.CeilingValue((item.UpperLimit - current.Points[this.hoverPoint]) / (item.UpperLimit - item.LowerLimit) * (laneHeight - 1));
+                bool isNear = this.AbsoluteLong(this.LastMouseLocation.Y - pointY) < 20L;
+                // When the full list would not fit, only the visible series whose point is
+                // within 20 px of the cursor are listed.
+                if (!(fits || isNear))
                 {
-                    ChartAxis item = this.Axes[current.AxisIndex];
-                    // Each axis gets an equal-height lane, with 8 px gaps between lanes.
-                    int laneHeight = (this.GetHeight(this) - this.topMargin - this.bottomMargin - (this.Axes.Count - 1) * 8) / this.Axes.Count;
-                    // Screen Y of this series' value inside its lane. For example, limits 0..100,
-                    // value 25 and a 200 px lane give ceil(0.75 * 199) = 150 px below the lane
-                    // top.
-                    long pointY = this.topMargin + (long)current.AxisIndex * laneHeight + (long)current.AxisIndex * 8 + (long)this.CeilingValue((item.UpperLimit - current.Points[this.hoverPoint]) / (item.UpperLimit - item.LowerLimit) * (laneHeight - 1));
-                    bool isNear = this.AbsoluteLong(this.LastMouseLocation.Y - pointY) < 20L;
-                    // When the full list would not fit, only the visible series whose point is
-                    // within 20 px of the cursor are listed.
-                    if (!(fits || isNear))
-                    {
-                        continue;
-                    }
-                    this.hoverRows.Add(new HoverRow(this.ConcatFour("  ", current.Title, "  (", current.Points[this.hoverPoint].ToString()), true, current.Tint, isNear));
-                    // hoverRows[seriesRows + 1] is the row just added. The leading blank row
-                    // takes index 0, so every later row sits at seriesRows plus an offset.
-                    if (this.longestLabel < this.EncodeString(this.GetDefaultEncoding(), this.hoverRows[this.seriesRows + 1].Label).Length)
-                    {
-                        this.longestLabel = this.EncodeString(this.GetDefaultEncoding(), this.hoverRows[this.seriesRows + 1].Label).Length;
-                    }
-                    this.seriesRows++;
+                    continue;
                 }
+                this.hoverRows.Add(new HoverRow(this.ConcatFour("  ", current.Title, "  (", current.Points[this.hoverPoint].ToString()), true, current.Tint, isNear));
+                // hoverRows[seriesRows + 1] is the row just added. The leading blank row
+                // takes index 0, so every later row sits at seriesRows plus an offset.
+                if (this.longestLabel < this.EncodeString(this.GetDefaultEncoding(), this.hoverRows[this.seriesRows + 1].Label).Length)
+                {
+                    this.longestLabel = this.EncodeString(this.GetDefaultEncoding(), this.hoverRows[this.seriesRows + 1].Label).Length;
+                }
+                this.seriesRows++;
             }
         }
         // Two blank rows follow the series rows, at seriesRows + 1 and seriesRows + 2. The Frame#
@@ -240,48 +233,41 @@ public partial class ChartControl : Control
             this.DrawLineSegment(graphics, rulerPen, state.LineTop, state.LineBottom);
         }
 
-        SolidBrush boxBrush = this.CreateSolidBrush(this.rulerBoxBackColor);
-        using (boxBrush)
+        using (SolidBrush boxBrush = this.CreateSolidBrush(this.rulerBoxBackColor))
         {
             this.FillRectangleArea(graphics, boxBrush, state.Bounds);
         }
 
         int row = 0;
         using (SolidBrush textBrush = this.CreateSolidBrush(this.rulerBoxForeColor))
-        using (List<HoverRow>.Enumerator enumerator = state.Rows.GetEnumerator())
+        foreach (HoverRow current in state.Rows)
         {
-            while (enumerator.MoveNext())
+            this.DrawStringAt(graphics, current.Label, this.GetControlFont(this), textBrush, new PointF((float)(5 + state.Origin.X), (float)(5 + state.Origin.Y) + (float)row * (float)this.GetFontHeight(this.GetControlFont(this))));
+
+            if (current.ShowSwatch)
             {
-                HoverRow current = enumerator.Current;
-                this.DrawStringAt(graphics, current.Label, this.GetControlFont(this), textBrush, new PointF((float)(5 + state.Origin.X), (float)(5 + state.Origin.Y) + (float)row * (float)this.GetFontHeight(this.GetControlFont(this))));
-
-                if (current.ShowSwatch)
+                using (Pen swatchPen = this.CreatePen(current.SwatchColor, 6f))
                 {
-                    Pen swatchPen = this.CreatePen(current.SwatchColor, 6f);
-                    using (swatchPen)
-                    {
-                        // A 6 px thick, 15 px long colour swatch, placed one font size in from the
-                        // row start and 6 px down.
-                        this.DrawLineSegment(graphics, swatchPen, new Point(5 + state.Origin.X + (int)this.GetFontSize(this.GetControlFont(this)), 5 + state.Origin.Y + row * this.GetFontHeight(this.GetControlFont(this)) + 6), new Point(5 + state.Origin.X + (int)this.GetFontSize(this.GetControlFont(this)) + 15, 5 + state.Origin.Y + row * this.GetFontHeight(this.GetControlFont(this)) + 6));
-                    }
+                    // A 6 px thick, 15 px long colour swatch, placed one font size in from the
+                    // row start and 6 px down.
+                    this.DrawLineSegment(graphics, swatchPen, new Point(5 + state.Origin.X + (int)this.GetFontSize(this.GetControlFont(this)), 5 + state.Origin.Y + row * this.GetFontHeight(this.GetControlFont(this)) + 6), new Point(5 + state.Origin.X + (int)this.GetFontSize(this.GetControlFont(this)) + 15, 5 + state.Origin.Y + row * this.GetFontHeight(this.GetControlFont(this)) + 6));
                 }
-
-                if (current.IsNearPointer)
-                {
-                    SolidBrush pointerBrush = this.CreateSolidBrush(current.SwatchColor);
-                    using (pointerBrush)
-                    {
-                        PointF[] triangle = new PointF[3];
-                        // A 6 px tall filled triangle whose tip points left, ending 9 px before
-                        // the swatch start.
-                        triangle[0] = new PointF((float)(5 + state.Origin.X + (int)this.GetFontSize(this.GetControlFont(this)) - 3), (float)(5 + state.Origin.Y + row * this.GetFontHeight(this.GetControlFont(this)) + 6 - 3));
-                        triangle[1] = new PointF((float)(5 + state.Origin.X + (int)this.GetFontSize(this.GetControlFont(this)) - 3), (float)(5 + state.Origin.Y + row * this.GetFontHeight(this.GetControlFont(this)) + 6 + 3));
-                        triangle[2] = new PointF((float)(5 + state.Origin.X + (int)this.GetFontSize(this.GetControlFont(this)) - 9), (float)(5 + state.Origin.Y + row * this.GetFontHeight(this.GetControlFont(this)) + 6));
-                        this.FillPolygonShape(graphics, pointerBrush, triangle);
-                    }
-                }
-                row++;
             }
+
+            if (current.IsNearPointer)
+            {
+                using (SolidBrush pointerBrush = this.CreateSolidBrush(current.SwatchColor))
+                {
+                    PointF[] triangle = new PointF[3];
+                    // A 6 px tall filled triangle whose tip points left, ending 9 px before
+                    // the swatch start.
+                    triangle[0] = new PointF((float)(5 + state.Origin.X + (int)this.GetFontSize(this.GetControlFont(this)) - 3), (float)(5 + state.Origin.Y + row * this.GetFontHeight(this.GetControlFont(this)) + 6 - 3));
+                    triangle[1] = new PointF((float)(5 + state.Origin.X + (int)this.GetFontSize(this.GetControlFont(this)) - 3), (float)(5 + state.Origin.Y + row * this.GetFontHeight(this.GetControlFont(this)) + 6 + 3));
+                    triangle[2] = new PointF((float)(5 + state.Origin.X + (int)this.GetFontSize(this.GetControlFont(this)) - 9), (float)(5 + state.Origin.Y + row * this.GetFontHeight(this.GetControlFont(this)) + 6));
+                    this.FillPolygonShape(graphics, pointerBrush, triangle);
+                }
+            }
+            row++;
         }
     }
 }

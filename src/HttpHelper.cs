@@ -143,30 +143,18 @@ public class HttpHelper
 		{
 			StringBuilder buffer = CreateStringBuilder();
 			int index = 0;
-			IEnumerator<string> enumerator = parameters.Keys.GetEnumerator();
-			try
+			// Pairs appear in the dictionary's key enumeration order.
+			foreach (string key in parameters.Keys)
 			{
-				while (MoveNextItem(enumerator))
+				if (index > 0)
 				{
-					// Pairs appear in the dictionary's key enumeration order.
-					string key = enumerator.Current;
-					if (index > 0)
-					{
-						AppendFormatted(buffer, Module.eq<string>(-1793976628), WebUtility.UrlEncode(key), WebUtility.UrlEncode(parameters[key]));
-					}
-					else
-					{
-						AppendFormatted(buffer, Module.ep<string>(1375572679), WebUtility.UrlEncode(key), WebUtility.UrlEncode(parameters[key]));
-					}
-					index++;
+					AppendFormatted(buffer, Module.eq<string>(-1793976628), WebUtility.UrlEncode(key), WebUtility.UrlEncode(parameters[key]));
 				}
-			}
-			finally
-			{
-				if (enumerator != null)
+				else
 				{
-					DisposeItem(enumerator);
+					AppendFormatted(buffer, Module.ep<string>(1375572679), WebUtility.UrlEncode(key), WebUtility.UrlEncode(parameters[key]));
 				}
+				index++;
 			}
 			// Names and values are URL-encoded above, so the body is plain ASCII.
 			byte[] bytes = GetBytesOf(GetAsciiEncoding(), ToText(buffer));
@@ -348,11 +336,6 @@ public class HttpHelper
 	internal static StringBuilder AppendFormatted(StringBuilder builder, string format, object first, object second)
 	{
 		return builder.AppendFormat(format, first, second);
-	}
-
-	internal static bool MoveNextItem(IEnumerator enumerator)
-	{
-		return enumerator.MoveNext();
 	}
 
 	internal static void DisposeItem(IDisposable item)
