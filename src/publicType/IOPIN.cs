@@ -163,7 +163,7 @@ namespace publicType
                 else if (this._PinType == PinTypeDef.PWMOUT)
                 {
                     this.StepTick = 1;
-                    this.MaxLimit = 100;
+                    this.MaxLimit = Limits.MaxPercent;
                     this.MinLimit = 0;
                 }
                 else if (this._PinType == PinTypeDef.ADCSINGLE || this._PinType == PinTypeDef.ADCDIFF)
@@ -222,17 +222,17 @@ namespace publicType
                         // The request takes 32 slots, one per mask bit, and only the slots of bits
                         // set in Index carry PulseFreq. For example, Index 5 fills slots 0 and 2.
                         // With Index 0 every slot stays 0.
-                        uint[] pinTrrigerCnt = new uint[32];
-                        uint pinTrriger = this.Index;
+                        uint[] freqs = new uint[32];
+                        uint pinMask = this.Index;
                         for (int i = 0; i < 32; i++)
                         {
                             if ((this.Index & (1 << i)) != 0)
                             {
-                                pinTrrigerCnt[i] = this.PulseFreq;
+                                freqs[i] = this.PulseFreq;
                             }
                         }
                         // A failed trigger or reset keeps PulseOpen at its old value.
-                        if (UsbDeviceHelper.SendPulseOn(pinTrriger, pinTrrigerCnt) != ResultFlags.RetOK)
+                        if (UsbDeviceHelper.SendPulseOn(pinMask, freqs) != ResultFlags.RetOK)
                         {
                             return;
                         }
@@ -279,18 +279,18 @@ namespace publicType
                 {
                     if (this.PinType == PinTypeDef.PULSEOUTCNT)
                     {
-                        uint[] UpdateCnt = new uint[32];
-                        uint Update = this.Index;
+                        uint[] freqs = new uint[32];
+                        uint pinMask = this.Index;
                         for (int i = 0; i < 32; i++)
                         {
                             if ((this.Index & (1 << i)) != 0)
                             {
-                                UpdateCnt[i] = value;
+                                freqs[i] = value;
                             }
                         }
                         // The frequency is pushed to the board only for pulse output. For other
                         // types it is just stored, to be used when a run is triggered.
-                        if (UsbDeviceHelper.SendPulseFreq(Update, UpdateCnt) != ResultFlags.RetOK)
+                        if (UsbDeviceHelper.SendPulseFreq(pinMask, freqs) != ResultFlags.RetOK)
                         {
                             return;
                         }
@@ -314,25 +314,25 @@ namespace publicType
                         {
                             return;
                         }
-                        uint[] Value = new uint[32];
-                        uint[] UpdateCnt = new uint[32];
-                        uint Update = this.Index;
+                        uint[] counts = new uint[32];
+                        uint[] freqs = new uint[32];
+                        uint pinMask = this.Index;
                         for (int i = 0; i < 32; i++)
                         {
                             if ((this.Index & (1 << i)) != 0)
                             {
-                                Value[i] = this.PulseCntSend;
-                                UpdateCnt[i] = this.PulseFreq;
+                                counts[i] = this.PulseCntSend;
+                                freqs[i] = this.PulseFreq;
                             }
                             else
                             {
-                                Value[i] = 0;
-                                UpdateCnt[i] = 0;
+                                counts[i] = 0;
+                                freqs[i] = 0;
                             }
                         }
                         // PulseCntRemain is set only after the board accepts the request. Without
                         // a board this command changes nothing.
-                        if (UsbDeviceHelper.SendPulseCount(Update, Value, UpdateCnt) == ResultFlags.RetOK)
+                        if (UsbDeviceHelper.SendPulseCount(pinMask, counts, freqs) == ResultFlags.RetOK)
                         {
                             this.PulseCntRemain = this.PulseCntSend;
                         }
@@ -415,9 +415,9 @@ namespace publicType
                 // stored value always matches what was sent. In board mode a non-PWM pin rejects
                 // the value. A failed send also leaves the old value.
                 value = Math.Round(value, 1);
-                if(value>100)
+                if(value > Limits.MaxPercent)
                 {
-                    value = 100;
+                    value = Limits.MaxPercent;
                 }
                 if(value<0)
                 {
@@ -431,20 +431,20 @@ namespace publicType
                     }
                     // Duty is sent in tenths of a percent, so 37.5 becomes 375 and 100 becomes
                     // 1000. Slots for bits not set in Index are sent as 0.
-                    ushort[] Duty = new ushort[32];
-                    uint Update = this.Index;
+                    ushort[] duties = new ushort[32];
+                    uint pinMask = this.Index;
                     for(int i = 0; i < 32; i++)
                     {
                         if ((this.Index & (1 << i)) != 0)
                         {
-                            Duty[i] = (ushort)(value * 10);
+                            duties[i] = (ushort)(value * 10);
                         }
                         else
                         {
-                            Duty[i] = 0;
+                            duties[i] = 0;
                         }
                     }
-                    if (UsbDeviceHelper.SendPwmVal(Update, Duty) != ResultFlags.RetOK)
+                    if (UsbDeviceHelper.SendPwmVal(pinMask, duties) != ResultFlags.RetOK)
                     {
                         return;
                     }
@@ -465,28 +465,28 @@ namespace publicType
                 {
                     value = 1;
                 }
-                if(value>100)
+                if(value > Limits.MaxPercent)
                 {
-                    value = 100;
+                    value = Limits.MaxPercent;
                 }
                 this.SetProperty(ref this._StepTick, value, this.GetRaisePropertyChanged());
             }
         }
-        private double _MaxLimit = 100;
+        private double _MaxLimit = Limits.MaxPercent;
         public double MaxLimit
         {
             get => this._MaxLimit;
             set
             {
                 value = Math.Round(value, 1);
-                if (value >100)
+                if (value > Limits.MaxPercent)
                 {
-                    value = 100;
+                    value = Limits.MaxPercent;
                 }
                 // A limit of zero or below becomes 100, not 0.
                 if(value<=0)
                 {
-                    value = 100;
+                    value = Limits.MaxPercent;
                 }
                 this.SetProperty(ref this._MaxLimit, value, this.GetRaisePropertyChanged());
                 // Duty is pulled down only after the new limit is stored. If that Duty request
@@ -505,9 +505,9 @@ namespace publicType
             set
             {
                 value = Math.Round(value, 1);
-                if (value > 100)
+                if (value > Limits.MaxPercent)
                 {
-                    value = 100;
+                    value = Limits.MaxPercent;
                 }
                 if (value < 0)
                 {
