@@ -466,11 +466,6 @@ internal static class AssemblyResolver
         return System.Reflection.Assembly.Load(assemblyName);
     }
 
-    internal static object CreateLockObject()
-    {
-        return new object();
-    }
-
     internal static int ExchangeInt(ref int location, int value)
     {
         return Interlocked.Exchange(ref location, value);

@@ -228,39 +228,9 @@ public partial class ChartControl : System.Windows.Forms.Control
         AxisTooMuch.Invoke(this, AxisStatus.AxisTooMuch);
     }
 
-    internal static void InitializeArrayFromHandle(Array array, RuntimeFieldHandle fieldHandle)
-    {
-        RuntimeHelpers.InitializeArray(array, fieldHandle);
-    }
-
-    internal static object CreateObject()
-    {
-        return new object();
-    }
-
     internal static Font CreateFont(string familyName, float emSize, GraphicsUnit unit)
     {
         return new Font(familyName, emSize, unit);
-    }
-
-    internal void SetFont(Font font)
-    {
-        base.Font = font;
-    }
-
-    internal static void SetBackColor(Control control, Color color)
-    {
-        control.BackColor = color;
-    }
-
-    internal Font GetFont()
-    {
-        return base.Font;
-    }
-
-    internal static ArgumentOutOfRangeException CreateArgumentOutOfRangeException(string paramName)
-    {
-        return new ArgumentOutOfRangeException(paramName);
     }
 
     internal static int GetWidth(Control control)
@@ -399,23 +369,9 @@ public partial class ChartControl : System.Windows.Forms.Control
         return new Pen(color, width);
     }
 
-    internal static void SetDashPattern(Pen pen, float[] pattern)
-    {
-        pen.DashPattern = pattern;
-    }
-
     internal void DrawLineSegment(Graphics graphics, Pen pen, Point start, Point end)
     {
         graphics.DrawLine(pen, start, end);
-    }
-
-    /// <summary>
-    /// Pens, brushes and fonts made by the helpers above hold GDI+ handles and should be passed
-    /// here once drawn.
-    /// </summary>
-    internal static void DisposeObject(IDisposable disposable)
-    {
-        disposable.Dispose();
     }
 
     internal SolidBrush CreateSolidBrush(Color color)
@@ -476,31 +432,6 @@ public partial class ChartControl : System.Windows.Forms.Control
     internal static Color GetBackColor(Control control)
     {
         return control.BackColor;
-    }
-
-    /// <summary>
-    /// ASCII turns characters outside 0..127 into '?', both when encoding and when decoding.
-    /// </summary>
-    internal static System.Text.Encoding GetAsciiEncoding()
-    {
-        return System.Text.Encoding.ASCII;
-    }
-
-    internal static string DecodeBytes(System.Text.Encoding encoding, byte[] bytes)
-    {
-        return encoding.GetString(bytes);
-    }
-
-    internal static Font CreateStyledFont(string familyName, float emSize, FontStyle style)
-    {
-        return new Font(familyName, emSize, style);
-    }
-
-    internal static void DrawTextLabel(IDeviceContext deviceContext, string text, Font font, Point location, Color color)
-    {
-        // TextRenderer draws with GDI, so its text metrics differ from those of the
-        // Graphics.DrawString helpers.
-        TextRenderer.DrawText(deviceContext, text, font, location, color);
     }
 
     internal static Pen CreatePenFromColor(Color color)

@@ -449,24 +449,4 @@ public partial class ImageSlideshow : UserControl
 	{
 		disposable.Dispose();
 	}
-
-	internal static void LoadComponent(object component, System.Uri resourceLocator)
-	{
-		System.Windows.Application.LoadComponent(component, resourceLocator);
-	}
-
-	internal static void AddLoadedHandler(System.Windows.FrameworkElement element, System.Windows.RoutedEventHandler handler)
-	{
-		element.Loaded += handler;
-	}
-
-	internal static void AddMouseLeftButtonUpHandler(System.Windows.UIElement element, System.Windows.Input.MouseButtonEventHandler handler)
-	{
-		element.MouseLeftButtonUp += handler;
-	}
-
-	internal static void AddClickHandler(System.Windows.Controls.Primitives.ButtonBase button, System.Windows.RoutedEventHandler handler)
-	{
-		button.Click += handler;
-	}
 }

@@ -249,11 +249,6 @@ internal static class Utilities
         return false;  
     }
 
-    internal static string FormatString(string format, object arg)
-    {
-        return string.Format(format, arg);
-    }
-
     internal static string Concat(string first, string second)
     {
         return first + second;
