@@ -43,50 +43,50 @@ public class AdcDisplayConverter : IMultiValueConverter
 		{
 			return Module.er<string>(-1409777585);
 		}
-		double num;
-		byte b;
-		publicType.ADCShowTypeDef aDCShowTypeDef;
-		string text3;
+		double count;
+		byte decimals;
+		publicType.ADCShowTypeDef showType;
+		string formula;
 		publicType.PinTypeDef pinTypeDef;
 		// Unboxing needs exact types, so a boxed int in slot 0 or slot 1 fails the cast and yields
 		// the error text.
 		try
 		{
-			num = (double)value[0];
-			b = (byte)value[1];
-			aDCShowTypeDef = (publicType.ADCShowTypeDef)value[2];
-			text3 = (string)value[3];
+			count = (double)value[0];
+			decimals = (byte)value[1];
+			showType = (publicType.ADCShowTypeDef)value[2];
+			formula = (string)value[3];
 			pinTypeDef = (publicType.PinTypeDef)value[4];
 		}
 		catch
 		{
 			return Module.eq<string>(197665951);
 		}
-		double num2 = num;
+		double shown = count;
 		bool roundResult = true;
-		// Other pin types, and a null or empty formula, leave num2 as the raw count.
-		if (aDCShowTypeDef == publicType.ADCShowTypeDef.ShowVoltage)
+		// Other pin types, and a null or empty formula, leave shown as the raw count.
+		if (showType == publicType.ADCShowTypeDef.ShowVoltage)
 		{
 			if (pinTypeDef == publicType.PinTypeDef.ADCSINGLE)
 			{
-				// The 12-bit full scale of 4095 counts maps to UsbDeviceHelper.timeoutSeconds, so
-				// 2047.5 counts gives half of it.
-				num2 = num * UsbDeviceHelper.timeoutSeconds / 4095.0;
+				// The 12-bit full scale of 4095 counts maps to
+				// UsbDeviceHelper.adcReferenceVoltage, so 2047.5 counts gives half of it.
+				shown = count * UsbDeviceHelper.adcReferenceVoltage / 4095.0;
 			}
 			else if (pinTypeDef == publicType.PinTypeDef.ADCDIFF)
 			{
 				// The midpoint 2047 reads as 0, 0 gives the negative of
-				// UsbDeviceHelper.timeoutSeconds and 4094 the positive.
-				num2 = (num - 2047.0) * UsbDeviceHelper.timeoutSeconds / 2047.0;
+				// UsbDeviceHelper.adcReferenceVoltage and 4094 the positive.
+				shown = (count - 2047.0) * UsbDeviceHelper.adcReferenceVoltage / 2047.0;
 			}
 		}
-		else if (aDCShowTypeDef == publicType.ADCShowTypeDef.ShowADExp && text3 != null && StringsDiffer(text3, ""))
+		else if (showType == publicType.ADCShowTypeDef.ShowADExp && formula != null && StringsDiffer(formula, ""))
 		{
-			// An exception here leaves the raw count in num2, and it is still rounded.
+			// An exception here leaves the raw count in shown, and it is still rounded.
 			try
 			{
-				NCalc.Expression expression = CreateExpression(text3, NCalc.EvaluateOptions.IgnoreCase);
-				GetExpressionParameters(expression)[Module.er<string>(56846332)] = num;
+				NCalc.Expression expression = CreateExpression(formula, NCalc.EvaluateOptions.IgnoreCase);
+				GetExpressionParameters(expression)[Module.er<string>(56846332)] = count;
 				// A syntax error or a non-numeric result shows the raw count without rounding.
 				if (ExpressionHasErrors(expression))
 				{
@@ -94,18 +94,18 @@ public class AdcDisplayConverter : IMultiValueConverter
 				}
 				else
 				{
-					object obj = EvaluateExpression(expression);
-					if (!Utilities.IsNumericType(obj))
+					object evaluated = EvaluateExpression(expression);
+					if (!Utilities.IsNumericType(evaluated))
 					{
 						roundResult = false;
 					}
 					else
 					{
-						num2 = ToDoubleValue(obj);
+						shown = ToDoubleValue(evaluated);
 						// A division by zero and similar results are shown as 0.
-						if (double.IsNaN(num2) || double.IsInfinity(num2))
+						if (double.IsNaN(shown) || double.IsInfinity(shown))
 						{
-							num2 = 0.0;
+							shown = 0.0;
 						}
 					}
 				}
@@ -116,12 +116,12 @@ public class AdcDisplayConverter : IMultiValueConverter
 		}
 		if (roundResult)
 		{
-			// Math.Round only accepts 0 to 15 digits, so a larger b throws here.
-			num2 = RoundValue(num2, b);
+			// Math.Round only accepts 0 to 15 digits, so a larger decimals value throws here.
+			shown = RoundValue(shown, decimals);
 		}
 		// The zero show type prints full precision. Other show types build a format string from
-		// the Module.en prefix and b.
-		return (aDCShowTypeDef == default(publicType.ADCShowTypeDef)) ? num2.ToString() : num2.ToString(ConcatenateText(Module.en<string>(1523860131), b.ToString()));
+		// the Module.en prefix and decimals.
+		return (showType == default(publicType.ADCShowTypeDef)) ? shown.ToString() : shown.ToString(ConcatenateText(Module.en<string>(1523860131), decimals.ToString()));
 	}
 
 	/// <summary>

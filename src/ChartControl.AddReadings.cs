@@ -332,13 +332,13 @@ public partial class ChartControl : Control
 
 	private int NextPowerOfTwo(int value)
 	{
-		double num = CeilingValue(LogarithmOf((double)value, 2.0));
-		return (int)PowerValue(2.0, num);
+		double exponent = CeilingValue(LogarithmOf((double)value, 2.0));
+		return (int)PowerValue(2.0, exponent);
 	}
 
 	private int PreviousPowerOfTwo(int value)
 	{
-		double num = FloorValue(LogarithmOf((double)value, 2.0));
-		return (int)PowerValue(2.0, num);
+		double exponent = FloorValue(LogarithmOf((double)value, 2.0));
+		return (int)PowerValue(2.0, exponent);
 	}
 }

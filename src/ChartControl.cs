@@ -56,8 +56,8 @@ public partial class ChartControl : Control
 				{
 					// Example: with 3 axes and a value of 5, two new default ChartAxis are
 					// appended.
-					int num = value - Axes.Count;
-					for (int i = 0; i < num; i++)
+					int added = value - Axes.Count;
+					for (int i = 0; i < added; i++)
 					{
 						Axes.Add(new ChartAxis());
 					}

@@ -12,21 +12,21 @@ public class IntegerParseConverter : IValueConverter
 	[MethodImpl(MethodImplOptions.NoInlining)]
 	public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
 	{
-		int num = 0;
+		int code = 0;
 		object result;
 		if (value != null)
 		{
-			// A failed parse leaves num at 0. That falls through to an empty label like any code
+			// A failed parse leaves code at 0. That falls through to an empty label like any code
 			// other than 1 or 4.
-			int.TryParse(value.ToString(), out num);
+			int.TryParse(value.ToString(), out code);
 			// Only codes 1 and 4 have labels: 1 shows "Rx" and 4 shows "1000".
-			if (num == 1)
+			if (code == 1)
 			{
 				result = "Rx";
 			}
 			else
 			{
-				if (num == 4)
+				if (code == 4)
 				{
 					result = "1000";
 				}

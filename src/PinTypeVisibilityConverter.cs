@@ -16,18 +16,18 @@ public class PinTypeVisibilityConverter : IValueConverter
 {
 	public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
 	{
-		int num = 0;
+		int group = 0;
 		PinTypeDef pinTypeDef;
-		ADCShowTypeDef adcshowTypeDef;
+		ADCShowTypeDef showType;
 		if (value != null)
 		{
 			if (parameter != null)
 			{
-				num = 0;
+				group = 0;
 				// The parameter must be an integer. Text that fails to parse leaves 0, which
 				// matches no group.
-				int.TryParse(ParameterToText(parameter), out num);
-				if (num == 1)
+				int.TryParse(ParameterToText(parameter), out group);
+				if (group == 1)
 				{
 					// Groups 1 to 5, 7, 8 and 11 cast the value to PinTypeDef, and groups 9 and 10
 					// cast it to ADCShowTypeDef. Nothing here catches a failed cast.
@@ -37,7 +37,7 @@ public class PinTypeVisibilityConverter : IValueConverter
 						return Visibility.Visible;
 					}
 				}
-				else if (num == 2)
+				else if (group == 2)
 				{
 					pinTypeDef = (PinTypeDef)value;
 					if (pinTypeDef == PinTypeDef.INUP || pinTypeDef == PinTypeDef.INDOWN || pinTypeDef == PinTypeDef.INFL)
@@ -45,28 +45,28 @@ public class PinTypeVisibilityConverter : IValueConverter
 						return Visibility.Visible;
 					}
 				}
-				else if (num == 3)
+				else if (group == 3)
 				{
 					if ((PinTypeDef)value == PinTypeDef.PWMOUT)
 					{
 						return Visibility.Visible;
 					}
 				}
-				else if (num == 4)
+				else if (group == 4)
 				{
 					if ((PinTypeDef)value == PinTypeDef.DUTYCAPTURE)
 					{
 						return Visibility.Visible;
 					}
 				}
-				else if (num == 5)
+				else if (group == 5)
 				{
 					if ((PinTypeDef)value == PinTypeDef.PULSEOUTCNT)
 					{
 						return Visibility.Visible;
 					}
 				}
-				else if (num == 7)
+				else if (group == 7)
 				{
 					pinTypeDef = (PinTypeDef)value;
 					// Group 7 covers both ADC modes, while group 8 is only for differential.
@@ -75,30 +75,30 @@ public class PinTypeVisibilityConverter : IValueConverter
 						return Visibility.Visible;
 					}
 				}
-				else if (num == 8)
+				else if (group == 8)
 				{
 					if ((PinTypeDef)value == PinTypeDef.ADCDIFF)
 					{
 						return Visibility.Visible;
 					}
 				}
-				else if (num == 9)
+				else if (group == 9)
 				{
 					// Groups 9 and 10 are driven by the ADC display setting, not the pin mode.
-					adcshowTypeDef = (ADCShowTypeDef)value;
-					if (adcshowTypeDef == ADCShowTypeDef.ShowVoltage || adcshowTypeDef == ADCShowTypeDef.ShowADExp)
+					showType = (ADCShowTypeDef)value;
+					if (showType == ADCShowTypeDef.ShowVoltage || showType == ADCShowTypeDef.ShowADExp)
 					{
 						return Visibility.Visible;
 					}
 				}
-				else if (num == 10)
+				else if (group == 10)
 				{
 					if ((ADCShowTypeDef)value == ADCShowTypeDef.ShowADExp)
 					{
 						return Visibility.Visible;
 					}
 				}
-				else if (num == 11)
+				else if (group == 11)
 				{
 					pinTypeDef = (PinTypeDef)value;
 					// Group 11 matches the three input modes, duty capture and both ADC modes.

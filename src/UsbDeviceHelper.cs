@@ -53,7 +53,7 @@ internal static class UsbDeviceHelper
 
 	public static bool isInitialized = true;
 
-	public static double timeoutSeconds = 3.3;
+	public static double adcReferenceVoltage = 3.3;
 
 	private const byte HeadByte = 74;
 
@@ -674,8 +674,8 @@ internal static class UsbDeviceHelper
 		request.Pin = pin;
 		request.PullUp = pullUp;
 		request.PullDown = pullDown;
-		byte[] array = StructMarshal.StructToBytes(request);
-		return UsbDeviceHelper.CheckReply(UsbDeviceHelper.ExecuteCommand(reply, DeviceKind.DEVICE_IO, (byte)IoMessage.MSG_IO_SET_IN, array), reply);
+		byte[] payload = StructMarshal.StructToBytes(request);
+		return UsbDeviceHelper.CheckReply(UsbDeviceHelper.ExecuteCommand(reply, DeviceKind.DEVICE_IO, (byte)IoMessage.MSG_IO_SET_IN, payload), reply);
 	}
 
 	public static ResultFlags SendSetOut(uint b, uint e)
@@ -684,8 +684,8 @@ internal static class UsbDeviceHelper
 		SetOutRequest request = default(SetOutRequest);
 		request.Begin = b;
 		request.Finish = e;
-		byte[] array = StructMarshal.StructToBytes(request);
-		return UsbDeviceHelper.CheckReply(UsbDeviceHelper.ExecuteCommand(reply, DeviceKind.DEVICE_IO, (byte)IoMessage.MSG_IO_SET_OUT, array), reply);
+		byte[] payload = StructMarshal.StructToBytes(request);
+		return UsbDeviceHelper.CheckReply(UsbDeviceHelper.ExecuteCommand(reply, DeviceKind.DEVICE_IO, (byte)IoMessage.MSG_IO_SET_OUT, payload), reply);
 	}
 
 	public static ResultFlags SendSetOutVal(uint pin, uint pushPull, uint third)
@@ -695,8 +695,8 @@ internal static class UsbDeviceHelper
 		request.First = pin;
 		request.Second = pushPull;
 		request.Third = third;
-		byte[] array = StructMarshal.StructToBytes(request);
-		return UsbDeviceHelper.CheckReply(UsbDeviceHelper.ExecuteCommand(reply, DeviceKind.DEVICE_IO, (byte)IoMessage.MSG_IO_SET_OUTVAL, array), reply);
+		byte[] payload = StructMarshal.StructToBytes(request);
+		return UsbDeviceHelper.CheckReply(UsbDeviceHelper.ExecuteCommand(reply, DeviceKind.DEVICE_IO, (byte)IoMessage.MSG_IO_SET_OUTVAL, payload), reply);
 	}
 
 	public static ResultFlags SendSetVal(uint pin, uint level)
@@ -705,8 +705,8 @@ internal static class UsbDeviceHelper
 		SetValRequest request = default(SetValRequest);
 		request.Pin = pin;
 		request.Level = level;
-		byte[] array = StructMarshal.StructToBytes(request);
-		return UsbDeviceHelper.CheckReply(UsbDeviceHelper.ExecuteCommand(reply, DeviceKind.DEVICE_IO, (byte)IoMessage.MSG_IO_SET_VAL, array), reply);
+		byte[] payload = StructMarshal.StructToBytes(request);
+		return UsbDeviceHelper.CheckReply(UsbDeviceHelper.ExecuteCommand(reply, DeviceKind.DEVICE_IO, (byte)IoMessage.MSG_IO_SET_VAL, payload), reply);
 	}
 
 	public static ResultFlags SendPulseOff(uint pin)
@@ -714,8 +714,8 @@ internal static class UsbDeviceHelper
 		ByteValueItem reply = new ByteValueItem();
 		PulseOffRequest request = default(PulseOffRequest);
 		request.Pin = pin;
-		byte[] array = StructMarshal.StructToBytes(request);
-		return UsbDeviceHelper.CheckReply(UsbDeviceHelper.ExecuteCommand(reply, DeviceKind.DEVICE_IO, (byte)IoMessage.MSG_IO_PULSE_OFF, array), reply);
+		byte[] payload = StructMarshal.StructToBytes(request);
+		return UsbDeviceHelper.CheckReply(UsbDeviceHelper.ExecuteCommand(reply, DeviceKind.DEVICE_IO, (byte)IoMessage.MSG_IO_PULSE_OFF, payload), reply);
 	}
 
 	public static ResultFlags SendPwmFreq(uint frequency)
@@ -723,8 +723,8 @@ internal static class UsbDeviceHelper
 		ByteValueItem reply = new ByteValueItem();
 		PwmFreqRequest request = default(PwmFreqRequest);
 		request.Frequency = frequency;
-		byte[] array = StructMarshal.StructToBytes(request);
-		return UsbDeviceHelper.CheckReply(UsbDeviceHelper.ExecuteCommand(reply, DeviceKind.DEVICE_IO, (byte)IoMessage.MSG_IO_PWM_FREQ, array), reply);
+		byte[] payload = StructMarshal.StructToBytes(request);
+		return UsbDeviceHelper.CheckReply(UsbDeviceHelper.ExecuteCommand(reply, DeviceKind.DEVICE_IO, (byte)IoMessage.MSG_IO_PWM_FREQ, payload), reply);
 	}
 
 	public static ResultFlags SendPwmOut(uint pin, uint e)
@@ -733,8 +733,8 @@ internal static class UsbDeviceHelper
 		PwmOutRequest request = default(PwmOutRequest);
 		request.Pin = pin;
 		request.End = e;
-		byte[] array = StructMarshal.StructToBytes(request);
-		return UsbDeviceHelper.CheckReply(UsbDeviceHelper.ExecuteCommand(reply, DeviceKind.DEVICE_IO, (byte)IoMessage.MSG_IO_PWM_OUT, array), reply);
+		byte[] payload = StructMarshal.StructToBytes(request);
+		return UsbDeviceHelper.CheckReply(UsbDeviceHelper.ExecuteCommand(reply, DeviceKind.DEVICE_IO, (byte)IoMessage.MSG_IO_PWM_OUT, payload), reply);
 	}
 
 	public static ResultFlags SendPwmOn(uint pin)
@@ -742,8 +742,8 @@ internal static class UsbDeviceHelper
 		ByteValueItem reply = new ByteValueItem();
 		PwmSwitchRequest request = default(PwmSwitchRequest);
 		request.Pin = pin;
-		byte[] array = StructMarshal.StructToBytes(request);
-		return UsbDeviceHelper.CheckReply(UsbDeviceHelper.ExecuteCommand(reply, DeviceKind.DEVICE_IO, (byte)IoMessage.MSG_IO_PWM_ON, array), reply);
+		byte[] payload = StructMarshal.StructToBytes(request);
+		return UsbDeviceHelper.CheckReply(UsbDeviceHelper.ExecuteCommand(reply, DeviceKind.DEVICE_IO, (byte)IoMessage.MSG_IO_PWM_ON, payload), reply);
 	}
 
 	public static ResultFlags SendPwmOff(uint pin)
@@ -751,8 +751,8 @@ internal static class UsbDeviceHelper
 		ByteValueItem reply = new ByteValueItem();
 		PwmSwitchRequest request = default(PwmSwitchRequest);
 		request.Pin = pin;
-		byte[] array = StructMarshal.StructToBytes(request);
-		return UsbDeviceHelper.CheckReply(UsbDeviceHelper.ExecuteCommand(reply, DeviceKind.DEVICE_IO, (byte)IoMessage.MSG_IO_PWM_OFF, array), reply);
+		byte[] payload = StructMarshal.StructToBytes(request);
+		return UsbDeviceHelper.CheckReply(UsbDeviceHelper.ExecuteCommand(reply, DeviceKind.DEVICE_IO, (byte)IoMessage.MSG_IO_PWM_OFF, payload), reply);
 	}
 
 	public static ResultFlags SendDutyIn(uint pin)
@@ -760,8 +760,8 @@ internal static class UsbDeviceHelper
 		ByteValueItem reply = new ByteValueItem();
 		PinModeRequest request = default(PinModeRequest);
 		request.Pin = pin;
-		byte[] array = StructMarshal.StructToBytes(request);
-		return UsbDeviceHelper.CheckReply(UsbDeviceHelper.ExecuteCommand(reply, DeviceKind.DEVICE_IO, (byte)IoMessage.MSG_IO_DUTY_IN, array), reply);
+		byte[] payload = StructMarshal.StructToBytes(request);
+		return UsbDeviceHelper.CheckReply(UsbDeviceHelper.ExecuteCommand(reply, DeviceKind.DEVICE_IO, (byte)IoMessage.MSG_IO_DUTY_IN, payload), reply);
 	}
 
 	public static ResultFlags SendDutyClear(uint pin)
@@ -769,8 +769,8 @@ internal static class UsbDeviceHelper
 		ByteValueItem reply = new ByteValueItem();
 		DutyClearRequest request = default(DutyClearRequest);
 		request.Pin = pin;
-		byte[] array = StructMarshal.StructToBytes(request);
-		return UsbDeviceHelper.CheckReply(UsbDeviceHelper.ExecuteCommand(reply, DeviceKind.DEVICE_IO, (byte)IoMessage.MSG_IO_DUTY_CLEAR, array), reply);
+		byte[] payload = StructMarshal.StructToBytes(request);
+		return UsbDeviceHelper.CheckReply(UsbDeviceHelper.ExecuteCommand(reply, DeviceKind.DEVICE_IO, (byte)IoMessage.MSG_IO_DUTY_CLEAR, payload), reply);
 	}
 
 	public static ResultFlags SendAdcIn(uint pin, uint diffPin)
@@ -779,8 +779,8 @@ internal static class UsbDeviceHelper
 		AdcInRequest request = default(AdcInRequest);
 		request.Pin = pin;
 		request.DiffPin = diffPin;
-		byte[] array = StructMarshal.StructToBytes(request);
-		return UsbDeviceHelper.CheckReply(UsbDeviceHelper.ExecuteCommand(reply, DeviceKind.DEVICE_IO, (byte)IoMessage.MSG_IO_ADC_IN, array), reply);
+		byte[] payload = StructMarshal.StructToBytes(request);
+		return UsbDeviceHelper.CheckReply(UsbDeviceHelper.ExecuteCommand(reply, DeviceKind.DEVICE_IO, (byte)IoMessage.MSG_IO_ADC_IN, payload), reply);
 	}
 
 	public static ResultFlags SendAdcSamp(uint rate)
@@ -788,8 +788,8 @@ internal static class UsbDeviceHelper
 		ByteValueItem reply = new ByteValueItem();
 		AdcSampRequest request = default(AdcSampRequest);
 		request.Rate = rate;
-		byte[] array = StructMarshal.StructToBytes(request);
-		return UsbDeviceHelper.CheckReply(UsbDeviceHelper.ExecuteCommand(reply, DeviceKind.DEVICE_IO, (byte)IoMessage.MSG_IO_ADC_SAMP, array), reply);
+		byte[] payload = StructMarshal.StructToBytes(request);
+		return UsbDeviceHelper.CheckReply(UsbDeviceHelper.ExecuteCommand(reply, DeviceKind.DEVICE_IO, (byte)IoMessage.MSG_IO_ADC_SAMP, payload), reply);
 	}
 
 	public static ResultFlags SendSetNone(uint pin)
@@ -797,8 +797,8 @@ internal static class UsbDeviceHelper
 		ByteValueItem reply = new ByteValueItem();
 		PinModeRequest request = default(PinModeRequest);
 		request.Pin = pin;
-		byte[] array = StructMarshal.StructToBytes(request);
-		return UsbDeviceHelper.CheckReply(UsbDeviceHelper.ExecuteCommand(reply, DeviceKind.DEVICE_IO, (byte)IoMessage.MSG_IO_SET_NONE, array), reply);
+		byte[] payload = StructMarshal.StructToBytes(request);
+		return UsbDeviceHelper.CheckReply(UsbDeviceHelper.ExecuteCommand(reply, DeviceKind.DEVICE_IO, (byte)IoMessage.MSG_IO_SET_NONE, payload), reply);
 	}
 
 	/// <summary>
@@ -810,10 +810,10 @@ internal static class UsbDeviceHelper
 		ByteValueItem reply = new ByteValueItem();
 		PulseCountRequest request = default(PulseCountRequest);
 		request.PinMask = pinMask;
-		byte[] array = StructMarshal.StructToBytes(request);
-		Buffer.BlockCopy(count, 0, array, 4, Buffer.ByteLength(count));
-		Buffer.BlockCopy(freq, 0, array, 132, Buffer.ByteLength(freq));
-		return UsbDeviceHelper.CheckReply(UsbDeviceHelper.ExecuteCommand(reply, DeviceKind.DEVICE_IO, (byte)IoMessage.MSG_IO_PULSE_CNT, array), reply);
+		byte[] payload = StructMarshal.StructToBytes(request);
+		Buffer.BlockCopy(count, 0, payload, 4, Buffer.ByteLength(count));
+		Buffer.BlockCopy(freq, 0, payload, 132, Buffer.ByteLength(freq));
+		return UsbDeviceHelper.CheckReply(UsbDeviceHelper.ExecuteCommand(reply, DeviceKind.DEVICE_IO, (byte)IoMessage.MSG_IO_PULSE_CNT, payload), reply);
 	}
 
 	public static ResultFlags SendPulseOn(uint pinMask, uint[] freq)
@@ -821,9 +821,9 @@ internal static class UsbDeviceHelper
 		ByteValueItem reply = new ByteValueItem();
 		PulseOnRequest request = default(PulseOnRequest);
 		request.PinMask = pinMask;
-		byte[] array = StructMarshal.StructToBytes(request);
-		Buffer.BlockCopy(freq, 0, array, 4, Buffer.ByteLength(freq));
-		return UsbDeviceHelper.CheckReply(UsbDeviceHelper.ExecuteCommand(reply, DeviceKind.DEVICE_IO, (byte)IoMessage.MSG_IO_PULSE_ON, array), reply);
+		byte[] payload = StructMarshal.StructToBytes(request);
+		Buffer.BlockCopy(freq, 0, payload, 4, Buffer.ByteLength(freq));
+		return UsbDeviceHelper.CheckReply(UsbDeviceHelper.ExecuteCommand(reply, DeviceKind.DEVICE_IO, (byte)IoMessage.MSG_IO_PULSE_ON, payload), reply);
 	}
 
 	public static ResultFlags SendPulseFreq(uint pinMask, uint[] freq)
@@ -831,9 +831,9 @@ internal static class UsbDeviceHelper
 		ByteValueItem reply = new ByteValueItem();
 		PulseFreqRequest request = default(PulseFreqRequest);
 		request.PinMask = pinMask;
-		byte[] array = StructMarshal.StructToBytes(request);
-		Buffer.BlockCopy(freq, 0, array, 4, Buffer.ByteLength(freq));
-		return UsbDeviceHelper.CheckReply(UsbDeviceHelper.ExecuteCommand(reply, DeviceKind.DEVICE_IO, (byte)IoMessage.MSG_IO_PULSE_FREQ, array), reply);
+		byte[] payload = StructMarshal.StructToBytes(request);
+		Buffer.BlockCopy(freq, 0, payload, 4, Buffer.ByteLength(freq));
+		return UsbDeviceHelper.CheckReply(UsbDeviceHelper.ExecuteCommand(reply, DeviceKind.DEVICE_IO, (byte)IoMessage.MSG_IO_PULSE_FREQ, payload), reply);
 	}
 
 	public static ResultFlags SendPwmVal(uint pinMask, ushort[] duty)
@@ -841,8 +841,8 @@ internal static class UsbDeviceHelper
 		ByteValueItem reply = new ByteValueItem();
 		PwmValRequest request = default(PwmValRequest);
 		request.PinMask = pinMask;
-		byte[] array = StructMarshal.StructToBytes(request);
-		Buffer.BlockCopy(duty, 0, array, 4, Buffer.ByteLength(duty));
-		return UsbDeviceHelper.CheckReply(UsbDeviceHelper.ExecuteCommand(reply, DeviceKind.DEVICE_IO, (byte)IoMessage.MSG_IO_PWM_VAL, array), reply);
+		byte[] payload = StructMarshal.StructToBytes(request);
+		Buffer.BlockCopy(duty, 0, payload, 4, Buffer.ByteLength(duty));
+		return UsbDeviceHelper.CheckReply(UsbDeviceHelper.ExecuteCommand(reply, DeviceKind.DEVICE_IO, (byte)IoMessage.MSG_IO_PWM_VAL, payload), reply);
 	}
 }

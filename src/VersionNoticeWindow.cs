@@ -89,10 +89,10 @@ public partial class VersionNoticeWindow : Window
         }
         // The payload is the UTF-8 name followed by one byte of 1. A 5-byte name gives a 6-byte
         // payload.
-        byte[] array = Encoding.UTF8.GetBytes(Module.er<string>(1016982807)).Concat(new byte[] { 1 }).ToArray();
+        byte[] payload = Encoding.UTF8.GetBytes(Module.er<string>(1016982807)).Concat(new byte[] { 1 }).ToArray();
         // Order is write, read back, then reboot. Each failure shows a message and returns
         // without closing, so the user can retry.
-        if (UsbDeviceHelper.ExecuteCommand(null, DeviceKind.DEVICE_COMMON, (byte)CommonMessage.MSG_COMMON_OUT_SET_PARAM, array) != ResultFlags.RetOK)
+        if (UsbDeviceHelper.ExecuteCommand(null, DeviceKind.DEVICE_COMMON, (byte)CommonMessage.MSG_COMMON_OUT_SET_PARAM, payload) != ResultFlags.RetOK)
         {
             Utilities.ConfirmAction(MainApplication.GetThemeValue(Module.eq<string>(-1218479758)), MainApplication.GetThemeValue(Module.eq<string>(-2063638786)), this);
             return;
